@@ -1,0 +1,113 @@
+using System.Collections;
+
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using SmartFox;
+using SmartFox.V2X;
+
+using Valvanix.API.Response;
+using Valvanix.Controller.Lobby;
+using Valvanix.Manager;
+
+using com.kleberswf.lib.core;
+
+using Ralnerex.UI;
+
+using UnityEngine;
+
+namespace Valvanix.Controller.Games.CemeKeliling.Network
+{
+    public class KelilingLobbyNetworkSFS2X : DWLobbyNetworkControllerBase
+    {
+        public KelilingLobbyNetworkSFS2X() : base(null, SFSInterface.SFS2X) { }
+
+        #region === IMPLEMENTATION ===
+        protected override void SubscribeEvents(SmartfoxConnector connector)
+        {
+            connector.On2XExtensionResponse += OnExtensionResponse;
+            connector.OnConnectionLost += OnConnectionLost;
+        }
+
+        protected override void UnSubscribeEvents(SmartfoxConnector connector)
+        {
+            connector.On2XExtensionResponse -= OnExtensionResponse;
+            connector.OnConnectionLost -= OnConnectionLost;
+        }
+
+        protected void OnExtensionResponse(string cmd, SFSRoom room, SFSObject data, long packetId)
+        {
+            if (!IsValid) return;
+
+            switch (cmd)
+            {
+                case "joinRoomByTableId":
+                    int errorCode = data.GetUnstableNumberInt32("errorCode");
+                    string errorMessage = data.GetUtfString("errorMessage");
+
+                    _joiningTable = false;
+                    _joinTableOk = errorCode == 0;
+
+                    if (errorCode != 0)
+                    {
+                        UIManage.HideLoading();
+                        UIManage.HideInlineLoading();
+                        UIManage.ShowMessageDialog("Error", DWLocalizationManager.GetString(errorMessage), UIMessageDialogActionStyle.Ok, null, null, "General");
+                    }
+                    break;
+            }
+        }
+
+        public override bool IsValidTable(DWListTableResponse.DWTableInfo model)
+        {
+            return model != null && model is DWListTableResponse.DWCKTableInfo;
+        }
+
+        public override IEnumerator SuperJoinYield(string host, int? port, string zone, string userName, string token, int tableId)
+        {
+            var timeToBreak = Time.fixedTime + _timeOut;
+
+            UIManage.ShowInlineLoading(DWLocalizationManager.GetString("JOINING"), true);
+            Connector.Send(SmartFox2XRequest.Create("joinRoomByTableId", new SFSObject().Append("tableId", tableId)));
+
+            _joiningTable = true;
+            _joinTableOk = false;
+
+            DW.Log($"SuperJoinYield:::::host={host}, port={port}, zone={zone}, userName={userName}, token=***, tableId={tableId}");
+
+            while (Connector.IsJoining || _joiningTable)
+            {
+                if (Connector.Debug) DW.Error($"Joining room ...");
+
+                if (!Connector.IsConnected)
+                {
+                    _failedConnection();
+                    yield break;
+                }
+                if (!Connector.IsLoggedIn)
+                {
+                    _notLoggedIn();
+                    yield break;
+                }
+                if (Time.fixedTime > timeToBreak)
+                {
+                    yield break;
+                }
+
+                yield return null;
+            }
+
+            if (!_joinTableOk) yield break;
+
+            yield return Singleton<DWSceneManager>.Instance.LoadSceneAsync("scene_ceme_keliling_new", true);
+
+            UIManage.HideInlineLoading();
+            UIManage.IsLoadingModelVisible = false;
+            
+            Singleton<DWSceneManager>.Instance.MoveToScene("scene_ceme_keliling_new");
+            Singleton<DWSceneManager>.Instance.UnloadScene("scene_lobby");
+
+            _joinRoomSuccess();
+        }
+        #endregion
+    }
+}
