@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Valvanix.View;
 using Valvanix;
-using Valvanix.SmartfoxClient;
 using CodeLib.Controller.Games.PokerHoldem;
 
 namespace CodeLib.Controller.Common

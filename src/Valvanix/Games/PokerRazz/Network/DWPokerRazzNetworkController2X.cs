@@ -11,7 +11,7 @@ using SmartFox;
 using Valvanix.Manager;
 using Valvanix.API.Response;
 using SmartFox.V2X;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using System.Collections.Generic;
 using UnityEngine;
 

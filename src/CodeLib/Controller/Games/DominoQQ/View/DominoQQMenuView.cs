@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
 using Frameworks.MVC;
-using CodeLib.Valvanix.Common;
 
 namespace CodeLib.Controller.Games.DominoQQ.View {
 	public class DominoQQMenuView:UnityTransform {

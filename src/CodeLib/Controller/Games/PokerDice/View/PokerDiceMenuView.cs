@@ -2,7 +2,6 @@ using UnityEngine;
 using Frameworks.MVC;
 using Valvanix.Controller.Games.PokerDice.Controller;
 using Valvanix.Controller.Games.PokerDice.View;
-using CodeLib.Valvanix.Common;
 using DG.Tweening;
 using UnityEngine.UI;
 

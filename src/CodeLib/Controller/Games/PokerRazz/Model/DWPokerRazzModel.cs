@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using CodeLib.Controller.Games.PokerRazz.View;
 using Valvanix;
-using Valvanix.Service;
-using Valvanix.SmartFox;
 using Frameworks;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using Frameworks.MVC;
 using Sfs2X.Entities.Data;
 using UnityEngine;
@@ -201,7 +199,7 @@ namespace CodeLib.Controller.Games.PokerRazz.Model
 			Playing,
 			BRING_IN,
 			COMPLETE, Ante, Check, Call, 
-			Bet, Raise, AllIn, Fold, Win, Lose,
+			Bet, Raise, AllIn, Fold, Win, Lose, EmptyChip,
 		};
 		public StatusEnum status;
 

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 using System;
 using Frameworks.MVC;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 #pragma warning disable
 namespace CodeLib.Controller.Games.PokerRazz.View
 {

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Valvanix;
 using Frameworks.MVC;
-using Frameworks.Utilities;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Valvanix;
-using Frameworks.Utilities;
 
 namespace CodeLib.Controller.Games.PokerRazz.View
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CodeLib.Valvanix.Common;
 using Valvanix;
 using Valvanix.Manager;
 using Frameworks;
@@ -10,13 +9,10 @@ using PathologicalGames;
 using System;
 using Frameworks.MVC;
 using CodeLib.Controller.Common;
-using QuickType;
 using System.Globalization;
 using Frameworks.Casino;
 using CodeLib;
 using DG.Tweening;
-using CodeLib.Controller.Games.ComMa;
-using CodeLib.Valvanix.Common.Commons;
 
 namespace CodeLib.Controller.Games.PokerRazz.View {
 	public class DWPokerRazzPlayerView : UnityTransform {

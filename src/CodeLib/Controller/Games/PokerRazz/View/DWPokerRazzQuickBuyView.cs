@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using CodeLib;
-using CodeLib.Controller.Games.PokerRazz.Manager;
 using CodeLib.Controller.Common;
 using Valvanix;
 

@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 using CodeLib;
-using CodeLib.Controller.Games.PokerRazz.Manager;
-using CodeLib.Valvanix.Common;
 using CodeLib.Controller.Common;
 using Valvanix;
 

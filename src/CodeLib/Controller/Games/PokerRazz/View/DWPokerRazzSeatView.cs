@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using CodeLib.Controller.Games.PokerRazz.Manager;
 
 namespace CodeLib.Controller.Games.PokerRazz.View
 {

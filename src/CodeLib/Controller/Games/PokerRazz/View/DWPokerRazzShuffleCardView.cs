@@ -8,9 +8,6 @@ using Frameworks.Casino;
 using Valvanix;
 using Valvanix.View;
 using CodeLib.Controller.Common;
-using CodeLib.Controller.Common.Models;
-using CodeLib.Controller.Games.PokerRazz.Manager;
-using Valvanix.Effect;
 using CodeLib;
 
 namespace CodeLib.Controller.Games.PokerRazz.View

@@ -1,6 +1,5 @@
 using CodeLib.Controller.Common;
 using CodeLib.Controller.Games.PokerRazz.Model;
-using Core.Context;
 using DG.Tweening;
 using Valvanix;
 using Valvanix.Common;

@@ -4,22 +4,17 @@ using System.Collections.Generic;
 using CodeLib;
 using Valvanix.View;
 using DG.Tweening;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using SmartFoxClientAPI.Data;
 using SmartFox;
 using com.kleberswf.lib.core;
-using com.kleberswf.lib.ui;
-using Frameworks.Casino.Pattern.Command;
 using Ralnerex.UI;
-using Valvanix.Network;
 using Valvanix.Controller.Games.Capsa.Model;
 using Valvanix.Controller.Games.Capsa.View;
 using Valvanix.Controller.Games.Capsa.Network;
-using Valvanix.Controller.App;
-using Valvanix.Component.Poker;
 using Valvanix.Manager;
 
 namespace Valvanix.Controller.Games.Capsa.Controller

@@ -1,9 +1,8 @@
-using CodeLib.Valvanix.Common;
 using Valvanix.Controller.Games.Capsa.Controller;
 using Valvanix.Controller.Games.Capsa.Model;
 using Valvanix.Controller.Games.Capsa.View;
 using Valvanix.Manager;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using SmartFox;

@@ -7,8 +7,7 @@ using UnityEngine.UI;
 using Frameworks;
 using Frameworks.MVC;
 
-using TinyToolsNetwork;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using DG.Tweening;
 using Valvanix.Controller.Games.Capsa.Model;
 using Valvanix.Controller.Games.Capsa.Controller;

@@ -8,7 +8,7 @@ using DG.Tweening;
 using Frameworks.Casino;
 using Frameworks.MVC;
 using CodeLib.Base.Extensions;
-using DW;
+using static DW;
 using Valvanix.Controller.Games.Capsa.Controller;
 using Valvanix.View;
 using Valvanix.Manager;

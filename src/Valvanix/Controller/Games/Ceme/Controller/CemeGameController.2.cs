@@ -1,5 +1,4 @@
 using CodeLib;
-using CodeLib.Valvanix.Common;
 using UnityEngine;
 using System;
 using System.Collections;

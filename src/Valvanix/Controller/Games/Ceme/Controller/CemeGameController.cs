@@ -5,7 +5,7 @@ using Valvanix.Manager;
 using SmartFox;
 using SmartFoxClientAPI.Data;
 using UnityEngine;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 
 namespace Valvanix.Controller.Games.Ceme.Controller
 {

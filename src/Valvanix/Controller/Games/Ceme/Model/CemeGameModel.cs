@@ -1,12 +1,7 @@
 using System.Collections.Generic;
-using Valvanix.Model;
-using Valvanix.Model.Game;
-using Valvanix.Model.Lobby;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using LitJson;
 using UnityEngine;
-using Valvanix.Communication.Model;
-using SFS.API.Core.Util;
 using Valvanix.Controller.Games.Ceme.Controller;
 using Valvanix.Controller.Games.Ceme.View;
 

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using Valvanix.API.Response;
 using Valvanix.Controller.Games.Ceme.View;
-using Valvanix.Model;
 using Valvanix.Controller.Games.Ceme.Controller;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 
 namespace Valvanix.Controller.Games.Ceme.Model
 {

@@ -2,8 +2,6 @@ using Valvanix.Controller.Games.Ceme.Controller;
 using Valvanix.Controller.Games.Ceme.Model;
 using Valvanix.Controller.Games.Ceme.View;
 using Valvanix.Manager;
-using Valvanix.Network.Cache;
-using Valvanix.Network.Server;
 using DG.Tweening;
 using LitJson;
 using SmartFox;
@@ -17,7 +15,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using com.kleberswf.lib.core;
 
 namespace Valvanix.Controller.Games.Ceme.Network
@@ -433,7 +431,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
 			Controller.Bet (userId, seatNo, bet);
 
-			CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("chips_winner");
+			DWSoundLoader.PlaySound("chips_winner");
 
 			if (userId == DWGlobal.Instance.UserId)
 			{
@@ -582,7 +580,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
 			if(totalPlayer <= 1){
 				Controller.ShowWinLose (Model.dealerSeatNo, dealerWinLoseAmount, 0, "");
-				CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("chips_winner");
+				DWSoundLoader.PlaySound("chips_winner");
 			}
 
 		}
@@ -602,7 +600,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
 			if(totalPlayer <= 1){
 				Controller.ShowWinLose (Model.dealerSeatNo, dealerWinLoseAmount, 0, "");
-				CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("chips_winner");
+				DWSoundLoader.PlaySound("chips_winner");
 			}
 		}
 

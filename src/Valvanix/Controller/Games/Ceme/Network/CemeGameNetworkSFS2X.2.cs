@@ -1,9 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CodeLib.Valvanix.Common;
 using com.kleberswf.lib.core;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using Ralnerex.UI;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;

@@ -5,7 +5,7 @@ using Valvanix.Manager;
 using Valvanix.Network.Cache;
 using Valvanix.Network.Server;
 using DG.Tweening;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using LitJson;
 using Sfs2X.Entities.Data;
 using SmartFox;
@@ -416,7 +416,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
 			Controller.Bet (userId, seatNo, bet);
 
-			CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("chips_winner");
+			DWSoundLoader.PlaySound("chips_winner");
 
 			if (userId == DWGlobal.Instance.UserId)
 			{
@@ -568,7 +568,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
 			if(totalPlayer <= 1){
 				Controller.ShowWinLose (Model.dealerSeatNo, dealerWinLoseAmount, 0, "");
-				CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("chips_winner");
+				DWSoundLoader.PlaySound("chips_winner");
 			}
 
 		}
@@ -588,7 +588,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
 			if(totalPlayer <= 1){
 				Controller.ShowWinLose (Model.dealerSeatNo, dealerWinLoseAmount, 0, "");
-				CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("chips_winner");
+				DWSoundLoader.PlaySound("chips_winner");
 			}
 		}
 

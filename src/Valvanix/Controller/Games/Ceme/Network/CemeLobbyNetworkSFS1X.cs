@@ -1,15 +1,11 @@
 using Valvanix.Manager;
-using Valvanix.Model.Dialog;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.kleberswf.lib.core;
 using Valvanix.API.Response;
 using Valvanix.Controller.Lobby;
-using Valvanix.Game;
-using Valvanix.Model.Game;
-using Valvanix.UI.Panel;
 using LitJson;
 using SmartFox;
 using SmartFox.V1X;

@@ -2,7 +2,6 @@ using System.Collections;
 using com.kleberswf.lib.core;
 using Valvanix.API.Response;
 using Valvanix.Controller.Lobby;
-using Valvanix.Game;
 using Valvanix.Manager;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;

@@ -13,8 +13,6 @@ using Frameworks.MVC;
 
 using Valvanix.Manager;
 using Valvanix.Common;
-using Valvanix.Service;
-using Valvanix.Service.Model;
 using Valvanix.Controller.Games.Ceme.Model;
 using Valvanix.Controller.Games.Ceme.Network;
 using Valvanix.Controller.Games.Ceme.Controller;

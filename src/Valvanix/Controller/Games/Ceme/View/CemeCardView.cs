@@ -14,7 +14,6 @@ using Frameworks.Casino;
 using Valvanix.Manager;
 using Valvanix.Controller.Games.Ceme.Network;
 using Valvanix.Controller.Games.Ceme.Controller;
-using Valvanix.Controller.Games.Ceme.ModelSingleTon;
 
 namespace Valvanix.Controller.Games.Ceme.View
 {

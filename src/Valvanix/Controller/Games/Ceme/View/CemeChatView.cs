@@ -8,7 +8,6 @@ using Ralnerex.UI;
 using Frameworks.MVC;
 
 using Valvanix.Manager;
-using Valvanix.Service;
 
 using Valvanix.Controller.Games.Ceme.Controller;
 

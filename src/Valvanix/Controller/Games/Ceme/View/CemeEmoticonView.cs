@@ -12,7 +12,6 @@ using Frameworks.MVC;
 using Frameworks.MVC.UI;
 
 using Valvanix.Manager;
-using Valvanix.Service;
 
 using PathologicalGames;
 

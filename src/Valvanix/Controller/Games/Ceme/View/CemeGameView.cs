@@ -1,4 +1,5 @@
 using CodeLib;
+using Frameworks.MVC;
 
 using System.Collections.Generic;
 
@@ -12,7 +13,6 @@ using Valvanix.Common;
 using Valvanix.Controller;
 using CodeLib.Controller.Games.Ceme.View;
 
-using Valvanix.Service;
 using Valvanix.Controller.Games.Ceme.Controller;
 using CodeLib.Controller.Common;
 using CodeLib.Controller.Games.PokerHoldem.View;

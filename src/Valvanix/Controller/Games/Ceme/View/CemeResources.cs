@@ -5,7 +5,6 @@ using Valvanix.Controller.Games.Ceme.Controller;
 using com.kleberswf.lib.core;
 using Frameworks.MVC;
 using CodeLib;
-using CodeLib.View;
 using Valvanix.Controller.Games.Ceme.View;
 
 namespace Valvanix.Controller.Games.Ceme.View

@@ -5,16 +5,11 @@ using DG.Tweening;
 using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
-using DG.Tweening.Core.Easing;
 using com.kleberswf.lib.core;
 using Valvanix.Manager;
 using Valvanix.Controller.Games.Ceme.Controller;
 using Valvanix.Controller.Games.Ceme.Network;
-using Valvanix.Service.GameAPI;
-using Valvanix.Model.Game;
-using Valvanix.Application;
 using CodeLib;
-using CodeLib.View;
 using Valvanix.Controller.Games.Ceme.View;
 using Valvanix.View;
 

@@ -7,12 +7,11 @@ namespace Valvanix.Controller.Games.Ceme.View
     using DG.Tweening;
     using PathologicalGames;
     using Ralnerex.UI;
-    using Valvanix.Service;
     using Valvanix.Controller.Games.Ceme.Controller;
     using Valvanix.Controller.Games.Ceme.Model;
     using Frameworks.Casino;
     using Frameworks.MVC;
-    using BELMEZA;
+    using static DW;
 
     public class CemeSeatView : CodeLib.UnityTransform
     {

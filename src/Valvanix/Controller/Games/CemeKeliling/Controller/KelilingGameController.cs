@@ -6,7 +6,6 @@ using Valvanix.Manager;
 using Valvanix.Controller.Games.CemeKeliling.View;
 using Valvanix.Controller.Games.CemeKeliling.Model;
 using Valvanix.Controller.Games.CemeKeliling.Network;
-using CodeLib.Valvanix.Common;
 using Valvanix.View;
 using Frameworks.Casino;
 using Ralnerex.UI;
@@ -230,7 +229,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
                 card.IsDummy = true;
             }, () => IsDealing = false);
 
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
         public void DealCards(List<int> seatNoList)
         {
@@ -251,7 +250,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
                 card.IsDummy = true;
             }, () => IsDealing = false);
 
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
         public void DealCards(List<KelilingSeatView> playerViews)
         {
@@ -262,7 +261,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
                 card.IsDummy = true;
             }, () => IsDealing = false);
 
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
         public void DealCardsImmediately(int seatNo, List<DominoCard.DominoCardData> cards, bool isDummy = false)
         {

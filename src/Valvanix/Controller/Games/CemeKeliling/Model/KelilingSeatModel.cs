@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Valvanix.Controller.Games.CemeKeliling.Controller;
 using Valvanix.Controller.Games.CemeKeliling.View;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 
 namespace Valvanix.Controller.Games.CemeKeliling.Model
 {

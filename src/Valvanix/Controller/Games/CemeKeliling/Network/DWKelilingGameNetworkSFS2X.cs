@@ -8,7 +8,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
     using CodeLib.Controller.Games.CK;
     using CodeLib.Controller.Games.CK.Model;
     using CodeLib.Controller.Games.CK.View;
-    using Frameworks.Casino.DominoCard;
+    using static Frameworks.Casino.DominoCard;
     using DG.Tweening;
     using Valvanix.Motion;
     using Valvanix.Games.CK.Network;

@@ -1,13 +1,12 @@
 using System;
 using DG.Tweening;
-using BELMEZA;
+using CodeLib;
 using Frameworks.MVC;
 using Valvanix.Common;
 using Valvanix.Controller.Games.CemeKeliling.Controller;
 using Valvanix.Controller.Games.CemeKeliling.Model;
 using Valvanix.Controller.Games.CemeKeliling.Network;
 using Valvanix.Manager;
-using SomaFramework.Localization;
 using Ralnerex.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,9 +6,7 @@ using Frameworks.Casino;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Frameworks.Casino.Dragging;
 using Valvanix.Controller.Games.CemeKeliling.Network;
-using Valvanix.Model.Games.CemeKeliling.Domain;
 using System.Linq;
 
 namespace Valvanix.Controller.Games.CemeKeliling.View {

@@ -10,10 +10,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
 using Frameworks.MVC;
-using Valvanix.Model.Games.CemeKeliling.Domain;
 using Frameworks.Casino;
-using Valvanix.Model.Games.CemeKeliling.Command;
-using Frameworks.Casino.Backgammon;
 
 namespace Valvanix.Controller.Games.CemeKeliling.View {
 	public class KelilingEmoticonView : UnityTransform

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
-using BELMEZA;
 using UnityEngine;
 using CodeLib;
 using CodeLib.Controller.Common;
@@ -18,11 +16,9 @@ using Ralnerex.UI;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using Debug = UnityEngine.Debug;
-using AssetBundles;
 using CodeLib.Controller.Games.PokerHoldem.View;
 using Valvanix.Controller.Games.CemeKeliling.Controller;
 using Valvanix.Controller.Games.PokerHoldem.View;
-using SomaFramework.Localization;
 
 namespace Valvanix.Controller.Games.CemeKeliling.View
 {

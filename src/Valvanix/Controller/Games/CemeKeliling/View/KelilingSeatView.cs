@@ -1,6 +1,6 @@
 using CodeLib;
 using DG.Tweening;
-using DW;
+using static DW;
 using Frameworks.Casino;
 using System.Collections;
 using System.Collections.Generic;

@@ -21,9 +21,8 @@ using Valvanix.Manager;
 
 using Ralnerex.UI;
 
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 
-using CodeLib.Valvanix.Common;
 
 namespace Valvanix.Controller.Games.Chinese.Network {
 

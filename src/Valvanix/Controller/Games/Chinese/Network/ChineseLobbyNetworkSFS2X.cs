@@ -10,7 +10,6 @@ using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using SmartFox;
-using Sfs2X.Protocol.Serialization;
 using SmartFox.V2X;
 using UnityEngine;
 using Ralnerex.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Frameworks.Casino;
 using CodeLib.Base.Extensions;
 using Valvanix.Controller.Games.Chinese.Logic;
-using CodeLib.Valvanix.Common;
 using Frameworks.MVC;
 using UnityEngine.UI;
 using Valvanix.View;

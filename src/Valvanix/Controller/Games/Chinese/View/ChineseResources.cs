@@ -2,7 +2,6 @@ using CodeLib;
 using Valvanix.Common;
 using Frameworks.MVC;
 using UnityEngine;
-using Valvanix.Constants;
 
 namespace Valvanix.Controller.Games.Chinese.View
 {

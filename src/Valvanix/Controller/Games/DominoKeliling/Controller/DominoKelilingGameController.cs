@@ -1,21 +1,15 @@
 #region Using Directives
 
 using Valvanix;
-using Valvanix.App;
 using Valvanix.Common;
-using Valvanix.Common.MVC;
-using Valvanix.Component;
-using Valvanix.Component.Common;
 using Valvanix.Controller;
 using Valvanix.Controller.Games.DominoKeliling.Model;
 using Valvanix.Controller.Games.DominoKeliling.Network;
 using Valvanix.Controller.Games.DominoKeliling.View;
 using Valvanix.Manager;
-using Valvanix.Network.SFS2X;
 using Valvanix.View;
 using Frameworks;
 using Frameworks.Casino;
-using kleberswf.com.main.scripts.Controller;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,9 +17,6 @@ using System.Linq;
 using System.Text;
 using Ralnerex.UI;
 using CodeLib;
-using CodeLib.Valvanix.Common;
-using Valvanix.Controller.Games.DominoQ.View;
-using ReSpin;
 using SmartFox;
 using UnityEngine;
 
@@ -313,7 +304,7 @@ namespace Valvanix.Controller.Games.DominoKeliling.Controller
                 () => IsDealing = false);
 
             // Deal cards sound
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
 
         /// <summary>
@@ -343,7 +334,7 @@ namespace Valvanix.Controller.Games.DominoKeliling.Controller
             () => IsDealing = false);
 
             // Deal cards sound
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
 
         public void DealCards(List<DominoKelilingSeatView> playerViews)
@@ -357,7 +348,7 @@ namespace Valvanix.Controller.Games.DominoKeliling.Controller
             () => IsDealing = false);
 
             // Deal cards sound
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
 
         //Card owner

@@ -1,4 +1,4 @@
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using System.Collections.Generic;
 using Valvanix.Controller.Games.DominoKeliling.Controller;
 using Valvanix.Controller.Games.DominoKeliling.View;

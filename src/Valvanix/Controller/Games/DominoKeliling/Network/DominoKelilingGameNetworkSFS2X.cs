@@ -11,8 +11,7 @@ using SmartFox;
 using SmartFox.V2X;
 using Ralnerex.UI;
 using UnityEngine;
-using CodeLib.Valvanix.Common;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 
 namespace Valvanix.Controller.Games.DominoKeliling.Network
 {

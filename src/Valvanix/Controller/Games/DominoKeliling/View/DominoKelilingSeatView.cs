@@ -6,7 +6,7 @@ using Frameworks.Casino;
 using System.Collections;
 using Valvanix.Controller.Games.DominoKeliling.Model;
 using Valvanix.Controller.Games.DominoKeliling.Controller;
-using DW;
+using static DW;
 using PathologicalGames;
 using System;
 using System.Collections.Generic;

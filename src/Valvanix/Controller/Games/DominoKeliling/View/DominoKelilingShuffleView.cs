@@ -3,7 +3,6 @@ using CodeLib;
 using DG.Tweening;
 using Valvanix.Controller.Games.DominoKeliling.Controller;
 using Valvanix.Controller.Games.DominoKeliling.Network;
-using DW;
 using Frameworks.Casino;
 using Frameworks.MVC;
 using PathologicalGames;

@@ -6,8 +6,7 @@ using CodeLib;
 using Valvanix.Controller.Games.DominoQQ.Network;
 using Valvanix.Controller.Games.DominoQQ.Model;
 using Valvanix.Controller.Games.DominoQQ.View;
-using Valvanix.UI;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using Valvanix.Manager;
 using com.kleberswf.lib.core;
 
@@ -162,7 +161,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Controller
                 card.IsDummy = true;
             }, () => IsDealing = false, 1.0f);
 
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
 
         public void DealCards(List<int> seatNoList, int from, int count)
@@ -183,7 +182,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Controller
                 card.IsDummy = true;
             }, () => IsDealing = false, 1.0f);
 
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
 
         public void DealCards(List<DominoQQSeatView> playerViews, int from, int count)
@@ -195,7 +194,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Controller
                 card.IsDummy = true;
             }, () => IsDealing = false, 1.0f);
 
-            CodeLib.Valvanix.Common.DWSoundLoader.PlaySound("shuffle");
+            DWSoundLoader.PlaySound("shuffle");
         }
 
         public void DealCardsImmediately(int seatNo, List<DominoCardData> cards, bool isDummy = false)

@@ -1,7 +1,7 @@
 #region
 
 using System.Collections.Generic;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 
 #endregion
 

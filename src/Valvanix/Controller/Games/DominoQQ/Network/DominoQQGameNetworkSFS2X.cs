@@ -4,18 +4,16 @@ using System;
 using UnityEngine;
 using Ralnerex.UI;
 
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using Valvanix.Controller.Games.DominoQQ.Controller;
 using Valvanix.Controller.Games.DominoQQ.Model;
 using Valvanix.Controller.Games.DominoQQ.View;
-using Frameworks.Casino.DominoCard.Common;
 
 using Sfs2X.Entities.Data;
 using SmartFox;
 using SmartFox.V2X;
 using com.kleberswf.lib.core;
 using Valvanix.Manager;
-using CodeLib.Valvanix.Common;
 
 namespace Valvanix.Controller.Games.DominoQQ.Network
 {

@@ -10,6 +10,7 @@ namespace Valvanix.Controller.Games.DominoQQ.View
     using Valvanix.Controller.Games.DominoQQ.Controller;
     using CodeLib;
     using Frameworks.MVC;
+    using Valvanix.View;
 
     public class DominoQQRoomView : UnityTransform
     {

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Ralnerex.Log;
-using Valvanix.Controller.Games.NiuNiu.Manager;
 using Ralnerex.UI;
 using Valvanix.Controller.Games.NiuNiu.Model;
 using Valvanix.Controller.Games.NiuNiu.Network;
@@ -14,7 +12,7 @@ using Valvanix.Controller.Games.NiuNiu.View;
 using Valvanix.View;
 using Valvanix.Manager;
 using com.kleberswf.lib.core;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using Frameworks;
 
 namespace Valvanix.Controller.Games.NiuNiu.Controller

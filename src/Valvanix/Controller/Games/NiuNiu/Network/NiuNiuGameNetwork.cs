@@ -8,11 +8,10 @@ using Valvanix.Controller.Games.NiuNiu.Logic;
 using Valvanix.Controller.Games.NiuNiu.Model;
 using Valvanix.Controller.Games.NiuNiu.View;
 using Valvanix.Manager;
-using Frameworks.Casino.STCard;
+using static Frameworks.Casino.STCard;
 using Sfs2X.Entities.Data;
 using Ralnerex.UI;
 using UnityEngine;
-using CodeLib.Valvanix.Common;
 using com.kleberswf.lib.core;
 
 namespace Valvanix.Controller.Games.NiuNiu.Network

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CodeLib.Valvanix.Common;
 using Ralnerex.UI;
 using Frameworks.MVC;
 using CodeLib;

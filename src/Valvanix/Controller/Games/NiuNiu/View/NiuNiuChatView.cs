@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Frameworks.MVC;
-using Frameworks.Client;
-using Frameworks.Network;
 using CodeLib;
 using Valvanix.Manager;
 using Valvanix.Controller.Games.NiuNiu.Controller;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using CodeLib;
 using Valvanix.Controller.Games.NiuNiu.View;
-using Frameworks.Core.Download;
 using Frameworks.MVC;
 using PathologicalGames;
 using UnityEngine;

@@ -1,15 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using CodeLib;
-using CodeLib.Patch.PathologicalGames;
 using Valvanix.Manager;
-using Valvanix.Service;
 using Valvanix.View;
 using Frameworks.MVC;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.UI;
-using Frameworks.Core.Locale;
 
 namespace Valvanix.Controller.Games.NiuNiu.View
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using CodeLib.Valvanix.Common;
 using Ralnerex.UI;
 using Frameworks.MVC;
 using CodeLib;

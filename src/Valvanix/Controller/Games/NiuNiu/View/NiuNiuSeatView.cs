@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using CodeLib;
 using Valvanix.Controller.Games.NiuNiu.Logic;
 using DG.Tweening;
-using DW;
 using Frameworks;
 using Frameworks.Casino;
 using Frameworks.MVC;

@@ -1,6 +1,5 @@
 namespace Valvanix.Controller.Games.PokerDice.Controller {
     using CodeLib;
-    using CodeLib.Valvanix.Common;
     using Valvanix.Controller.Games.PokerDice.Model;
     using Valvanix.Controller.Games.PokerDice.Network;
     using Valvanix.Controller.Games.PokerDice.View;

@@ -1,4 +1,4 @@
-using Frameworks.Casino.DiceCard;
+using static Frameworks.Casino.DiceCard;
 using Valvanix.Controller.Games.PokerDice.Controller;
 using Valvanix.Controller.Games.PokerDice.View;
 using System.Collections.Generic;

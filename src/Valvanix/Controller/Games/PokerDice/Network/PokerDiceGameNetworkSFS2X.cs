@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using Valvanix.Common;
 using Valvanix.Controller.Games.PokerDice.Controller;
 using Valvanix.Controller.Games.PokerDice.View;
-using Valvanix.Controller.Games.BaccaratModule.Utilities;
 using Valvanix.Manager;
-using Valvanix.Model;
 using SmartFox;
 using SmartFox.V2X;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities;
-using CodeLib.Valvanix.Common;
 using Action = System.Action;
 using UnityEngine;
-using Frameworks.Casino.DiceCard;
+using static Frameworks.Casino.DiceCard;
 using Valvanix.Controller.Games.PokerDice.Model;
 
 namespace Valvanix.Controller.Games.PokerDice.Network

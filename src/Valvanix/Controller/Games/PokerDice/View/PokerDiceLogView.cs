@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using CodeLib;
 using Valvanix.Controller.Games.PokerDice.Controller;
 using Valvanix.Manager;
-using Valvanix.Model;
 using Valvanix.View;
 using Frameworks.MVC;
-using Frameworks.UI.Controller;
-using Frameworks.Util;
 using PathologicalGames;
 using SmartFoxClientAPI;
 using UnityEngine;
 using UnityEngine.UI;
 using com.kleberswf.lib.core;
-using Frameworks.Audio;
 using Frameworks.Casino;
 
 namespace Valvanix.Controller.Games.PokerDice.View

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using CodeLib.Valvanix.Common;
 using DG.Tweening;
 using Frameworks.Casino;
 using Frameworks.MVC;
 using UnityEngine;
 using UnityEngine.UI;
 using Valvanix.View;
-using DW;
+using static DW;
 using Valvanix.Controller.Games.PokerDice.Controller;
 using Valvanix.Controller.Games.PokerDice.Model;
 using Ralnerex.UI;
@@ -348,7 +347,7 @@ namespace Valvanix.Controller.Games.PokerDice.View
             else
             {
                 tweenBalance =
-                    1.Tween(oldBalance, newBalance, 0.7f, Ease.Linear, value => txtBalance.text = Utils.ConvertToCurrencyWithoutFloating(value),
+                    DWUtilsExtension.Tween(oldBalance, newBalance, 0.7f, Ease.Linear, value => txtBalance.text = Utils.ConvertToCurrencyWithoutFloating(value),
                     () => txtBalance.text = Utils.ConvertToCurrencyWithoutFloating(newBalance));
             }
 

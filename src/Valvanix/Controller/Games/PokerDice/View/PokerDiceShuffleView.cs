@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using CodeLib.Valvanix.Common;
 using DG.Tweening;
 using Frameworks.Casino;
 using Frameworks.MVC;
 using UnityEngine;
 using PathologicalGames;
 using Valvanix.View;
-using DW;
 using Valvanix.Controller.Games.PokerDice.Controller;
 using Valvanix.Controller.Games.PokerDice.Network;
 using Valvanix.Controller.Games.PokerDice.Model;

@@ -2,21 +2,18 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CodeLib;
-using CodeLib.Valvanix.Common;
 using DG.Tweening;
 using Valvanix.Controller.Games.QQSpirit.Model;
 using Valvanix.Controller.Games.QQSpirit.Network;
 using Valvanix.Controller.Games.QQSpirit.View;
 using Valvanix.Manager;
 using Frameworks.Casino;
-using Ralnerex.TinyJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Valvanix.View;
 using SmartFox;
 using com.kleberswf.lib.core;
 using Ralnerex.UI;
-using Net.Operations;
 using UnityEngine.Events;
 
 namespace Valvanix.Controller.Games.QQSpirit.Controller

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using Valvanix.Controller.Games.QQSpirit.Controller;
 using Valvanix.Controller.Games.QQSpirit.View;
-using Valvanix.Game;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 
 namespace Valvanix.Controller.Games.QQSpirit.Model
 {

@@ -7,7 +7,6 @@ using Sfs2X.Entities.Data;
 using Ralnerex.UI;
 using SmartFox;
 using SmartFox.V2X;
-using CodeLib.Valvanix.Common;
 using Valvanix.Manager;
 using Valvanix.Controller.Games.QQSpirit.Controller;
 using Valvanix.Controller.Games.QQSpirit.Model;

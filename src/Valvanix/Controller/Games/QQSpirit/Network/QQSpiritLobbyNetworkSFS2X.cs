@@ -3,7 +3,7 @@ using System.Linq;
 using Valvanix.Controller.Lobby;
 using Valvanix.Manager;
 using DG.Tweening;
-using Frameworks.Casino.DominoCard;
+using static Frameworks.Casino.DominoCard;
 using com.kleberswf.lib.core;
 using Valvanix.API.Response;
 using SmartFox;
@@ -12,7 +12,6 @@ using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Ralnerex.UI;
 using UnityEngine;
-using Valvanix.Model;
 using Sfs2X.Entities;
 
 namespace Valvanix.Controller.Games.QQSpirit.Network

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using CodeLib;
-using DW;
 using Valvanix.View;
 using Ralnerex.UI;
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using PathologicalGames;
 
 using CodeLib;
-using DW;
 using Ralnerex.UI;
 
 using DG.Tweening;

@@ -1,0 +1,150 @@
+// The host's run script: scene, wait, await, server, http, click, toggle, type, notify and print lines, in order.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CodeLib;
+using Sfs2X;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class ScriptException : Exception
+    {
+        public ScriptException(string message) : base(message) { }
+    }
+
+    public class ScriptRunner
+    {
+        public const float AwaitSeconds = 60f;
+        private readonly TextWriter _out;
+        private int _awaitFrom;
+
+        public ScriptRunner(TextWriter output)
+        {
+            _out = output;
+            Console.SetOut(output);
+            PlayerLoop.Reset();
+            GameServer.Reset();
+            Scenes.Install();
+            SceneManager.sceneLoaded += (scene, mode) => _out.WriteLine("-- scene loaded " + scene.name);
+        }
+
+        public void Run(IEnumerable<string> lines)
+        {
+            int number = 0;
+            foreach (string raw in lines)
+            {
+                number++;
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                try
+                {
+                    Execute(line);
+                }
+                catch (ScriptException e)
+                {
+                    throw new ScriptException("line " + number + ": " + e.Message);
+                }
+            }
+        }
+
+        public void Execute(string line)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string rest = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "scene":
+                    AsyncOperation load = SceneManager.LoadSceneAsync(rest);
+                    while (!load.isDone)
+                        PlayerLoop.Step();
+                    PlayerLoop.Step();
+                    break;
+                case "wait":
+                    PlayerLoop.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                case "await":
+                    Await(rest);
+                    break;
+                case "server":
+                    string[] message = rest.Split(new[] { ' ' }, 2);
+                    GameServer.Push(message[0], message.Length > 1 ? message[1] : "{}");
+                    Frames(2);
+                    break;
+                case "click":
+                    Button button = Find(rest).GetComponent<Button>();
+                    button.onClick.Invoke();
+                    Frames(1);
+                    break;
+                case "toggle":
+                    int space = rest.LastIndexOf(' ');
+                    Find(rest.Substring(0, space)).GetComponent<Toggle>().isOn = rest.Substring(space + 1) == "on";
+                    Frames(1);
+                    break;
+                case "type":
+                    string[] typed = rest.Split(new[] { ' ' }, 2);
+                    InputField field = Find(typed[0]).GetComponent<InputField>();
+                    field.text = typed.Length > 1 ? typed[1] : "";
+                    field.onEndEdit.Invoke(field.text);
+                    Frames(1);
+                    break;
+                case "notify":
+                    Notify(rest.Split(' '));
+                    Frames(1);
+                    break;
+                case "print":
+                    Print(Find(rest).transform, 0);
+                    break;
+                default:
+                    throw new ScriptException("unknown line: " + line);
+            }
+        }
+
+        private static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                PlayerLoop.Step();
+        }
+
+        private void Await(string cmd)
+        {
+            float until = Time.unscaledTime + AwaitSeconds;
+            while (!GameServer.HasSent(cmd, _awaitFrom))
+            {
+                if (Time.unscaledTime > until)
+                    throw new ScriptException("the client did not send " + cmd + " within " + AwaitSeconds + " s");
+                PlayerLoop.Step();
+            }
+            _awaitFrom = GameServer.Sent.FindIndex(_awaitFrom, m => m.Cmd == cmd) + 1;
+        }
+
+        private static GameObject Find(string path)
+        {
+            if (path.Length == 0)
+                throw new ScriptException("no path given");
+            return GameObject.Find(path);
+        }
+
+        private static void Notify(string[] words)
+        {
+            GameObject root = SceneManager.GetActiveScene().GetRootGameObjects().FirstOrDefault();
+            IBaseController controller = root ? UnityTransformBehaviour.FindController(root.transform) : null;
+            if (controller == null)
+                throw new ScriptException("the active scene has no controller to notify");
+            controller.OnNotification(words[0], null, words.Skip(1).Cast<object>().ToArray());
+        }
+
+        private void Print(Transform t, int depth)
+        {
+            Text text = t.GetComponents<Text>().FirstOrDefault();
+            _out.WriteLine(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)")
+                + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text : ""));
+            for (int i = 0; i < t.childCount; i++)
+                Print(t.GetChild(i), depth + 1);
+        }
+    }
+}
