@@ -1,5 +1,6 @@
 // The host's scene table: the only place where scene names meet the root class that each scene holds.
 using UnityEngine.SceneManagement;
+using Valvanix;
 
 namespace Host
 {
@@ -9,6 +10,17 @@ namespace Host
         {
             CodeLib.UnityTransformBehaviour.Install();
             SceneManager.SceneTable.Clear();
+            SceneManager.SceneTable["scene_lobby"] = System.Type.GetType("CodeLib.Controller.DWLobbyController, Program") ?? typeof(object); // TEMP until the lobby is in the build
+            SceneManager.SceneTable["scene_domino_keliling"] = System.Type.GetType("Valvanix.Controller.Games.DominoKeliling.Controller.DominoKelilingGameController, Program") ?? typeof(object); // TEMP until the game is in the build (then typeof)
+            SceneManager.SceneTable["scene_lobby_tournament"] = typeof(CodeLib.Controller.DWTournamentLobbyController);
+        }
+
+        // What the main menu (not part of this code) does before it opens the lobby: the user and the chosen game.
+        public static void Open(int gameId, string user)
+        {
+            DWGlobal.Instance.LobbyGameId = gameId;
+            DWGlobal.Instance.UserId = DWGlobal.Instance.LoginId = user;
+            DWGlobal.Instance.Cookie = "session-" + user;
         }
     }
 }

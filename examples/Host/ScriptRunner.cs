@@ -21,6 +21,7 @@ namespace Host
         public const float AwaitSeconds = 60f;
         private readonly TextWriter _out;
         private int _awaitFrom;
+        private static ApiServer.Server _api;
 
         public ScriptRunner(TextWriter output)
         {
@@ -29,6 +30,9 @@ namespace Host
             PlayerLoop.Reset();
             GameServer.Reset();
             Scenes.Install();
+            if (_api == null)
+                _api = new ApiServer.Server(new Uri(Valvanix.API.ValvanixAPI.BaseUrl).Port);
+            _api.Clear();
             SceneManager.sceneLoaded += (scene, mode) => _out.WriteLine("-- scene loaded " + scene.name);
         }
 
@@ -59,13 +63,18 @@ namespace Host
             switch (parts[0])
             {
                 case "scene":
-                    AsyncOperation load = SceneManager.LoadSceneAsync(rest);
+                    string[] scene = rest.Split(' ');
+                    if (scene.Length > 1)
+                        Scenes.Open(int.Parse(scene[1]), scene.Length > 2 ? scene[2] : "player");
+                    AsyncOperation load = SceneManager.LoadSceneAsync(scene[0]);
                     while (!load.isDone)
-                        PlayerLoop.Step();
-                    PlayerLoop.Step();
+                        Step();
+                    Step();
                     break;
                 case "wait":
-                    PlayerLoop.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
+                    float until = Time.unscaledTime + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
+                    while (Time.unscaledTime < until)
+                        Step();
                     break;
                 case "await":
                     Await(rest);
@@ -74,6 +83,10 @@ namespace Host
                     string[] message = rest.Split(new[] { ' ' }, 2);
                     GameServer.Push(message[0], message.Length > 1 ? message[1] : "{}");
                     Frames(2);
+                    break;
+                case "http":
+                    string[] answer = rest.Split(new[] { ' ' }, 2);
+                    _api.Answer(answer[0], answer.Length > 1 ? answer[1] : "");
                     break;
                 case "click":
                     Button button = Find(rest).GetComponent<Button>();
@@ -88,8 +101,9 @@ namespace Host
                 case "type":
                     string[] typed = rest.Split(new[] { ' ' }, 2);
                     InputField field = Find(typed[0]).GetComponent<InputField>();
+                    field.ActivateInputField();
                     field.text = typed.Length > 1 ? typed[1] : "";
-                    field.onEndEdit.Invoke(field.text);
+                    field.DeactivateInputField();
                     Frames(1);
                     break;
                 case "notify":
@@ -107,7 +121,14 @@ namespace Host
         private static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
-                PlayerLoop.Step();
+                Step();
+        }
+
+        // One frame, once the HTTP answers under way have come in (the network takes real time, the frames don't).
+        private static void Step()
+        {
+            BestHTTP.HTTPManager.WaitForPending(10000);
+            PlayerLoop.Step();
         }
 
         private void Await(string cmd)
@@ -117,7 +138,7 @@ namespace Host
             {
                 if (Time.unscaledTime > until)
                     throw new ScriptException("the client did not send " + cmd + " within " + AwaitSeconds + " s");
-                PlayerLoop.Step();
+                Step();
             }
             _awaitFrom = GameServer.Sent.FindIndex(_awaitFrom, m => m.Cmd == cmd) + 1;
         }
@@ -135,7 +156,19 @@ namespace Host
             IBaseController controller = root ? UnityTransformBehaviour.FindController(root.transform) : null;
             if (controller == null)
                 throw new ScriptException("the active scene has no controller to notify");
-            controller.OnNotification(words[0], null, words.Skip(1).Cast<object>().ToArray());
+            controller.OnNotification(words[0], null, words.Skip(1).Select(Argument).ToArray());
+        }
+
+        // A view sends numbers as numbers: an int, else a double, else the word.
+        private static object Argument(string word)
+        {
+            int number;
+            double amount;
+            if (int.TryParse(word, out number))
+                return number;
+            if (double.TryParse(word, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
+                return amount;
+            return word;
         }
 
         private void Print(Transform t, int depth)
@@ -143,8 +176,8 @@ namespace Host
             Text text = t.GetComponents<Text>().FirstOrDefault();
             _out.WriteLine(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)")
                 + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text : ""));
-            for (int i = 0; i < t.childCount; i++)
-                Print(t.GetChild(i), depth + 1);
+            foreach (Transform child in BlankScene.Existing(t))
+                Print(child, depth + 1);
         }
     }
 }

@@ -33,6 +33,11 @@ namespace ApiServer
             lock (answers) answers[PathOf(path)] = body;
         }
 
+        public void Clear()
+        {
+            lock (answers) answers.Clear();
+        }
+
         public void Dispose() => listener.Stop();
 
         static string PathOf(string target)

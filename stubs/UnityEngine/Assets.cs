@@ -11,6 +11,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        internal Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public bool LoadImage(byte[] data) => data != null && data.Length > 0;
         public void Apply() { }

@@ -8,13 +8,15 @@ namespace UnityEngine
     public static class BlankScene
     {
         public const int ChildCount = 16;
+        // For the host's print: the children an object has now, without making blank ones.
+        public static Transform[] Existing(Transform t) => t.children.ToArray();
         static readonly Dictionary<(Type, string), Object> assets = new Dictionary<(Type, string), Object>();
 
         public static T Asset<T>(string name) where T : Object
         {
             if (!assets.TryGetValue((typeof(T), name), out var asset) || asset == null)
             {
-                assets[(typeof(T), name)] = asset = (Object)Activator.CreateInstance(typeof(T), true);
+                assets[(typeof(T), name)] = asset = (Object)Activator.CreateInstance(typeof(T) == typeof(Texture) ? typeof(Texture2D) : typeof(T), true); // art imported as a texture is a Texture2D
                 asset.name = name;
             }
             return (T)asset;

@@ -55,7 +55,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var r in roots.ToList()) DestroyNow(r);
+            while (roots.Any(r => !Object.IsNull(r))) foreach (var r in roots.ToList()) DestroyNow(r); // also what the teardown made (a singleton asked for in OnDestroy)
             roots.Clear();
             behaviours.Clear();
             routines.Clear();

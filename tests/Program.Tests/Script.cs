@@ -6,14 +6,31 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Runs a host script from the program's start and returns what the run printed.
-    public static class Script
+    // Runs host script lines from the program's start and gives what the run printed.
+    public class Script
     {
+        private readonly StringWriter _output = new StringWriter();
+        private readonly ScriptRunner _runner;
+
+        public Script()
+        {
+            _runner = new ScriptRunner(_output);
+        }
+
+        public string Output
+        {
+            get { return _output.ToString(); }
+        }
+
+        public Script Do(params string[] lines)
+        {
+            _runner.Run(lines);
+            return this;
+        }
+
         public static string Run(params string[] lines)
         {
-            StringWriter output = new StringWriter();
-            new ScriptRunner(output).Run(lines);
-            return output.ToString();
+            return new Script().Do(lines).Output;
         }
     }
 }

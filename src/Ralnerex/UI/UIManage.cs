@@ -1,4 +1,4 @@
-// Own UI manager: the app's dialog layer (dialogs made and shown by name, the message dialog) and its loading overlays.
+// Own UI manager: the app's dialog layer (dialogs made and shown by name, the message dialog), its loading overlays and notices, and the in-game session extension.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,6 +6,8 @@ using CodeLib;
 using com.kleberswf.lib.core;
 using Ralnerex.UI.Base;
 using UnityEngine;
+using Valvanix.API;
+using Valvanix.API.Response;
 using Valvanix.Dialog;
 
 namespace Ralnerex.UI
@@ -26,18 +28,30 @@ namespace Ralnerex.UI
         }
 
         private const string MESSAGE_DIALOG = "MessageDialog";
+        private const float EXTEND_SESSION_INTERVAL = 60f;
 
-        // The UIDialog class that each dialog name shows.
+        // The UIDialog class that each dialog name shows (CashierDialog and JackpotWinner have none in this code).
         private static readonly Dictionary<string, Type> DialogTypes = new Dictionary<string, Type>
         {
-            { MESSAGE_DIALOG, typeof(UIMessageDialog) }
+            { MESSAGE_DIALOG, typeof(UIMessageDialog) },
+            { "PinCodeDialog", typeof(UIPinCodeDialog) },
+            { "ResetPasswordDialog", typeof(ResetPasswordDialog) },
+            { "SettingDialog", typeof(DWSettingDialog) },
+            { "LogOutBox", typeof(DWLogoutDialog) },
+            { "HelpPanel", typeof(DWHelpDialog) },
+            { "NewsDialog", typeof(DWNewsDialog) },
+            { "UpdateNoteDialog", typeof(DWUpdateNoteDialog) },
+            { "EmoticonDialog", typeof(DWEmoticonDialog) },
+            { "TournamentRegisterDialog", typeof(DWTournamentRegisterDialog) },
+            { "TournamentUnregisterDialog", typeof(DWTournamentUnregisterDialog) }
         };
 
         private readonly Dictionary<Transform, UIDialog> _transformDialogs = new Dictionary<Transform, UIDialog>();
         private GameObject _loading, _loadingModel;
         private UIInlineNotificationCenter _inlineCenter;
+        private UINotification _notification;
         private bool _inlineBlocksScreen;
-        private Coroutine _loadingTimeout;
+        private Coroutine _loadingTimeout, _extendSession;
 
         public static Dictionary<Transform, UIDialog> TransformDialogs
         {
@@ -48,6 +62,12 @@ namespace Ralnerex.UI
         {
             get { return Instance._loadingModel.activeSelf; }
             set { Instance._loadingModel.SetActive(value); }
+        }
+
+        // The scrolling system messages and the alert queue.
+        public static UINotification Notification
+        {
+            get { return Instance._notification; }
         }
 
         public static bool IsInlineLoading
@@ -80,6 +100,8 @@ namespace Ralnerex.UI
             _loadingModel.SetActive(false);
             _inlineCenter = new UIInlineNotificationCenter(transform.Find("InlineNotification"));
             UnityTransformBehaviour.Attach(_inlineCenter.gameObject, _inlineCenter);
+            _notification = new UINotification(transform.Find("Notification"));
+            UnityTransformBehaviour.Attach(_notification.gameObject, _notification);
         }
 
         public UIDialog ShowDialog(string dialogName, object parameters = null)
@@ -103,19 +125,29 @@ namespace Ralnerex.UI
                 dialog.Init(this, dialogName);
                 Transform dialogTransform = transform.Find((canvasName ?? Const.CanvasName.GENERAL) + "/" + dialogName);
                 UnityTransformBehaviour.Attach(dialogTransform.gameObject, dialog);
+                DWNewsDialog news = dialog as DWNewsDialog;
+                if (news != null && news.WebView)
+                    news.WebView.Load(ValvanixAPI.NewsUrl);
             }
             else if (dialog.State == DialogState.Hidden)
             {
                 dialog.DoActive(this);
             }
+            // A model box hides the last dialog before it shows.
+            if (dialog.IsModelBox)
+                HideDialog(FrontDialog(dialog));
             dialog.Show(this, parameters);
             return dialog;
         }
 
         public void HideDialog(UIDialog dialog)
         {
-            if (dialog != null && dialog.IsValid)
-                dialog.Hide(this);
+            if (dialog == null || !dialog.IsValid)
+                return;
+            DialogState before = dialog.State;
+            dialog.Hide(this);
+            if (dialog.State != before)
+                Console.WriteLine("-- dialog " + dialog.DialogName + " hidden");
         }
 
         public void HideDialog(string dialogName, UIDialog dialog)
@@ -129,6 +161,17 @@ namespace Ralnerex.UI
                 if (dialog.IsValid && dialog.DialogName == dialogName)
                     return dialog;
             return null;
+        }
+
+        // The open dialog in front, other than this one; null if none.
+        private UIDialog FrontDialog(UIDialog except)
+        {
+            UIDialog front = null;
+            foreach (UIDialog dialog in _transformDialogs.Values)
+                if (dialog != except && dialog.IsValid && !dialog.AlwaysOnTop && (dialog.State == DialogState.Showing || dialog.State == DialogState.Shown)
+                    && (front == null || dialog.Depth > front.Depth))
+                    front = dialog;
+            return front;
         }
 
         // Sibling index of the front- or back-most open dialog among the always-on-top ones or the others; -1 if none.
@@ -218,6 +261,35 @@ namespace Ralnerex.UI
             if (Instance._inlineBlocksScreen)
                 IsLoadingModelVisible = false;
             Instance._inlineBlocksScreen = false;
+        }
+
+        // While a game is open, the web session is extended at every interval.
+        public void StartExtendSession()
+        {
+            StoptExtendSession();
+            _extendSession = StartCoroutine(ExtendSession());
+        }
+
+        public void StoptExtendSession()
+        {
+            if (_extendSession != null)
+                StopCoroutine(_extendSession);
+            _extendSession = null;
+        }
+
+        private IEnumerator ExtendSession()
+        {
+            while (true)
+            {
+                yield return new WaitForSeconds(EXTEND_SESSION_INTERVAL);
+                ValvanixAPI.doExtendSession(OnSessionExtended);
+            }
+        }
+
+        private static void OnSessionExtended(DWCheckSessionResponse response)
+        {
+            if (response.ErrorCode != DWErrorCode.SUCCESS)
+                DW.Warn("[UIManage] session not extended: " + response.ErrorMessage);
         }
     }
 }

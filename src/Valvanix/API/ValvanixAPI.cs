@@ -11,7 +11,7 @@ namespace Valvanix.API
     {
         public const string SETTINGS_FILE = "valvanix.settings";
 
-        private static string _baseUrl;
+        private static string _baseUrl, _newsUrl;
 
         public static string BaseUrl
         {
@@ -22,6 +22,17 @@ namespace Valvanix.API
                 return _baseUrl;
             }
             set { _baseUrl = value == null ? null : value.TrimEnd('/'); }
+        }
+
+        // The news page (the app's URL_NEWS), at the address that the settings give.
+        public static string NewsUrl
+        {
+            get
+            {
+                if (_newsUrl == null)
+                    _newsUrl = ReadSetting("news_url");
+                return _newsUrl;
+            }
         }
 
         private static string ReadSetting(string key)
@@ -79,6 +90,11 @@ namespace Valvanix.API
         public static HTTPRequest doCheckSession(Action<DWCheckSessionResponse> callback)
         {
             return Get(Url(ValvanixConst.URL_CHECKSESSION, "user", DWGlobal.Instance.LoginId, "session", DWGlobal.Instance.Cookie), new DWCheckSessionResponse(), callback);
+        }
+
+        public static HTTPRequest doExtendSession(Action<DWCheckSessionResponse> callback)
+        {
+            return Get(Url(ValvanixConst.URL_SESSION_EXTEND, "user", DWGlobal.Instance.LoginId, "session", DWGlobal.Instance.Cookie), new DWCheckSessionResponse(), callback);
         }
 
         public static HTTPRequest doCheckCurrency(string loginId, string cookie, string loginType, Action<DWCurrencyResponse> callback)

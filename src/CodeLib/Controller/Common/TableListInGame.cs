@@ -151,7 +151,7 @@ namespace CodeLib.Controller.Common
                         break;
                     case 6:
                         {
-                            var ctrl = (KelilingGameController)this.controller;
+                            var ctrl = (global::Valvanix.Controller.Games.Capsa.Controller.CapsaGameController)this.controller;
                             ctrl?.GetListRoom();
                         }
                         break;
@@ -357,7 +357,7 @@ namespace CodeLib.Controller.Common
                         break;
                     case 6:
                         {
-                            var ctrl = (KelilingGameController)this.controller;
+                            var ctrl = (global::Valvanix.Controller.Games.Capsa.Controller.CapsaGameController)this.controller;
                             ctrl?.ChangeRoom(ListTableIngameModel[index].roomID);
                         }
                         break;

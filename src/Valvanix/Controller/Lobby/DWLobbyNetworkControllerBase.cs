@@ -19,12 +19,11 @@ namespace Valvanix.Controller.Lobby
         protected bool _joiningTable;
         protected bool _joinTableOk;
 
-        public DWLobbyController LobbyController { get; private set; }
         public DWListTableResponse.DWTableInfo TableModel { get; private set; }
 
+        // The lobby passes itself, or nothing; the join runs on the connector, which outlives the lobby.
         protected DWLobbyNetworkControllerBase(DWLobbyController lobbyController, SFSInterface connectionType) : base(connectionType)
         {
-            LobbyController = lobbyController;
             SubscribeEvents(Connector);
         }
 
@@ -52,7 +51,7 @@ namespace Valvanix.Controller.Lobby
             Connector.StartCoroutine(ConnectAndJoinYield());
         }
 
-        // Runs on the connector, which outlives the lobby scene that the join unloads.
+        // Connects and logs in to the table's server (zone as the lobby set it), then the subclass joins the table.
         private IEnumerator ConnectAndJoinYield()
         {
             DWListTableResponse.SmartFoxConnectionInfo server = TableModel.ConnectionInfo;

@@ -68,8 +68,8 @@ namespace Valvanix.Controller.Lobby
         }
 
         public DWLobbyController LobbyController { get; private set; }
-        public DWLobbyTablePrivateView PasswordView { get; private set; }
 
+        private DWLobbyTablePrivateView passwordView;
         private UIEnumToggleGroup privateTab;
         private GameObject createTableView;
         private InputField inputTableName;
@@ -97,9 +97,9 @@ namespace Valvanix.Controller.Lobby
             inputPassword = container.GetItemComponent<InputField>("createTableView/inputPassword");
             playerChoice = container.GetItemComponent<UIEnumToggleGroup>("createTableView/playerChoice");
 
-            PasswordView = new DWLobbyTablePrivateView(container.GetItemComponent<Transform>("tablePrivateView"));
-            PasswordView.OnClosed = OnPasswordViewClosed;
-            AddChild(PasswordView);
+            passwordView = new DWLobbyTablePrivateView(container.GetItemComponent<Transform>("tablePrivateView"));
+            passwordView.OnClosed = OnPasswordViewClosed;
+            AddChild(passwordView);
 
             gameObject.SetActive(false);
         }
@@ -132,7 +132,7 @@ namespace Valvanix.Controller.Lobby
                 createTableView.SetActive(false);
                 gameObject.SetActive(true);
             }
-            PasswordView.Show(_params);
+            passwordView.Show(_params);
         }
 
         private void OnPasswordViewClosed()

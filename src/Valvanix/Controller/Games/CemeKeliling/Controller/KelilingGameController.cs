@@ -477,7 +477,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
             {
                 seatModel.SeatView.chipStack.ChangeAmount(0, false);
                 seatModel.SeatView._refreshBetAmount = 0;
-                seatModel.SeatView.MoveChip(dealerModel.SeatView.txtBalance.transform);
+                seatModel.SeatView.MoveChip(dealerModel.SeatView.txtBalance.transform, 100);
             }
         }
         public void MoveChipFromDealer(int seatNo)
@@ -488,7 +488,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
             {
                 seatModel.SeatView.chipStack.ChangeAmount(0, false);
                 seatModel.SeatView._refreshBetAmount = 0;
-                dealerModel.SeatView.MoveChip(seatModel.SeatView.txtBalance.transform);
+                dealerModel.SeatView.MoveChip(seatModel.SeatView.txtBalance.transform, 100);
             }
         }
 
@@ -551,7 +551,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
             Model.dealerSeatNo = dealerSeatNo;
             View.RoomView.UpdateDealer(dealerSeatNo);
 
-            if (Model.Me.IsDealer) View.RoomView.togAutoLastBet.gameObject.SetActive(false);
+            if (Model.Me == null || Model.Me.IsDealer) View.RoomView.togAutoLastBet.gameObject.SetActive(false);
             else View.RoomView.togAutoLastBet.gameObject.SetActive(true);
 
             var dealer = GetSeatBySeatNo(dealerSeatNo);

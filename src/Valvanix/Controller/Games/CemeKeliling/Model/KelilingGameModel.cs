@@ -77,7 +77,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Model
 
         public bool HasDealer()
         {
-            return !GetSeatBySeatNo(dealerSeatNo).IsEmpty;
+            return Dealer != null && !Dealer.IsEmpty;
         }
 
         public bool IsBetting()

@@ -85,7 +85,7 @@ namespace Valvanix.Controller.Games.DominoKeliling.Model
 
 		public bool HasDealer()
 		{
-			return !this.GetSeatBySeatNo(this.dealerSeatNo).IsEmpty;
+			return this.Dealer != null && !this.Dealer.IsEmpty;
 		}
 
 		public bool IsBetting()
