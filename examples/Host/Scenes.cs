@@ -10,8 +10,8 @@ namespace Host
         {
             CodeLib.UnityTransformBehaviour.Install();
             SceneManager.SceneTable.Clear();
-            SceneManager.SceneTable["scene_lobby"] = System.Type.GetType("CodeLib.Controller.DWLobbyController, Program") ?? typeof(object); // TEMP until the lobby is in the build
-            SceneManager.SceneTable["scene_domino_keliling"] = System.Type.GetType("Valvanix.Controller.Games.DominoKeliling.Controller.DominoKelilingGameController, Program") ?? typeof(object); // TEMP until the game is in the build (then typeof)
+            SceneManager.SceneTable["scene_lobby"] = typeof(CodeLib.Controller.DWLobbyController);
+            SceneManager.SceneTable["scene_blackjack_portrait"] = typeof(CodeLib.Controller.Games.BlackJack.DWBlackJackApplication);
             SceneManager.SceneTable["scene_lobby_tournament"] = typeof(CodeLib.Controller.DWTournamentLobbyController);
         }
 

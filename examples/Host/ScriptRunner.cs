@@ -31,9 +31,24 @@ namespace Host
             GameServer.Reset();
             Scenes.Install();
             if (_api == null)
-                _api = new ApiServer.Server(new Uri(Valvanix.API.ValvanixAPI.BaseUrl).Port);
+                _api = StartApi();
             _api.Clear();
             SceneManager.sceneLoaded += (scene, mode) => _out.WriteLine("-- scene loaded " + scene.name);
+        }
+
+        // The API stand-in listens where the settings point; if another run holds that port, on a free one.
+        private static ApiServer.Server StartApi()
+        {
+            try
+            {
+                return new ApiServer.Server(new Uri(Valvanix.API.ValvanixAPI.BaseUrl).Port);
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                ApiServer.Server api = new ApiServer.Server(0);
+                Valvanix.API.ValvanixAPI.BaseUrl = api.BaseUrl;
+                return api;
+            }
         }
 
         public void Run(IEnumerable<string> lines)

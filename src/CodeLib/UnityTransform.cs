@@ -42,8 +42,10 @@ namespace CodeLib
         {
         }
 
+        // The transform is bound first: a subclass's InitTrans may use it without calling the base.
         public UnityTransform(Transform _transform)
         {
+            transform = _transform;
             InitTrans(_transform);
         }
 
