@@ -11,6 +11,10 @@ namespace Host
             CodeLib.UnityTransformBehaviour.Install();
             SceneManager.SceneTable.Clear();
             SceneManager.SceneTable["scene_lobby"] = typeof(CodeLib.Controller.DWLobbyController);
+            // SceneManager.SceneTable["scene_ceme_new"] = typeof(Valvanix.Controller.Games.Ceme.Controller.CemeGameController);  (when TableListInGame is in)
+            // SceneManager.SceneTable["scene_dominoqq"] = typeof(CodeLib.Controller.Games.DominoQQ.DWDominoQQApplication);  (when TableListInGame is in)
+            // SceneManager.SceneTable["scene_superten"] = typeof(CodeLib.Controller.Games.SuperTen.DWSuperTenApplication);  (when TableListInGame is in)
+            // SceneManager.SceneTable["scene_niuniu"] = typeof(Valvanix.Controller.Games.NiuNiu.Controller.NiuNiuGameController);  (when TableListInGame is in)
             SceneManager.SceneTable["scene_blackjack_portrait"] = typeof(CodeLib.Controller.Games.BlackJack.DWBlackJackApplication);
             SceneManager.SceneTable["scene_lobby_tournament"] = typeof(CodeLib.Controller.DWTournamentLobbyController);
         }

@@ -127,5 +127,10 @@ namespace Valvanix.API
         {
             return Get(Url(ValvanixConst.URL_UNREGISTER_TOURNAMENT, "tid", tournamentId, "session", cookie), new DWUnRegisterTourResponse(), callback);
         }
+
+        public static HTTPRequest doGetTourInfo(string tournamentId, string cookie, Action<DWTourInfoResponse> callback)
+        {
+            return Get(Url(ValvanixConst.URL_TOUTINFO_TOURNAMENT, "tid", tournamentId, "session", cookie), new DWTourInfoResponse(), callback);
+        }
     }
 }

@@ -74,7 +74,7 @@ namespace CodeLib.Controller.Lobby.Model.DWSocketDataModel
                 return new DWStatusTourModel();
 
             statusName = _parseData.JsonGetString("statusName");
-            openReg = _parseData.JsonGetString("openReg");
+            openReg = _parseData.Contains("openReg") ? _parseData.JsonGetString("openReg") : "0";
             startTime = _parseData.JsonGetString("startTime");
             endTime = _parseData.JsonGetString("endTime");
             lateReg = _parseData.JsonGetString("lateReg");

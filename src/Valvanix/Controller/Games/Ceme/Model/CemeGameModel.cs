@@ -84,7 +84,7 @@ namespace Valvanix.Controller.Games.Ceme.Model
 
         public bool HasDealer()
         {
-            return !GetSeatBySeatNo(dealerSeatNo).IsEmpty;
+            return Dealer != null && !Dealer.IsEmpty;
         }
 
         public bool IsBetting() 

@@ -71,19 +71,19 @@ namespace Valvanix.Controller.Games.Chinese.Logic
 				case ShowdownStage.NaturalRoyalty:
 					return 0;
 				case ShowdownStage.MisSet:
-					return 0;
+					return 1;
 				case ShowdownStage.BackSetting:
-					return 0;
+					return 2;
 				case ShowdownStage.MiddleSetting:
-					return 0;
+					return 3;
 				case ShowdownStage.FrontSetting:
-					return 0;
+					return 4;
 				case ShowdownStage.Scooped:
-					return 0;
+					return 5;
 				case ShowdownStage.AllScooped:
-					return 0;
+					return 6;
 				case ShowdownStage.Aces:
-					return 0;
+					return 7;
 				default:
 					return -1;
 			}

@@ -1288,7 +1288,7 @@ public class ChineseGameNetworkSFS2X : SmartFoxController, ChineseGameNetworkInt
 				UIMessageDialogActionStyle.Ok,null,null,"General");
 		} else {
 			string fromUserId = data.GetUtfString("fromUserId");
-			int fromSeatNo = ConvertServerToClientSeatNo(data.GetUnstableNumberInt32("data"));
+			int fromSeatNo = ConvertServerToClientSeatNo(data.GetUnstableNumberInt32("fromSeatNo"));
 			string toUserId = data.GetUtfString("toUserId");
 			int toSeatNo= ConvertServerToClientSeatNo(data.GetUnstableNumberInt32("toSeatNo"));
 			int fromTotalUnit = data.GetUnstableNumberInt32("fromTotalUnit");

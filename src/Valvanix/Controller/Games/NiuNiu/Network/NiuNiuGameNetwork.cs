@@ -696,7 +696,7 @@ namespace Valvanix.Controller.Games.NiuNiu.Network
             ISFSArray losers = data.GetSFSArray("losers");
             ISFSObject dealer = data.GetSFSObject("dealer");
             
-			string dealerId = dealer.GetUtfString("userId");
+			string dealerId = dealer?.GetUtfString("userId");
 			
 			bool hasWinners = winners.Count > 0;
 			bool hasLosers = losers.Count > 0;
@@ -738,7 +738,7 @@ namespace Valvanix.Controller.Games.NiuNiu.Network
 				ISFSObject player = losers.GetSFSObject(i);
 				string userId = player.GetUtfString("userId");
 				int seatNo = ConvertServerToClientSeatNo(player.GetUnstableNumberInt32("seatNo"));
-				double loseAmount = player.GetUnstableNumberInt32("loseAmount");
+				double loseAmount = player.GetUnstableNumber("loseAmount");
                 int[] cards = player.GetArrayInt32("cards");
 
 				Controller.SubBalance(userId, loseAmount);

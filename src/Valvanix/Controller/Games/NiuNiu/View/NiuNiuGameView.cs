@@ -56,6 +56,7 @@ namespace Valvanix.Controller.Games.NiuNiu.View
             this.AddChild(BetView = new NiuNiuBetView(this, panBetView));
 			this.AddChild(RoomView = new NiuNiuRoomView(this, panRoomView));
 			this.AddChild(MenuView = new NiuNiuMenuView(this, panMenuView));
+			this.AddChild(ChatView = new NiuNiuChatView(this, panChatView));
 			this.AddChild(ActionView = new NiuNiuActionView(this, panActionView));
 			this.AddChild(Resources = new NiuNiuResources(this, panResources));
             this.AddChild(HistoryView = new DWHistoryView("NiuNiu", panHistoryView));
