@@ -11,10 +11,22 @@ namespace Host
             CodeLib.UnityTransformBehaviour.Install();
             SceneManager.SceneTable.Clear();
             SceneManager.SceneTable["scene_lobby"] = typeof(CodeLib.Controller.DWLobbyController);
-            // SceneManager.SceneTable["scene_ceme_new"] = typeof(Valvanix.Controller.Games.Ceme.Controller.CemeGameController);  (when TableListInGame is in)
-            // SceneManager.SceneTable["scene_dominoqq"] = typeof(CodeLib.Controller.Games.DominoQQ.DWDominoQQApplication);  (when TableListInGame is in)
-            // SceneManager.SceneTable["scene_superten"] = typeof(CodeLib.Controller.Games.SuperTen.DWSuperTenApplication);  (when TableListInGame is in)
-            // SceneManager.SceneTable["scene_niuniu"] = typeof(Valvanix.Controller.Games.NiuNiu.Controller.NiuNiuGameController);  (when TableListInGame is in)
+            SceneManager.SceneTable["scene_domino_keliling"] = typeof(Valvanix.Controller.Games.DominoKeliling.Controller.DominoKelilingGameController);
+            SceneManager.SceneTable["scene_ceme_keliling_new"] = typeof(Valvanix.Controller.Games.CemeKeliling.Controller.KelilingGameController);
+            SceneManager.SceneTable["scene_capsa_new"] = typeof(Valvanix.Controller.Games.Capsa.Controller.CapsaGameController);
+            SceneManager.SceneTable["scene_poker_razz"] = typeof(CodeLib.Controller.Games.PokerRazz.DWPokerRazzApplication);
+            SceneManager.SceneTable["scene_poker_holdem"] = typeof(CodeLib.Controller.Games.PokerHoldem.DWPokerHoldemApplication);
+            SceneManager.SceneTable["scene_casinowar"] = typeof(CodeLib.Controller.Games.Casinowar.CCCWApplication);
+            SceneManager.SceneTable["scene_samgong"] = typeof(CodeLib.Controller.Games.Samgong.CCSGApplication);
+            SceneManager.SceneTable["scene_poker_omaha"] = typeof(CodeLib.Controller.Games.PokerOmaha.DWPokerOmahaApplication);
+            SceneManager.SceneTable["scene_dominoqq_new"] = typeof(Valvanix.Controller.Games.DominoQQ.Controller.DominoQQGameController);
+            SceneManager.SceneTable["scene_qq_spirit"] = typeof(Valvanix.Controller.Games.QQSpirit.Controller.QQSpiritGameController);
+            SceneManager.SceneTable["scene_chinese"] = typeof(Valvanix.Controller.Games.Chinese.Controller.ChineseGameController);
+            SceneManager.SceneTable["scene_poker_dice"] = typeof(Valvanix.Controller.Games.PokerDice.Controller.PokerDiceGameController);
+            SceneManager.SceneTable["scene_ceme_new"] = typeof(Valvanix.Controller.Games.Ceme.Controller.CemeGameController);
+            SceneManager.SceneTable["scene_dominoqq"] = typeof(CodeLib.Controller.Games.DominoQQ.DWDominoQQApplication);
+            SceneManager.SceneTable["scene_superten"] = typeof(CodeLib.Controller.Games.SuperTen.DWSuperTenApplication);
+            SceneManager.SceneTable["scene_niuniu"] = typeof(Valvanix.Controller.Games.NiuNiu.Controller.NiuNiuGameController);
             SceneManager.SceneTable["scene_blackjack_portrait"] = typeof(CodeLib.Controller.Games.BlackJack.DWBlackJackApplication);
             SceneManager.SceneTable["scene_lobby_tournament"] = typeof(CodeLib.Controller.DWTournamentLobbyController);
         }

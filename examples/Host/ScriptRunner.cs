@@ -27,6 +27,7 @@ namespace Host
         {
             _out = output;
             Console.SetOut(output);
+            DG.Tweening.DOTween.KillAll();
             PlayerLoop.Reset();
             GameServer.Reset();
             Scenes.Install();

@@ -200,6 +200,13 @@ namespace DG.Tweening
             return n;
         }
 
+        public static int KillAll(bool complete = false)
+        {
+            Tween[] all = active.ToArray();
+            foreach (Tween t in all) t.DoKill(complete);
+            return all.Length;
+        }
+
         public static bool IsTweening(object target) => active.Exists(t => Equals(t.target, target) && t.IsPlaying());
 
         static Tweener To<T>(Func<T> getter, Action<T> setter, T end, float duration, Func<T, T, float, T> lerp)

@@ -7,7 +7,6 @@ namespace Program.Tests
     {
         private const string Game = "scene_capsa_new/";
         private const string Ok = "click UIManage/General/MessageDialog/UIContent/Body/Buttons/btnOK_Center";
-        private const string Waits = "the game waits for TableListInGame, and its join for the lobby, in the build (Program.csproj)";
         private const string Hand = "[100002,200003,400007,200009,300009,400009,200005,300005,100014,100013,100012,100011,100010]";
 
         private static string Reply(string cmd, string data)
@@ -42,7 +41,7 @@ namespace Program.Tests
                 + "\"losers\":[{\"userId\":\"carol\",\"seatNo\":3,\"loseAmount\":10000,\"isMisSet\":true}]}"), "wait 2");
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void RoundGoesFromBetAndSideBetThroughArrangingToShowdown()
         {
             Script run = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "panBetView/betButtons/2",
@@ -80,7 +79,7 @@ namespace Program.Tests
             Assert.Contains("txtBalance: 323,750", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void BetUnderTheTableMinimumIsRefused()
         {
             string o = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
@@ -88,7 +87,7 @@ namespace Program.Tests
             Assert.DoesNotContain("g_bet", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void ChatIsSentAndShownInTheBubbleAndTheLog()
         {
             string o = Sit().Do("type " + Game + "panChatView/inputChat hello table", "await g_chat",
@@ -99,7 +98,7 @@ namespace Program.Tests
             Assert.Contains("logPrefab(Clone): <color=#0BFA21>alice</color>: hello table", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StickerIsPickedAndSent()
         {
             string o = Sit().Do("notify menu_Emoticon@click", "click " + Game + "panEmoticonView/m_emoticonContent/3", "await g_emoji",
@@ -107,7 +106,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_emoji {\"emo\":\"finch_3\"}", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void GameLogAndHistoryShowTheHand()
         {
             Script run = Deal(Sit(), Hand);
@@ -118,7 +117,7 @@ namespace Program.Tests
             Assert.Contains("m_capturePrefab(Clone)", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StandUpIsRefusedWhilePlayingThenFreesTheSeat()
         {
             string o = Deal(Sit(), Hand).Do("click " + Game + "panMenuView/btnStandUp", Ok, Reply("g_finishgame", "{}"),
@@ -129,7 +128,7 @@ namespace Program.Tests
             Assert.Contains("panSeatView\n", o.Replace("\r", ""));
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void LeavingIsRefusedWhilePlayingThenGoesBackToTheLobby()
         {
             string o = Deal(Sit(), Hand).Do("click " + Game + "panMenuView/btnLobby", Ok, Reply("g_finishgame", "{}"),

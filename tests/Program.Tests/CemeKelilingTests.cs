@@ -6,8 +6,6 @@ namespace Program.Tests
     public class CemeKelilingTests
     {
         private const string Root = "scene_ceme_keliling_new/";
-        private const string Waits = "the game waits for TableListInGame in the build (Program.csproj)";
-
         // Joins table 5 of game 4 from the lobby; dealer bob on seat 0, carol on seat 2; alice sits on seat 1.
         private static readonly string[] Seated =
         {
@@ -35,7 +33,7 @@ namespace Program.Tests
             return new Script().Do(Seated).Do(lines);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void RoundShowsThePointsThenTheWinnerAndTheLoserAgainstTheDealer()
         {
             string output = Sit("toggle " + Root + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@change", "await g_buyjackpot",
@@ -64,7 +62,7 @@ namespace Program.Tests
             Assert.Contains("txtBalance: 309,950", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void BetBelowTheTableMinimumIsRefused()
         {
             string output = Sit("server g_startbet {\"errorCode\":0,\"data\":{\"time\":10}}", "click " + Root + "panBetView/btnConfirmBet", "wait 1").Output;
@@ -72,7 +70,7 @@ namespace Program.Tests
             Assert.DoesNotContain(">> sfs2x ext g_bet", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void ChatIsSentAndShownInTheSeatBubbleAndTheLog()
         {
             string output = Sit("type " + Root + "panChatView/inputChat halo semua", "await g_chat",
@@ -83,7 +81,7 @@ namespace Program.Tests
             Assert.Contains("<color=#0BFA21>alice</color>: halo semua", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StickerPickedInTheEmoticonViewIsSentAndShown()
         {
             string output = Sit("notify menu_Emoticon@click", "click " + Root + "panEmoticonView/m_emoticonContent/2", "await g_emoji",
@@ -92,7 +90,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void GameLogAndHistoryAreShownAfterAHand()
         {
             string output = Sit(Deal, "server g_showdown {\"errorCode\":0,\"data\":{\"winners\":[],\"losers\":[{\"user\":\"alice\",\"seatNo\":1,\"loseAmount\":2000}]}}",
@@ -103,7 +101,7 @@ namespace Program.Tests
             Assert.Contains("m_content\n  m_capturePrefab(Clone)", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StandUpFreesTheSeat()
         {
             string output = Sit("click " + Root + "panMenuView/btnStandUp", "await g_standup",
@@ -112,7 +110,7 @@ namespace Program.Tests
             Assert.Contains("\ntxtUserId\n", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void LeavingIsRefusedWhilePlayingThenGoesBackToTheLobby()
         {
             string output = Sit(Deal, "click " + Root + "panMenuView/btnLobby", "wait 1",
@@ -122,7 +120,7 @@ namespace Program.Tests
             Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("-- sfs2x leave room 5")));
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void TableListInGameChangesToTheChosenTable()
         {
             string output = Sit("click " + Root + "panTableListView/btnShow", "await g_getroomlist",

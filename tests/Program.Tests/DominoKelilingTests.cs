@@ -6,8 +6,6 @@ namespace Program.Tests
     public class DominoKelilingTests
     {
         private const string Root = "scene_domino_keliling/";
-        private const string Waits = "the game waits for TableListInGame, and its join for the lobby, in the build (Program.csproj)";
-
         // Joins table 7 of game 20 from the lobby, gets the table (dealer "bandar" on seat 0, "budi" on 5) and sits on seat 3.
         private static readonly string[] Seated =
         {
@@ -54,7 +52,7 @@ namespace Program.Tests
             return run;
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void RoundShowsTwoPointsPerHandThenTheWinnerAndTheLoser()
         {
             string output = Sit(Dealt).Do(
@@ -83,7 +81,7 @@ namespace Program.Tests
             Assert.Contains("txtBalance: 209,000", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void BetBelowTheTableMinimumIsRefused()
         {
             string output = Sit().Do("server g_startbet {\"errorCode\":0,\"data\":{\"time\":10}}", "click " + Root + "panBetView/btnConfirmBet", "wait 1").Output;
@@ -91,7 +89,7 @@ namespace Program.Tests
             Assert.DoesNotContain(">> sfs2x ext g_bet", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void ChatIsSentAndShownInTheSeatBubbleAndTheLog()
         {
             string output = Sit().Do("type " + Root + "panChatView/inputChat halo semua", "await g_chat",
@@ -102,7 +100,7 @@ namespace Program.Tests
             Assert.Contains("<color=#FAF30B>dkuser</color>: halo semua", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StickerIsSentAndShownOnTheSendersSeat()
         {
             string output = Sit().Do("notify menu_Emoticon@click", "notify sticker@click finch_3", "await g_emoji",
@@ -111,7 +109,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void GameLogAndHistoryAreShown()
         {
             string output = Sit(Dealt).Do("notify log@click", "print " + Root + "panLogView/gameLogContent",
@@ -121,7 +119,7 @@ namespace Program.Tests
             Assert.Contains("\nm_dialogView\n", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StandUpFreesTheSeat()
         {
             string output = Sit().Do("click " + Root + "panMenuView/btnStandUp", "await g_standup",
@@ -130,7 +128,7 @@ namespace Program.Tests
             Assert.Contains("\ntxtUserId\n", output);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void LeavingIsRefusedWhilePlayingThenGoesBackToTheLobby()
         {
             string output = Sit(Dealt).Do("click " + Root + "panMenuView/btnLobby", "wait 1",

@@ -77,7 +77,8 @@ namespace Program.Tests
                     "server joinRoomByTableId {\"errorCode\":0,\"errorMessage\":\"\"}", "wait 3").Output;
             Assert.Contains(">> http GET /check_activeplayer.php?user=alice&session=session-alice", output);
             Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":11}", output);
-            Assert.Contains("scene scene_capsa_new has no root class in the host's table", output);
+            Assert.Contains("-- scene loaded scene_capsa_new", output);
+            Assert.Contains(">> sfs2x ext g_getinfo {}", output);
         }
 
         [Fact]

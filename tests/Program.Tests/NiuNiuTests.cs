@@ -6,7 +6,6 @@ namespace Program.Tests
     public class NiuNiuTests
     {
         private const string Game = "scene_niuniu/";
-        private const string Waits = "waits for TableListInGame: every game of its switch";
         private const string Hand = "[200007,100003,400013,300005,100008]";
 
         private static string Reply(string cmd, string data)
@@ -35,7 +34,7 @@ namespace Program.Tests
                 Reply("g_dealhole", "{\"userId\":\"alice\",\"seatNo\":3,\"cards\":" + Hand + "}"), "wait 2");
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void RoundGoesFromBetThroughPickingThreeCardsToShowdown()
         {
             Script run = Sit().Do(Reply("g_startbet", "{\"time\":10}"), "click " + Game + "panBetView/betButtons/2",
@@ -61,7 +60,7 @@ namespace Program.Tests
             Assert.Contains("<color=#FA0B0B>bob</color> LOG_LOSE 15,000, [10h , Jc , Qs , 4d , 3h]", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void BetUnderTheTableMinimumIsRefused()
         {
             string o = Sit().Do(Reply("g_startbet", "{\"time\":10}"), "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
@@ -69,7 +68,7 @@ namespace Program.Tests
             Assert.DoesNotContain("g_bet {", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void ChatIsSentAndShownInTheBubble()
         {
             string o = Sit().Do("type " + Game + "panChatView/inputChat hello table", "await g_chat",
@@ -78,7 +77,7 @@ namespace Program.Tests
             Assert.Contains("txtChat: hello table", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StickerIsPickedAndSent()
         {
             string o = Sit().Do("click " + Game + "panRoomView/btnEmoticon", "wait 1", "click " + Game + "panEmoticonView/m_emoticonContent/3",
@@ -86,7 +85,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_emoji {\"emo\":\"finch_3\"}", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void JackpotIsBoughtWithThePickedPrize()
         {
             string o = Sit().Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@click", "await g_buyjackpot",
@@ -95,7 +94,7 @@ namespace Program.Tests
             Assert.Contains("txtBuyJackpot: Buy_JP: 500", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void StandUpIsRefusedWhilePlayingThenFreesTheSeat()
         {
             string o = Deal(Sit()).Do("click " + Game + "panMenuView/btnStandUp", "click UIManage/General/MessageDialog/UIContent/Body/Buttons/btnOK_Center",
@@ -106,7 +105,7 @@ namespace Program.Tests
             Assert.Contains("btnSit\n", o.Replace("\r", ""));
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void LobbyButtonLeavesTheRoomAndGoesBackToTheLobby()
         {
             string o = Sit().Do("click " + Game + "panMenuView/btnLobby", "wait 2").Output;
@@ -114,7 +113,7 @@ namespace Program.Tests
             Assert.Contains("-- scene loaded scene_lobby", o);
         }
 
-        [Fact(Skip = Waits)]
+        [Fact]
         public void TableListChangesToTheChosenTable()
         {
             string o = Sit().Do("click " + Game + "panTableListView/btnShow", "await g_getroomlist", Reply("g_getroomlist", "{\"listRoom\":["

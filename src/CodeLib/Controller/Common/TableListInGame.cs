@@ -9,7 +9,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities;
 using SmartFox;
 using com.kleberswf.lib.core;
-using CodeLib.Controller.Games.Ceme.Model;
 using CodeLib.Controller.Games.DominoQQ;
 using CodeLib.Controller.Games.SuperTen;
 using Valvanix.Controller.Games.NiuNiu.Controller;
@@ -327,7 +326,7 @@ namespace CodeLib.Controller.Common
                         break;
                     case 13:
                         {
-                            var ctrl = (DWPokerHoldemApplication)this.controller;
+                            var ctrl = (DWPokerOmahaApplication)this.controller;
                             ctrl?.ChangeRoom(ListTableIngameModel[index].roomID);
                         }
                         break;

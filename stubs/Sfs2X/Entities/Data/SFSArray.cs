@@ -17,7 +17,7 @@ namespace Sfs2X.Entities.Data
         ISFSObject GetSFSObject(int index);
         void Add(SFSDataWrapper val);
         void AddSFSArray(ISFSArray val);
-        string GetDump();
+        string GetDump(bool format = true);
         string ToJson();
     }
 
@@ -37,7 +37,7 @@ namespace Sfs2X.Entities.Data
         public ISFSObject GetSFSObject(int index) { return SFSData.Cast<ISFSObject>(GetWrappedElementAt(index)); }
         public void Add(SFSDataWrapper val) { data.Add(val); }
         public void AddSFSArray(ISFSArray val) { Add(new SFSDataWrapper(SFSDataType.SFS_ARRAY, val)); }
-        public string GetDump() { StringBuilder sb = new StringBuilder(); SFSData.Dump(sb, Entries, 1); return sb.ToString(); }
+        public string GetDump(bool format = true) { StringBuilder sb = new StringBuilder(); SFSData.Dump(sb, Entries, 1); return sb.ToString(); }
         public string ToJson() { return SFSData.ToJson(new SFSDataWrapper(SFSDataType.SFS_ARRAY, this)); }
         public override string ToString() { return ToJson(); }
         public void CopyTo(Array array, int index) { foreach (object o in this) array.SetValue(o, index++); }

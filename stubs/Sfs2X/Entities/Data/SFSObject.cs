@@ -45,7 +45,7 @@ namespace Sfs2X.Entities.Data
         void PutInt(string key, int val);
         void PutUtfString(string key, string val);
         void PutIntArray(string key, int[] val);
-        string GetDump();
+        string GetDump(bool format = true);
         string ToJson();
     }
 
@@ -81,7 +81,7 @@ namespace Sfs2X.Entities.Data
         public void PutInt(string key, int val) { Put(key, new SFSDataWrapper(SFSDataType.INT, val)); }
         public void PutUtfString(string key, string val) { Put(key, new SFSDataWrapper(SFSDataType.UTF_STRING, val)); }
         public void PutIntArray(string key, int[] val) { Put(key, new SFSDataWrapper(SFSDataType.INT_ARRAY, val)); }
-        public string GetDump() { StringBuilder sb = new StringBuilder(); SFSData.Dump(sb, Entries, 1); return sb.ToString(); }
+        public string GetDump(bool format = true) { StringBuilder sb = new StringBuilder(); SFSData.Dump(sb, Entries, 1); return sb.ToString(); }
         public string ToJson() { return SFSData.ToJson(new SFSDataWrapper(SFSDataType.SFS_OBJECT, this)); }
         public override string ToString() { return ToJson(); }
 

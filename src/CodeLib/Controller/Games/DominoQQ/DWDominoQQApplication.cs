@@ -523,9 +523,13 @@ namespace CodeLib.Controller.Games.DominoQQ
             View.UpdateBuyJackpotPrice(Model.buyJackPotPrice);
         }
 
+        // One rate a prize label; labels beyond the rates given stay blank.
         public void UpdateGlobalJackpotPayrate(string[] _jackpotPayrate)
         {
-            View.UpdateGlobalJackpotPayrate(_jackpotPayrate);
+            string[] rates = new string[View.m_globalJackpotPrizes.Length];
+            for (int i = 0; i < rates.Length; i++)
+                rates[i] = _jackpotPayrate != null && i < _jackpotPayrate.Length ? _jackpotPayrate[i] : string.Empty;
+            View.UpdateGlobalJackpotPayrate(rates);
         }
 
         public void UpdateGlobalJackpot(double amount)
@@ -705,8 +709,11 @@ namespace CodeLib.Controller.Games.DominoQQ
         public void ShowHandCardValues(int seatNo, string[] values)
         {
             DWDominoQQSeatModel seat = GetSeatById(seatNo);
-            if (seat == null || seat.IsEmpty || values == null) return;
-            seat.PlayerView.ShowHandCardValue(values);
+            if (seat == null || seat.IsEmpty || values == null || seat.PlayerView.m_handCardValues == null) return;
+            // One value a slot (two pairs, two slots); slots beyond the values stay blank.
+            string[] slots = new string[seat.PlayerView.m_handCardValues.Length];
+            for (int i = 0; i < slots.Length; i++) slots[i] = i < values.Length ? values[i] : string.Empty;
+            seat.PlayerView.ShowHandCardValue(slots);
         }
 
         public void UpdateCardRankProgress(int _handType = -999, DominoCardData[] _cards = null)

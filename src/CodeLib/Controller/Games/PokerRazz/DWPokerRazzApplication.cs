@@ -14,7 +14,6 @@ using System;
 using Valvanix.API.Response;
 using System.Collections.Generic;
 using CodeLib.Controller.Games.PokerRazz.View;
-using UnityTransform = Valvanix.Games.PokerRazz.View.UnityTransform;
 using Sfs2X.Entities.Data;
 
 namespace CodeLib.Controller.Games.PokerRazz

@@ -21,7 +21,8 @@ namespace Valvanix.Games.DominoQQ.Network
 
         public override bool IsValidTable(DWListTableResponse.DWTableInfo model)
         {
-            return model is DWListTableResponse.DWDominoQQTableInfo;
+            // Game 2 has two kinds of 2X table: this game takes those of its zone (or of none); DominoQQLobbyNetworkSFS2X takes the "DominoQQ" zone.
+            return model is DWListTableResponse.DWDominoQQTableInfo && (string.IsNullOrEmpty(model.ConnectionInfo.Zone) || model.ConnectionInfo.Zone == zoneName);
         }
 
         protected override void SubscribeEvents(SmartfoxConnector connector)

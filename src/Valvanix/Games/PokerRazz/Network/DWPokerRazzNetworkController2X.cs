@@ -452,7 +452,7 @@ namespace Valvanix.Games.PokerRazz.Network
                 if (cards != null && cards.Length > 0)
                     playerIn.Add(seatNo);
 
-                betFound = cards.Length;
+                if (cards != null) betFound = cards.Length;
             }
 
             Controller.ClearCards();
@@ -467,7 +467,7 @@ namespace Valvanix.Games.PokerRazz.Network
                 int seatNo = userInfo.GetUnstableNumberInt32("seatNo");
 
                 int[] cards = userInfo.GetIntArray("cards");              
-                Controller.ShowCardsYield(seatNo, ConvertCardFromCodes(cards));
+                if (cards != null) Controller.ShowCardsYield(seatNo, ConvertCardFromCodes(cards));
             }
 
             Controller.CheckAvailableSeat();
@@ -1125,6 +1125,7 @@ namespace Valvanix.Games.PokerRazz.Network
         {
             if (this.Controller.IsRequestingSeat)
             {
+                SendGetBalance();
             }
         }
 

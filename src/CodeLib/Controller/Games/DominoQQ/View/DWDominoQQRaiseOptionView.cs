@@ -173,7 +173,7 @@ namespace CodeLib.Controller.Games.DominoQQ.View
             amount = Math.Min(Math.Max(amount, slider.minValue), slider.maxValue);
             slider.value = (float)amount;
             inputChips.text = amount.ToString();
-            KeyBoard.reset();
+            KeyBoard.UpdateValue(amount);
             KeyBoard.gameObject.SetActive(false);
         }
 

@@ -488,7 +488,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
 
         public DWPokerRazzView UpdateGlobalJackpotPayrate(String[] layout)
         {
-            for(int i = 0; i < m_globalJackpotPrizes.Length; i++) {
+            for(int i = 0; i < m_globalJackpotPrizes.Length && i < layout.Length; i++) {
                 m_globalJackpotPrizes [i].text = layout [i] + " x";
             }
             return this;
@@ -508,7 +508,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
                         txt.text = price[i].ConvertToCurrencyWithoutFloating();
                     }
                     else {
-                        txt.text = price[i].ConvertToCurrencyWithoutFloating();
+                        txt.text = string.Empty;
                     }
                 }
                  

@@ -378,7 +378,6 @@ namespace Valvanix.Controller.Games.Chinese.View
             animCanon.runtimeAnimatorController = anim;
             animCanon.ForceStateNormalizedTime(0);
             gameObject.SetActive(true);
-            DWSoundLoader.PlaySound("shoot");
             hideCoroutine = MonoBehaviour.StartCoroutine(HideAfterShot());
         }
 

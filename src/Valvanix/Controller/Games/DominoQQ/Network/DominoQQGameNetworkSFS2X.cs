@@ -1056,10 +1056,10 @@ namespace Valvanix.Controller.Games.DominoQQ.Network
 		{
 			if (code == -1) return null;
 
-			int suitCode = Mathf.FloorToInt(code / 100000);
-			int rankCode = code % 100000;
-			DominoCardRank rank = ConvertCardRank(suitCode);
-			DominoCardSuit suit = ConvertCardSuit(rankCode);
+			int rankCode = Mathf.FloorToInt(code / 100000);
+			int suitCode = code % 100000;
+			DominoCardRank rank = ConvertCardRank(rankCode);
+			DominoCardSuit suit = ConvertCardSuit(suitCode);
 
 			DominoCardData cardData = new DominoCardData()
 			{

@@ -247,7 +247,7 @@ namespace Valvanix.Controller.Games.PokerDice.Network
             int[] chips = data.GetArrayInt32("chipList");
             bool allowChat = data.GetBool("chatEnabled");
             bool isPlaying = data.GetBool("isPlaying");
-            int totalBetAmount = data.GetUnstableNumberInt32("totalBetAmount");
+            int totalBetAmount = data.GetUnstableNumberInt32("totalBetAnount");
             int minPlayerBalance = data.GetUnstableNumberInt32("minPlayerBalance");
 
             string title = string.Format("{0}\n<color=yellow>{1}: {2}\n{3}: {4}</color>",

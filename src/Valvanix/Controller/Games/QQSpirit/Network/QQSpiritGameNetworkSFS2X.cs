@@ -1538,8 +1538,8 @@ namespace Valvanix.Controller.Games.QQSpirit.Network
             int rank = Mathf.FloorToInt(code / 100000);
             int suit = Mathf.FloorToInt(code % 100000);
 
-            DominoRank sRank = ConvertCardRank(rank);
-            DominoSuit sSuit = ConvertCardSuit(suit);
+            DominoRank sRank = (DominoRank)rank;
+            DominoSuit sSuit = (DominoSuit)suit;
 
             DominoData data = new DominoData();
             data.suit = sSuit;
@@ -1605,8 +1605,8 @@ namespace Valvanix.Controller.Games.QQSpirit.Network
             int rank = Mathf.FloorToInt(code / 100000);
             int suit = Mathf.FloorToInt(code % 100000);
 
-            DominoRank sRank = ConvertCardRank(rank);
-            DominoSuit sSuit = ConvertCardSuit(suit);
+            DominoRank sRank = (DominoRank)rank;
+            DominoSuit sSuit = (DominoSuit)suit;
 
             DominoData data = new DominoData();
             data.suit = sSuit;
