@@ -11,6 +11,12 @@ namespace Host
             CodeLib.UnityTransformBehaviour.Install();
             SceneManager.SceneTable.Clear();
             SceneManager.SceneTable["scene_lobby"] = typeof(CodeLib.Controller.DWLobbyController);
+            SceneManager.SceneTable["scene_poker_niuniu"] = typeof(CodeLib.Controller.Games.PokerNiuNiu.DWPokerNiuNiuApplication);
+            SceneManager.SceneTable["scene_poker_allin"] = typeof(CodeLib.Controller.Games.PokerAllIn.DWPokerAllInApplication);
+            SceneManager.SceneTable["scene_poker_tournament"] = typeof(CodeLib.Controller.Lobby.Model.DWPokerTournamentApplication);
+            SceneManager.SceneTable["scene_ceme_keliling"] = typeof(CodeLib.Controller.Games.CK.CCCKApplication);
+            SceneManager.SceneTable["scene_capsa"] = typeof(CodeLib.Controller.Games.Capsa.DWCapsaApplication);
+            SceneManager.SceneTable["scene_ceme"] = typeof(CodeLib.Controller.Games.Ceme.CCCemeApplication);
             SceneManager.SceneTable["scene_domino_keliling"] = typeof(Valvanix.Controller.Games.DominoKeliling.Controller.DominoKelilingGameController);
             SceneManager.SceneTable["scene_ceme_keliling_new"] = typeof(Valvanix.Controller.Games.CemeKeliling.Controller.KelilingGameController);
             SceneManager.SceneTable["scene_capsa_new"] = typeof(Valvanix.Controller.Games.Capsa.Controller.CapsaGameController);

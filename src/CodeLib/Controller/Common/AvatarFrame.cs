@@ -135,6 +135,9 @@ namespace CodeLib.Controller.Common
                         var dwPokerHoldemApp = (DWPokerHoldemApplication)controller;
                         if (dwPokerHoldemApp != null) dwPokerHoldemApp.SetAvaFrame(frameId);
                         break;
+                    case 19:
+                        ((CodeLib.Controller.Games.PokerRazz.DWPokerRazzApplication)controller).SetAvaFrame(frameId);
+                        break;
                     default:
                         break;
                 }

@@ -66,7 +66,7 @@ namespace Valvanix.Controller.Games.Capsa.Network
         {
             if (model == null)
                 return false;
-            return true;
+            return model.ConnectionInfo.Zone == zoneName;
         }
 
         public override IEnumerator SuperJoinYield(

@@ -33,7 +33,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
         public override bool IsValidTable(DWListTableResponse.DWTableInfo model)
         {
-            return model != null && model.GetModelName() == "DWCemeTableInfo";
+            return model != null && model.GetModelName() == "DWCemeTableInfo" && model.ConnectionInfo.Zone != "ceme";
         }
 
         public override void Ping()

@@ -10,16 +10,12 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
     using CodeLib.Controller.Games.CK.View;
     using static Frameworks.Casino.DominoCard;
     using DG.Tweening;
-    using Valvanix.Motion;
     using Valvanix.Games.CK.Network;
     using Valvanix.Manager;
     using Sfs2X.Entities;
     using Sfs2X.Entities.Data;
     using Sfs2X.Requests;
-    using Ralnerex.DesignPattern;
-    using Ralnerex.FileManager;
     using Ralnerex.UI;
-    using Ralnerex.UI.Shop;
     using UnityEngine;
     using SmartFox;
     using SmartFox.V2X;
