@@ -98,7 +98,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
         {
             if (m_content == null || m_capturePictureMax <= 0) return;
 
-            int index = m_content.childCount;
+            int index = System.Array.FindAll(captureImages, p => p != null).Length; // the captures made, as the content holds in a scene
 
             Transform prefab = null;
             DWPictureView diAI = null;
@@ -171,7 +171,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
         {
             if (m_content == null || m_captureView == null) return;
 
-            int index = m_content.childCount;
+            int index = System.Array.FindAll(captureImages, p => p != null).Length; // the captures made, as the content holds in a scene
 
             if (index > 0)
             {
@@ -190,7 +190,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
         {
             if (m_content == null || m_captureView == null) return;
 
-            int index = m_content.childCount;
+            int index = System.Array.FindAll(captureImages, p => p != null).Length; // the captures made, as the content holds in a scene
 
             if (index > 0)
             {
