@@ -66,7 +66,11 @@ namespace Valvanix.Games.SuperTen.Network
             switch (cmd)
             {
                 case "g_getinfo": OnGetInfo(data); break;
-                case "g_balance": Controller.UpdateUserBalance(data.GetUnstableNumber("balance")); break;
+                case "g_balance":
+                    Controller.UpdateUserBalance(data.GetUnstableNumber("balance"));
+                    // the buy-in dialog opened before the balance came: show it again with it
+                    if (Controller.View.m_cashDialogView.gameObject.activeSelf && Controller.GetUserSeatNo() < 0) Controller.ShowBuyInDialog();
+                    break;
                 case "g_sit": OnSit(data); Controller.CheckAvailableSeat(); break;
                 case "g_standup": Controller.Stand(data.GetUnstableNumberInt32("seatNo"), data.GetUtfString("userId")); break;
                 case "g_buyin":
@@ -86,7 +90,7 @@ namespace Valvanix.Games.SuperTen.Network
                 case "g_updateglobaljackpot": Controller.UpdateGlobalJackpot(data.GetUnstableNumber("amount")); break;
                 case "g_winjackpot": Controller.ShowJackPotWinner(data.GetUnstableNumberInt32("seatNo"), data.GetUtfString("userId"), data.GetUnstableNumber("amount")); break;
                 case "g_chat": Controller.ShowChatMessage(data.GetUnstableNumberInt32("seatNo"), data.GetUtfString("message")); break;
-                case "g_emoji": Controller.ShowSticker(data.GetUnstableNumberInt32("seatNo"), data.GetUtfString("emo")); break;
+                case "g_emoji": Controller.ShowSticker(data.GetUnstableNumberInt32("seatNo"), null, data.GetUtfString("emo")); break;
                 case "g_runningtext": Controller.ShowRunningText(data.GetUtfString("message")); break;
                 case "g_finishgame": Controller.Model.IsGameRunning = false; break;
                 case "g_getroomlist": Controller.View.TableListView.OnLoadResource(data.GetSFSArray("listRoom")); break;
