@@ -33,13 +33,5 @@ namespace Program.Tests
             return new Script().Do(lines).Output;
         }
 
-        // The lines of one of the example scripts in examples/Host/scripts.
-        public static string[] Example(string name)
-        {
-            DirectoryInfo dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Program.sln")))
-                dir = dir.Parent;
-            return File.ReadAllLines(Path.Combine(dir.FullName, "examples", "Host", "scripts", name));
-        }
     }
 }
