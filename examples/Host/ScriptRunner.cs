@@ -105,21 +105,28 @@ namespace Host
                     _api.Answer(answer[0], answer.Length > 1 ? answer[1] : "");
                     break;
                 case "click":
-                    Button button = Find(rest).GetComponent<Button>();
-                    button.onClick.Invoke();
+                    GameObject clicked = FindActive(rest);
+                    if (clicked)
+                        clicked.GetComponent<Button>().onClick.Invoke();
                     Frames(1);
                     break;
                 case "toggle":
                     int space = rest.LastIndexOf(' ');
-                    Find(rest.Substring(0, space)).GetComponent<Toggle>().isOn = rest.Substring(space + 1) == "on";
+                    GameObject toggled = FindActive(rest.Substring(0, space));
+                    if (toggled)
+                        toggled.GetComponent<Toggle>().isOn = rest.Substring(space + 1) == "on";
                     Frames(1);
                     break;
                 case "type":
                     string[] typed = rest.Split(new[] { ' ' }, 2);
-                    InputField field = Find(typed[0]).GetComponent<InputField>();
-                    field.ActivateInputField();
-                    field.text = typed.Length > 1 ? typed[1] : "";
-                    field.DeactivateInputField();
+                    GameObject typedIn = FindActive(typed[0]);
+                    if (typedIn)
+                    {
+                        InputField field = typedIn.GetComponent<InputField>();
+                        field.ActivateInputField();
+                        field.text = typed.Length > 1 ? typed[1] : "";
+                        field.DeactivateInputField();
+                    }
                     Frames(1);
                     break;
                 case "notify":
@@ -164,6 +171,16 @@ namespace Host
             if (path.Length == 0)
                 throw new ScriptException("no path given");
             return GameObject.Find(path);
+        }
+
+        // Unity's event system reaches only objects active in the hierarchy.
+        private GameObject FindActive(string path)
+        {
+            GameObject found = Find(path);
+            if (found.activeInHierarchy)
+                return found;
+            _out.WriteLine("-- " + path + " is inactive");
+            return null;
         }
 
         private static void Notify(string[] words)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Debug and the inspector attributes: logs go to stderr.
+// Stand-in for Unity's UnityEngine.Debug and the inspector attributes: logs go to stderr, exceptions to the run's output.
 using System;
 
 namespace UnityEngine
@@ -11,7 +11,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Log("Warning: " + message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Log("Error: " + message);
-        public static void LogException(Exception exception) => Log("Exception: " + exception);
+        public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
