@@ -65,8 +65,13 @@ namespace Program.Tests
                 Reply("g_act", "{\"userId\":\"bob\",\"actName\":\"ANTE\",\"seatNo\":1,\"amount\":1000,\"buyIn\":49000}"),
                 Reply("g_showdown", "{\"winners\":[{\"user\":\"alice\",\"seatNo\":2,\"winAmount\":11000}],\"losers\":[{\"user\":\"carol\",\"seatNo\":4,"
                     + "\"loseAmount\":5000}],\"dealer\":{\"user\":\"bob\",\"seatNo\":1,\"winLoseAmount\":-6000}}"), "wait 3",
-                "print " + Game + "panRoomView/txtGameNo", "print " + Game + "players/1", "print " + Game + "players/2").Output;
+                "print " + Game + "panRoomView/txtGameNo", "print " + Game + "players/1", "print " + Game + "players/2",
+                "print " + Game + "players/4/cards", Reply("g_finishgame", "{}"), Reply("g_clear", "{}"), "click " + Game + "panBetView/betButtons/2",
+                "click " + Game + "panBetView/btnConfirmBet", "await g_bet").Output;
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":11000}", output);
+            Assert.Contains("\ncards\n  0\n  1\n  2\n  3\n  4 (inactive)", output);
+            Assert.Contains("  points\n    0: 6\n", output);
+            Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":10000}", output);
             Assert.Contains("txtGameNo: P_PER: 702", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("txtWin: - 6,000", output);

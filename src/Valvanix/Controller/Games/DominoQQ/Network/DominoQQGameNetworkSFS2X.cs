@@ -593,6 +593,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Network
 			else
 			{
 				Controller.ClearHand();
+				if (Model.Me != null) Controller.UpdateBetView(Model.Me.userId, Model.Me.seatNo);
 			}
 		}
 
@@ -660,6 +661,8 @@ namespace Valvanix.Controller.Games.DominoQQ.Network
 				int seatNo = data.GetUnstableNumberInt32("seatNo");
 				int[] codes = data.GetArrayInt32("cards");
 				Controller.UpdateCards(seatNo, new List<DominoCardData>(ConvertCardFromCodes(codes)));
+				Controller.ShowCards(seatNo, CountPoint(codes), new List<DominoCardData>(ConvertCardFromCodes(codes)));
+				if (userId == DWGlobal.Instance.UserId) Controller.ShowCardView(0);
 			}
 		}
 

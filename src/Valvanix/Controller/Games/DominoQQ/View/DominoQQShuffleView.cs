@@ -139,7 +139,7 @@ namespace Valvanix.Controller.Games.DominoQQ.View
                 var currentStep = i*step;
                 var player = players[i];
                 var cards = player.cards;
-                for (int j = Math.Min(cardCount, cards.Count)-1, ii = fromIndex; ii <= j ; ii++)
+                for (int j = Math.Min(fromIndex + cardCount, cards.Count)-1, ii = fromIndex; ii <= j ; ii++)
                 {
                     var card = cards[ii];
                     var cardRect = card.GetComponent<RectTransform>();
