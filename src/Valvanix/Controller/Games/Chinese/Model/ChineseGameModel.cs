@@ -17,7 +17,7 @@ namespace Valvanix.Controller.Games.Chinese.Model
         public int tableId;
         public int betTime, openTime;
         public int maxPlayer;
-        public int dealerSeatNo;
+        public int dealerSeatNo = -1;
         public double minBet, maxBet;
         public bool isPlaying, isBetting;
         public float prepareStartTime;

@@ -596,6 +596,7 @@ public class ChineseGameNetworkSFS2X : SmartFoxController, ChineseGameNetworkInt
 			double balance = (long)data.GetUnstableNumber("balance");
 			
 			Controller.TakeSit(userId, seatNo, "", 0, balance);
+			if (userId == DWGlobal.Instance.UserId && !Model.isPlaying) Controller.ShowBetView(Controller.GetPrepareStartTime());
 			Controller.AddLog(string.Format("{0} {1}", Controller.GetColorName (userId), DWLocalizationManager.GetString("LOG_SIT")));
 		}
 	}
