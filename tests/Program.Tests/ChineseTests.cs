@@ -132,7 +132,7 @@ namespace Program.Tests
             string o = Showdown(Deal(Sit(), "NONE")).Do(Reply("g_finishgame", "{}"), "wait 1", "notify log@click", "print " + Game + "panLogView",
                 "click " + Game + "panMenuView/btnHistory", "print " + Game + "panHistoryView/m_content").Output;
             Assert.Contains("<color=#0BFA21>alice</color> LOG_SIT", o);
-            Assert.Contains("LOG_WIN 10,450 (550)", o);
+            Assert.Contains("LOG_WIN 10,450 (550) \n2d 3h 7c \n9h 9s 9c 5h 5s \nAd Kd Qd Jd 10d", o);
             Assert.Contains("m_capturePrefab(Clone)", o);
         }
 

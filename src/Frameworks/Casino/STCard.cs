@@ -8,7 +8,7 @@ namespace Frameworks.Casino
     public class STCard : MonoBehaviour
     {
         // Values follow the suit*100000 + rank codes: Spade=1, Heart=2, Club=3, Diamond=4 (Capsa, NiuNiu); the
-        // Chinese network's spellings carry its own suit codes, which it also sends back as (int)suit.
+        // Chinese network's spellings name the same suits (its codes differ: it maps them both ways).
         public enum STCardSuit
         {
             Nil = 0, BACK = 0,
@@ -16,7 +16,7 @@ namespace Frameworks.Casino
             Heart = 2, HEART = 2, Hearts = 2,
             Club = 3, CLUB = 3, Clubs = 3,
             Diamond = 4, DIAMOND = 4, Diamonds = 4,
-            DIAMONDS = 1, HEARTS = 2, SPADES = 3, CLUBS = 4
+            DIAMONDS = 4, HEARTS = 2, SPADES = 1, CLUBS = 3
         }
 
         // Ace=1..King=13; One is the ace counted high (code 14, Casino War), apart from Ace as PokerNiuNiu's

@@ -1490,7 +1490,7 @@ public class ChineseGameNetworkSFS2X : SmartFoxController, ChineseGameNetworkInt
 	
 	static int ConvertCodeFromCard(STCardData card) {
 		
-		int s = (int)card.suit;
+		int s = card.suit == STCardSuit.DIAMONDS ? 1 : card.suit == STCardSuit.SPADES ? 3 : card.suit == STCardSuit.CLUBS ? 4 : (int)card.suit;
 		int c = (int)card.rank;
 		if (c == 1) c = 14;
 		string strS = s.ToString();
