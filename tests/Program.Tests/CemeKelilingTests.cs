@@ -93,11 +93,13 @@ namespace Program.Tests
         [Fact]
         public void GameLogAndHistoryAreShownAfterAHand()
         {
-            string output = Sit(Deal, "server g_showdown {\"errorCode\":0,\"data\":{\"winners\":[],\"losers\":[{\"user\":\"alice\",\"seatNo\":1,\"loseAmount\":2000}]}}",
+            string output = Sit(Deal, "server g_showdown {\"errorCode\":0,\"data\":{\"winners\":[],\"losers\":[{\"user\":\"alice\",\"seatNo\":1,\"loseAmount\":2000}],"
+                + "\"dealer\":{\"user\":\"bob\",\"seatNo\":0,\"winLoseAmount\":2000,\"cards\":[100003,300001]}}}",
                 "wait 2", "notify log@click", "print " + Root + "panLogView/gameLogContent",
                 "click " + Root + "panMenuView/btnHistory", "print " + Root + "panHistoryView/m_content").Output;
             Assert.Contains("<color=#0BFA21>alice</color> LOG_SIT", output);
             Assert.Contains("<color=#0BFA21>alice</color> LOG_LOSE 2,000", output);
+            Assert.Contains("LOG_WIN 2,000  (<color=#BA42F9FF>1:3,</color><color=#3A79F6FF>3:1</color>)", output);
             Assert.Contains("m_content\n  m_capturePrefab(Clone)", output);
         }
 

@@ -968,11 +968,11 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
                 case 0:
                     return DominoCardRank.BLANK;
                 case 1:
-                    return DominoCardRank.SIX;
+                    return DominoCardRank.ONE;
                 case 2:
                     return DominoCardRank.TEN;
                 case 3:
-                    return DominoCardRank.FOUR;
+                    return DominoCardRank.THREE;
                 case 4:
                     return DominoCardRank.REPEATING;
                 case 5:
