@@ -54,7 +54,7 @@ namespace Program.Tests
             Assert.Contains("  3: 16", o);
             Assert.Contains("  3: 20", o);
             Assert.Contains(">> sfs2x ext g_hint {}", o);
-            Assert.Contains(">> sfs2x ext g_applycards {\"cards\":[200007,100003,400013,300005,100008", o);
+            Assert.Contains(">> sfs2x ext g_applycards {\"cards\":" + Hand + "}", o);
             Assert.Contains("txtWinLose: <color=white>+14,250</color><color=yellow>(750)</color>", o);
             Assert.Contains("<color=#0B8DFA>alice</color> LOG_WIN 14,250(750), [7h , 3s , Kd , 5c , 8s]", o);
             Assert.Contains("<color=#FA0B0B>bob</color> LOG_LOSE 15,000, [10h , Jc , Qs , 4d , 3h]", o);
