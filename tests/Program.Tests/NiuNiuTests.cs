@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // NiuNiu (lobby game 15, scene_niuniu): table 21 joined from the lobby; bob deals (seat 1), carol at seat 2, alice sits at seat 3.
+    // NiuNiu (lobby game 15, scene_niuniu): table 21 joined from the lobby (row 1: the lobby's own sample table is row 0); bob deals (seat 1), carol at seat 2, alice sits at seat 3.
     public class NiuNiuTests
     {
         private const string Game = "scene_niuniu/";
@@ -20,7 +20,7 @@ namespace Program.Tests
                     + "\"roomName\":\"NiuNiu Jade\",\"maxPlayer\":6,\"totalPlayer\":2,\"minBet\":1000,\"maxBet\":50000,\"dealer\":200000,"
                     + "\"server\":\"niuniu.example:9933\",\"zone\":\"niuniu\",\"version\":\"SFS2X\"}]}",
                 "notify lobby.roomtype@change", "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}",
-                "notify lobby.roomlist@select 0 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
+                "notify lobby.roomlist@select row 1", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 Reply("g_getinfo", "{\"roomName\":\"NiuNiu Jade\",\"minBet\":1000,\"maxBet\":50000,\"gameNo\":300,\"maxPlayer\":6,\"dealerSeatNo\":1,"
                     + "\"players\":[{\"userId\":\"bob\",\"seatNo\":1,\"balance\":900000,\"cards\":[]},{\"userId\":\"carol\",\"seatNo\":2,\"balance\":400000,"
                     + "\"cards\":[]}],\"jackpotPrizeList\":{\"prize1\":100,\"prize2\":500,\"prize3\":1000},\"jackpotPayout\":{}}"),
@@ -49,6 +49,7 @@ namespace Program.Tests
                     + "\"losers\":[],\"dealer\":{\"userId\":\"bob\",\"seatNo\":1,\"winLoseAmount\":-15000,\"cards\":[200010,300011,100012,400004,200003]}}"),
                 "wait 2", "print " + Game + "seats/2/txtWinLose", "click " + Game + "panRoomView/btnLog", "print " + Game + "panLogView/gameLogContent");
             string o = run.Output;
+            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":21}", o);
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":3}", o);
             Assert.Contains(">> sfs2x ext g_bet {\"betAmount\":15000}", o);
             Assert.Contains("  3: 16", o);
