@@ -36,6 +36,7 @@ namespace Program.Tests
         {
             string o = Join(false).Do(Reply("g_startbet", "{\"time\":5}"), Reply("g_bet", "{\"totalBetAnount\":4000,\"players\":[{\"userId\":\"bob\","
                     + "\"seatNo\":1,\"betAmount\":2000},{\"userId\":\"alice\",\"seatNo\":2,\"betAmount\":2000}]}"), "print " + Game + "panRoomView/totalpotChipStack",
+                "click " + Game + "panMenuView/btnStandUp", Ok,
                 Reply("g_startgame", "{\"gameNo\":501,\"time\":20}"), Reply("g_rolldices", "{\"players\":[{\"userId\":\"bob\",\"seatNo\":1,\"handType\":2,"
                     + "\"dices\":[6,6,3,2,0]},{\"userId\":\"alice\",\"seatNo\":2,\"handType\":4,\"dices\":[4,4,4,1,5]}]}"), "wait 2",
                 "print " + Game + "players/2/panPoint", Reply("g_rerollround", "{\"timer\":15}"), "toggle " + Game + "panCardView/toggles/3 on",
@@ -47,6 +48,8 @@ namespace Program.Tests
                 "wait 1", "print " + Game + "players/1", "print " + Game + "players/2/txtWin", Reply("g_finishgame", "{}"), Reply("g_clear", "{}")).Output;
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2}", o);
             Assert.Contains("totalpotChipStack: 4,000", o);
+            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.DoesNotContain("g_standup", o);
             Assert.Contains("panPoint: 4", o);
             Assert.Contains(">> sfs2x ext g_reroll {\"isReroll\":true,\"rerollIndexes\":[3,4]}", o);
             Assert.Contains("panPoint: 6", o);

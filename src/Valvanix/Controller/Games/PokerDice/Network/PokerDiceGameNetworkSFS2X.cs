@@ -822,6 +822,7 @@ namespace Valvanix.Controller.Games.PokerDice.Network
                 int betAmount = obj.GetUnstableNumberInt32("betAmount");
 
                 Controller.Bet(userId, seatNo, betAmount);
+                Controller.UpdateUserPlaying(userId, true);
                 DWSoundLoader.PlaySound("chips_winner");
 
                 Controller.AddLog(string.Format("{0} {1} {2}", Controller.GetColorName(userId), DWLocalizationManager.GetString("LOG_BET"), betAmount));
