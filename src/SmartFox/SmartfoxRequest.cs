@@ -1,20 +1,11 @@
-// Own SmartFox requests: ISmartfoxRequest, the 2X extension request (SmartFox2XRequest), the 1X one (SmartFox1XRequest) and the older SmartFoxRequest helper.
+// Own SmartFox requests: ISmartfoxRequest, the 2X extension request (SmartFox2XRequest) and the 1X one (SmartFox1XRequest).
 using System.Collections;
 using Sfs2X.Entities.Data;
-using SmartFox.V2X;
 
 namespace SmartFox
 {
     public interface ISmartfoxRequest
     {
-    }
-
-    public static class SmartFoxRequest
-    {
-        public static ISmartfoxRequest GetExtensionResponse(string extension, string cmd, ISFSObject data)
-        {
-            return SmartFox2XRequest.Create(cmd, data);
-        }
     }
 }
 
