@@ -80,6 +80,7 @@ namespace Program.Tests
         {
             string output = Run(new[]
             {
+                "http /cek_balance.php {'data':{'balance':500000,'userOnline':12,'jackpot':2500000,'tcoin':0}}",
                 "http /lobby/table.php {'errCode':0,'message':'','tables':[{'roomId':5,'roomName':'Keliling Emas','maxPlayer':8,'totalPlayer':2,"
                     + "'minBuy':1000,'maxBuy':50000,'minBet':500,'server':'ck.example:9933','zone':'Keliling','version':'SFS2X'}]}",
                 "http /check_activeplayer.php {'active':1,'errCode':0,'message':''}",
