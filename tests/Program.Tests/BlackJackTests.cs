@@ -164,9 +164,11 @@ namespace Program.Tests
         [Fact]
         public void GameLogAndHistoryKeepTheRound()
         {
-            Script run = Deal(6, "[0,0,18,10,11,16]", "[9,52]", "[4,18]", "[48,31]", "server end_game {}", "wait 1",
+            Script run = Deal(6, "[0,0,18,10,11,16]", "[9,52]", "[4,18]", "[48,31]", "server win {'chair_no':5,'player_turn':5,'total_win':10000,'fee':500,'coin':209500,'coin_dealer':0}",
+                "server win {'chair_no':6,'player_turn':6,'total_win':-10000,'fee':0,'coin':90000,'coin_dealer':0}",
+                "server win {'chair_no':3,'player_turn':3,'total_win':10000,'fee':500,'coin':309500,'coin_dealer':0}", "server end_game {}", "wait 1",
                 "click " + Game + "m_gameUI/SideBtn/btnHistory", "print " + Game + "m_historyView/m_content", "print " + Game + "m_gameLogs");
-            Has(run, "m_content\n  m_capturePrefab(Clone)", "alice</color>: P_BET 10,000", "carol</color>: P_BET 10,000");
+            Assert.Matches("bob</color>: LOG_SIT\n[^\n]*carol</color>: LOG_SIT\n", Has(run, "m_content\n  m_capturePrefab(Clone)", "alice</color>: P_BET 10,000", "carol</color>: P_BET 10,000"));
         }
 
         [Fact]

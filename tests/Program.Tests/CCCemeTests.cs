@@ -114,14 +114,14 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ChatIsSentAndShownAndTheHistoryOpens()
+        public void ChatIsSentAndShownAndTheHistoryKeepsTheRound()
         {
             string output = Run(Sit1X, new[]
             {
-                "type scene_ceme/GameAction/Actions/Chat/m_chatInput good-luck", "wait 1", Seats + "1/bubbleChat",
-                "notify menu_History@click", "print scene_ceme/GameUI/spHandHistoryDialog/m_dialogView"
+                "type scene_ceme/GameAction/Actions/Chat/m_chatInput good-luck", "wait 1", Seats + "1/bubbleChat", "server winCondition {}", "wait 3",
+                "notify menu_History@click", "print scene_ceme/GameUI/spHandHistoryDialog/m_dialogView", "print scene_ceme/GameUI/spHandHistoryDialog/m_content"
             });
-            Has(output, ">> sfs1x pub good-luck", "lbMessage: good-luck", "m_dialogView\n");
+            Has(output, ">> sfs1x pub good-luck", "lbMessage: good-luck", "m_dialogView\nm_content\n  m_capturePrefab(Clone)");
         }
 
         [Fact]

@@ -62,7 +62,8 @@ namespace Program.Tests
                 "await buyJackpot", "print scene_ceme_keliling/GameUI/lbBuyJackpot", "print scene_ceme_keliling/GameAction/ObjMyCard",
                 "notify opencard@click", "await showCard", "server showCard {'idPlayer':1,'card1':3,'card2':6,'cak':9}",
                 "server winCondition {}", "server winningPlayer {'idPlayer':1,'winnerAward':9500}", "server winningBandar {'idPlayer':2,'winnerAward':5000}",
-                "server chipBandar {'playerCash':[209500,145000,0,995500,0,0,0,0]}", "wait 1", Seat + "1", Seat + "2/totalPoint", Seat + "0/totalPoint"
+                "server chipBandar {'playerCash':[209500,145000,0,995500,0,0,0,0]}", "wait 3", Seat + "1", Seat + "2/totalPoint", Seat + "0/totalPoint",
+                "notify history@click", "print scene_ceme_keliling/GameUI/spHandHistoryDialog/m_content"
             });
             Sent(output, "sfs1x ext setCash", "'cash':200000", "'seat':1");
             Sent(output, "sfs1x ext placeTheBet", "'bet':10000", "'seat':1");
@@ -73,6 +74,7 @@ namespace Program.Tests
             Assert.Contains("lbBalance: 209,500", output);
             Assert.Contains("lbCemeWin: 9,500", output);
             Assert.Contains("totalPoint\n  lbResult: 5\ntotalPoint\n  lbResult: 8", output);
+            Assert.Contains("m_content\n  m_capturePrefab(Clone)", output);
         }
 
         [Fact]

@@ -73,10 +73,11 @@ namespace Program.Tests
                 "server g_dealtcard {'errorCode':0,'data':{'userId':'bob','seatNo':1,'cardCode':100005}}",
                 "server g_showdown {'errorCode':0,'data':[{'seatNo':3,'userId':'alice','balance':228000,'winLose':20000,'outCome':1}]}",
                 "server g_finished {'errorCode':0,'data':{}}", "wait 1", "print " + Alice, "print " + Game + "lbBalance", "server g_clear {'errorCode':0,'data':{}}",
-                "print " + Alice + "/Card1"
+                "print " + Alice + "/Card1", "notify menu_History@click", "print " + Game + "HistoryDialog/m_content"
             });
             Has(o, ">> sfs2x ext g_bet {'betAmount':10000,'tieBetAmount':2000}", "PlayerAction\n", ">> sfs2x ext g_act {'act':'hit'}",
-                "  Card2\n  winner\n    ChipsWin\n      lbWin: 20,000", "  winTieBet\n    ChipsWin\n      lbWin: 20,000", "lbBalance: 228,000", "Card1 (inactive)");
+                "  Card2\n  winner\n    ChipsWin\n      lbWin: 20,000", "  winTieBet\n    ChipsWin\n      lbWin: 20,000", "lbBalance: 228,000", "Card1 (inactive)",
+                "m_content\n  m_capturePrefab(Clone)");
         }
 
         [Fact]

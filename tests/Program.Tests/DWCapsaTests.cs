@@ -93,12 +93,13 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void HistoryDialogOpens()
+        public void HistoryDialogOpensWithTheRoundPlayed()
         {
-            string o = Sit().Do("print " + Game + "m_historyDialogView/m_dialogView", "notify menu_History@click",
-                "print " + Game + "m_historyDialogView/m_dialogView").Output;
+            string o = Sit().Do("print " + Game + "m_historyDialogView/m_dialogView", Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"),
+                Reply("g_showdown", "{\"winners\":[],\"losers\":[{\"userId\":\"alice\",\"seatNo\":2,\"loseAmount\":1000}]}"), "wait 1",
+                "notify menu_History@click", "print " + Game + "m_historyDialogView/m_dialogView", "print " + Game + "m_historyDialogView/m_content").Output;
             Assert.Contains("m_dialogView (inactive)", o);
-            Assert.EndsWith("m_dialogView", o.TrimEnd());
+            Assert.Contains("m_dialogView\nm_content\n  m_capturePrefab(Clone)", o);
         }
 
         [Fact]

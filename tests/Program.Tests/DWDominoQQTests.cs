@@ -55,7 +55,8 @@ namespace Program.Tests
                 Reply("g_handvalue", "{\"handType\":9,\"handResult\":[300002,100005,600004,400004]}"), "print " + Game + "m_cardRankProgress",
                 Reply("g_showdown", "{\"potId\":1,\"potAmount\":5000,\"winners\":[{\"seatNo\":2,\"user\":\"alice\",\"winAmount\":4750,\"feeAmount\":250,"
                     + "\"handType\":9,\"handResult\":[300002,100005,600004,400004]}],\"losers\":[{\"seatNo\":1,\"user\":\"bob\",\"handResult\":[200001,200002,100003,300003]}]}"),
-                "wait 2", "print " + Game + "Players/1", "print " + Game + "Players/0/m_handCardValue");
+                "wait 2", "print " + Game + "Players/1", "print " + Game + "Players/0/m_handCardValue", Reply("g_finishgame", "{}"), "wait 1",
+                "notify menu_History@click", "print " + Game + "m_historyDialogView/m_content");
             string o = run.Output;
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2,\"buyIn\":30000}", o);
             Assert.Contains("m_bigCardPos\n  0\n  1\n  2\n  3 (inactive)", o);
@@ -69,6 +70,7 @@ namespace Program.Tests
             Assert.Contains("m_lbChipWins:  + 4,750<color=#FBFD43FF>(250)</color>", o);
             Assert.Contains("m_handCardValue\n    0: 1\n    1: 8", o);
             Assert.Contains("m_handCardValue\n  0: 7\n  1: 0", o);
+            Assert.Contains("m_content\n  m_capturePrefab(Clone)", o);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace CodeLib.Controller.Games.CK.View
 			if (m_content == null) return;
 			if (!(m_capturePictureMax > 0)) return;
 
-			int childCount = m_content.childCount;
+			int childCount = System.Array.FindAll(captureImages, p => p != null).Length; // the captures made, as the content holds in a scene
 			Transform _captureNode = null;
 			DWPictureView _captureView = null;
 
@@ -170,7 +170,7 @@ namespace CodeLib.Controller.Games.CK.View
 		{
 			if (m_content == null || m_captureView == null) return;
 
-			int childCount = m_content.childCount;
+			int childCount = System.Array.FindAll(captureImages, p => p != null).Length; // the captures made, as the content holds in a scene
 			if (childCount > 0)
 			{
 				DWPictureView p = captureImages[0];
@@ -187,7 +187,7 @@ namespace CodeLib.Controller.Games.CK.View
 		{
 			if (m_content == null || m_captureView == null) return;
 
-			int childCount = m_content.childCount;
+			int childCount = System.Array.FindAll(captureImages, p => p != null).Length; // the captures made, as the content holds in a scene
 			if (childCount > 0)
 			{
 				DWPictureView p = captureImages[childCount - 1];
