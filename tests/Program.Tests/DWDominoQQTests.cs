@@ -136,10 +136,11 @@ namespace Program.Tests
         {
             string o = Deal(Sit()).Do("notify menu_ExitToLobby@click", "notify action.Fold@click", "await g_act",
                 Reply("g_act", "{\"seatNo\":2,\"amount\":0,\"actName\":\"FOLD\"}"), "notify menu_StandUp@click", "await g_standup",
-                Reply("g_standup", "{\"seatNo\":2,\"user\":\"alice\"}"), "print " + Game + "Seats/1", "notify menu_ExitToLobby@click", "wait 2").Output;
+                Reply("g_standup", "{\"seatNo\":2,\"user\":\"alice\"}"), "print " + Game + "Seats/1", "print " + Game + "m_balance", "notify menu_ExitToLobby@click", "wait 2").Output;
             Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"f\"}", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
+            Assert.Contains("m_balance: 200,000", o);
             Assert.Contains("-- sfs2x leave room 21 Room21", o);
             Assert.Contains("-- scene loaded scene_lobby", o);
         }

@@ -345,8 +345,6 @@ namespace CodeLib.Controller.Games.DominoQQ
                 UIManage.IsLoadingModelVisible = false;
                 View.IsBuyJackpot = false;
                 CancelRequestQuickBuyIn();
-                Model.balance += seat.chips;
-                View.UpdateBalance(Model.balance);
                 IsGameRunning = false;
             }
             EmptySeat(seat);
