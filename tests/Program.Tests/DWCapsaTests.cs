@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -105,10 +106,12 @@ namespace Program.Tests
         [Fact]
         public void StandUpIsRefusedInAHandThenSentAndLeavingGoesBackToTheLobby()
         {
-            string o = Sit().Do(Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"), Reply("g_dealcards", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2}]}"),
+            string o = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "m_cashDialogView/m_coinButtons/2",
+                "click " + Game + "m_cashDialogView/m_confirmBet", "await g_bet", Reply("g_bet", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":10000}"), "notify menu_StandUp@click",
+                Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"), Reply("g_dealcards", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2}]}"),
                 "notify menu_StandUp@click", Reply("g_clear", "{}"), "notify menu_StandUp@click", "await g_standup",
                 Reply("g_standup", "{\"userId\":\"alice\",\"seatNo\":2}"), "print " + Game + "Players/1/m_lbUserId", "notify menu_ExitToLobby@click", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Equal(2, o.Split('\n').Count(l => l == "-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY"));
             Assert.Single(o.Split('\n'), l => l.StartsWith(">> sfs2x ext g_standup"));
             Assert.Contains("m_lbUserId\n", o.Replace("\r", ""));
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf("g_standup")));

@@ -221,7 +221,7 @@ namespace CodeLib.Controller.Games.Capsa
         private bool IsMeInHand()
         {
             DWCapsaSeatModel me = Me;
-            return IsGameRunning && me != null && (me.callChips > 0 || me.status == DWCapsaSeatModel.StatusEnum.Playing || me.status == DWCapsaSeatModel.StatusEnum.Ready);
+            return me != null && (me.callChips > 0 || me.status == DWCapsaSeatModel.StatusEnum.Playing || me.status == DWCapsaSeatModel.StatusEnum.Ready);
         }
 
         public void ClearSeats()
