@@ -77,6 +77,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void A2XTableWithNoZoneGoesToTheNewCapsa()
+        {
+            string o = new Script().Do("scene scene_lobby 6 alice", "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":15,"
+                    + "\"roomName\":\"Capsa Ruby\",\"maxPlayer\":4,\"totalPlayer\":1,\"server\":\"127.0.0.1:9933\",\"version\":\"SFS2X\"}]}",
+                "notify lobby.roomtype@change", "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}",
+                "notify lobby.roomlist@select 0 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "wait 1").Output;
+            Assert.Contains("-- scene loaded scene_capsa_new", o);
+            Assert.DoesNotContain("-- scene loaded scene_capsa\n", o);
+        }
+
+        [Fact]
         public void TakenSeatIsRefusedWithoutARequest()
         {
             string o = Join().Do("notify seat@click 1").Output;

@@ -66,7 +66,7 @@ namespace Valvanix.Controller.Games.Capsa.Network
         {
             if (model == null)
                 return false;
-            return model.ConnectionInfo.Zone == zoneName;
+            return model.ConnectionInfo.Zone != "capsa";
         }
 
         public override IEnumerator SuperJoinYield(

@@ -66,7 +66,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
         public override bool IsValidTable(DWListTableResponse.DWTableInfo model)
         {
-            return model != null && model.ConnectionInfo.Zone == zoneName;
+            return model != null && model.ConnectionInfo.Zone != "ceme";
         }
         
         public override IEnumerator SuperJoinYield(string host, int? port, string zone, string userName,

@@ -59,7 +59,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
 
         public override bool IsValidTable(DWListTableResponse.DWTableInfo model)
         {
-            return model != null && model is DWListTableResponse.DWCKTableInfo;
+            return model != null && model is DWListTableResponse.DWCKTableInfo && model.ConnectionInfo.Zone != "keliling";
         }
 
         public override IEnumerator SuperJoinYield(string host, int? port, string zone, string userName, string token, int tableId)
