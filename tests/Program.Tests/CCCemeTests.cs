@@ -69,7 +69,7 @@ namespace Program.Tests
             Has(output, "-- sfs2x login alice zone ceme", "-- scene loaded scene_ceme", ">> sfs2x ext g_getinfo {}", "roomTitle: BANDAR VIP 1",
                 ">> sfs2x ext g_sit {'seatNo':2}", ">> sfs2x ext g_bet {'bet_amount':15000}", ">> sfs2x ext g_buyjackpot {'isBuy':true,'amount':5000}",
                 "lbBuyJackpot: Buy Jackpot: 5,000", ">> sfs2x ext g_opencard {}", "lbResult: 6",
-                "lbCemeWin: 5,000", "lbCemeWin: 15,000", "lbResult: 1", "lbBalance: 515,000");
+                "lbCemeWin: -10,000", "lbCemeWin: 15,000", "lbResult: 1", "lbBalance: 515,000");
         }
 
         [Fact]

@@ -542,8 +542,10 @@ namespace CodeLib.Controller.Games.Ceme
             View.Players[Model.SEAT_NO_DEALER].ShowObjWinner(true, dealerWin);
         }
 
+        // 2X gives the dealer's total for the round: the dealer shows that total.
         public void OnIsDealerWinWithTotalAmount(int seatNo, double amount)
         {
+            dealerWin = 0;
             OnIsDealerWin(seatNo, amount);
         }
 
