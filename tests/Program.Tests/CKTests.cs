@@ -84,13 +84,14 @@ namespace Program.Tests
             {
                 "http /cek_balance.php {'data':{'balance':500000,'userOnline':12,'jackpot':2500000,'tcoin':0}}",
                 "http /lobby/table.php {'errCode':0,'message':'','tables':[{'roomId':5,'roomName':'Keliling Emas','maxPlayer':8,'totalPlayer':2,"
-                    + "'minBuy':1000,'maxBuy':50000,'minBet':500,'server':'ck.example:9933','zone':'Keliling','version':'SFS2X'}]}",
+                    + "'minBuy':1000,'maxBuy':50000,'minBet':500,'server':'ck.example:9933','zone':'keliling','version':'SFS2X'}]}",
                 "http /check_activeplayer.php {'active':1,'errCode':0,'message':''}",
                 "scene scene_lobby 4 alice", "notify lobby.roomtype@change", "notify lobby.roomlist@select 0 0", "await joinRoomByTableId",
-                "server joinRoomByTableId {'errorCode':0}", "await g_getinfo", "scene scene_ceme_keliling", "await g_getinfo",
+                "server joinRoomByTableId {'errorCode':0}", "await g_getinfo",
                 "server g_getinfo {'errorCode':0,'data':{'tableName':'Keliling Emas','minBuy':1000,'maxBuy':50000,'minBet':500,'gameNo':301,'maxPlayer':8,"
                     + "'dealer':0,'players':[{'userId':'bob','seatNo':0,'buyIn':800000},{'userId':'carol','seatNo':2,'buyIn':200000}],"
                     + "'jackpotPrizeList':{'prize1':100,'prize2':500,'prize3':1000},'jackpotPayout':{'jpPureSmall':50,'jpPureLarge':100,'jpDouble':200,'jpSixValvanix':500}}}",
+                "server g_chat {'errorCode':0,'data':{'userId':'carol','seatNo':2,'message':'hi all'}}", Seat + "2/bubbleChat",
                 "notify seat@click 1", "click scene_ceme_keliling/GameUI/BuyInDialog/btnOk", "await g_sit",
                 "server g_sit {'errorCode':0,'data':{'userId':'alice','seatNo':1,'buyIn':50000}}",
                 "toggle scene_ceme_keliling/GameAction/BuyJackpotOption/BG/jp2 on", "notify jackpot@change", "await g_buyjackpot",
@@ -105,6 +106,7 @@ namespace Program.Tests
                 "wait 1", Seat + "1/lbBalance", Seat + "0/lbBalance", Seat + "0/totalPoint"
             });
             Assert.Contains("-- scene loaded scene_ceme_keliling\n", output);
+            Assert.Contains("bubbleChat\n  lbMessage: hi all", output);
             Sent(output, "sfs2x ext g_sit", "'seatNo':1");
             Sent(output, "sfs2x ext g_buyjackpot", "'isBuy':true", "'amount':500");
             Sent(output, "sfs2x ext g_bet", "'bet_amount':5000");

@@ -705,6 +705,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
                 string userId = sfodata.GetUtfString("userId");
                 string nick = sfodata.GetUtfString("nickName");
                 string message = sfodata.GetUtfString("message");
+                Controller.ShowChatMessage(Controller.GetSeatNoByUserId(userId), message);
             }
         }
 
