@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -76,6 +77,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void A2XTableWithNoZoneGoesToTheNewCapsa()
+        {
+            string o = new Script().Do("scene scene_lobby 6 alice", "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":15,"
+                    + "\"roomName\":\"Capsa Ruby\",\"maxPlayer\":4,\"totalPlayer\":1,\"server\":\"127.0.0.1:9933\",\"version\":\"SFS2X\"}]}",
+                "notify lobby.roomtype@change", "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}",
+                "notify lobby.roomlist@select 0 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "wait 1").Output;
+            Assert.Contains("-- scene loaded scene_capsa_new", o);
+            Assert.DoesNotContain("-- scene loaded scene_capsa\n", o);
+        }
+
+        [Fact]
         public void TakenSeatIsRefusedWithoutARequest()
         {
             string o = Join().Do("notify seat@click 1").Output;
@@ -93,21 +105,24 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void HistoryDialogOpens()
+        public void HistoryDialogOpensWithTheRoundPlayed()
         {
-            string o = Sit().Do("print " + Game + "m_historyDialogView/m_dialogView", "notify menu_History@click",
-                "print " + Game + "m_historyDialogView/m_dialogView").Output;
+            string o = Sit().Do("print " + Game + "m_historyDialogView/m_dialogView", Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"),
+                Reply("g_showdown", "{\"winners\":[],\"losers\":[{\"userId\":\"alice\",\"seatNo\":2,\"loseAmount\":1000}]}"), "wait 1",
+                "notify menu_History@click", "print " + Game + "m_historyDialogView/m_dialogView", "print " + Game + "m_historyDialogView/m_content").Output;
             Assert.Contains("m_dialogView (inactive)", o);
-            Assert.EndsWith("m_dialogView", o.TrimEnd());
+            Assert.Contains("m_dialogView\nm_content\n  m_capturePrefab(Clone)", o);
         }
 
         [Fact]
         public void StandUpIsRefusedInAHandThenSentAndLeavingGoesBackToTheLobby()
         {
-            string o = Sit().Do(Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"), Reply("g_dealcards", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2}]}"),
+            string o = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "m_cashDialogView/m_coinButtons/2",
+                "click " + Game + "m_cashDialogView/m_confirmBet", "await g_bet", Reply("g_bet", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":10000}"), "notify menu_StandUp@click",
+                Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"), Reply("g_dealcards", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2}]}"),
                 "notify menu_StandUp@click", Reply("g_clear", "{}"), "notify menu_StandUp@click", "await g_standup",
                 Reply("g_standup", "{\"userId\":\"alice\",\"seatNo\":2}"), "print " + Game + "Players/1/m_lbUserId", "notify menu_ExitToLobby@click", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Equal(2, o.Split('\n').Count(l => l == "-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY"));
             Assert.Single(o.Split('\n'), l => l.StartsWith(">> sfs2x ext g_standup"));
             Assert.Contains("m_lbUserId\n", o.Replace("\r", ""));
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf("g_standup")));
