@@ -35,7 +35,6 @@ namespace Valvanix
         public string UserId { get; set; }
         public string Cookie { get; set; }
         public string WebTokenId { get; set; }
-        public string RoomPassword { get; set; }
         public int LobbyGameId { get; set; }
         public string LobbyType { get; set; }
         public int UserOnline { get; set; }
@@ -55,6 +54,13 @@ namespace Valvanix
         {
             get { return Cookie; }
             set { Cookie = value; }
+        }
+
+        // The password of a locked table is the one the lobby keeps with the table being joined.
+        public string RoomPassword
+        {
+            get { return Table.TablePassword; }
+            set { Table.TablePassword = value; }
         }
 
         // The user's balance is the one the last currency check gave; games update it as they play.

@@ -12,6 +12,8 @@ namespace Program.Tests
             + "{\"roomId\":12,\"roomName\":\"Capsa Full\",\"maxPlayer\":4,\"totalPlayer\":4,\"minBuy\":20000,\"maxBuy\":200000,\"dealer\":2000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
             + "{\"roomId\":13,\"roomName\":\"Capsa Rich\",\"maxPlayer\":4,\"totalPlayer\":2,\"limitBuyIn\":900000,\"minBuy\":50000,\"maxBuy\":900000,\"dealer\":5000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
             + "{\"roomId\":14,\"roomName\":\"Capsa Locked\",\"maxPlayer\":4,\"totalPlayer\":0,\"password\":true,\"minBuy\":10000,\"maxBuy\":100000,\"dealer\":1000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"}]}";
+        private const string RazzLocked = "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":64,\"roomName\":\"Razz Locked\",\"maxPlayer\":5,"
+            + "\"totalPlayer\":1,\"password\":true,\"minBuy\":1000,\"maxBuy\":20000,\"smallBlind\":50,\"bigBlind\":100,\"ante\":10,\"server\":\"127.0.0.1:9933\",\"zone\":\"razz\",\"version\":\"SFS2X\"}]}";
 
         private static Script Lobby(int gameId, params string[] answers)
         {
@@ -88,10 +90,10 @@ namespace Program.Tests
                 .Do("notify lobby.roomlist@select row 0", "wait 1");
             Assert.Contains("-- dialog MessageDialog: Error | Not enough chips, minimum buy-in:900000", run.Output);
             Assert.DoesNotContain("joinRoomByTableId", run.Output);
-            run.Do(Only("Locked")).Do("notify lobby.roomlist@select row 0", "wait 1",
+            string output = Lobby(19, RazzLocked).Do("notify lobby.roomtype@change", "wait 1").Do(Only("Locked")).Do("notify lobby.roomlist@select row 0", "wait 1",
                 "type scene_lobby/dialogPrivateTable/tablePrivateView/inputPassword s3cret",
-                "click scene_lobby/dialogPrivateTable/tablePrivateView/btnSubmit", "await joinRoomByTableId");
-            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":14}", run.Output);
+                "click scene_lobby/dialogPrivateTable/tablePrivateView/btnSubmit", "await joinRoomByTableId").Output;
+            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":64,\"pw\":\"s3cret\"}", output);
         }
 
         [Fact]
