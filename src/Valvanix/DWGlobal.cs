@@ -77,7 +77,9 @@ namespace Valvanix
             AutoRefreshUserBalance = true;
             TimerRefreshUserBalance = 30f;
             MaxRequestTime = 10f;
-            ApplicationInfo = new AppInfo { TutorialLink = string.Empty, LoginWebViewURL = string.Empty, RequestTokenURL = string.Empty };
+            // The login (not in this code) gives these links; here the settings do.
+            ApplicationInfo = new AppInfo { TutorialLink = ValvanixAPI.ReadSetting("tutorial_link"), LoginWebViewURL = ValvanixAPI.ReadSetting("login_webview_url"),
+                RequestTokenURL = ValvanixAPI.ReadSetting("request_token_url") };
         }
 
         public string GetLoginWebViewURL()

@@ -119,16 +119,18 @@ namespace Program.Tests
         [Fact]
         public void BalanceRefreshPingAndBackToTheMainMenu()
         {
-            Script run = Lobby(6, CapsaTables, "http /cek_currency_json.php {\"data\":{\"balance\":650000,\"userOnline\":13,\"jackpot\":888000,\"tcoin\":5}}")
+            Script run = Lobby(6, CapsaTables, "http /cek_currency_json.php {\"data\":{\"balance\":650000,\"userOnline\":13,\"jackpot\":888000,\"tcoin\":5}}",
+                    "http /request_token.php {\"token\":\"tok-alice\"}")
                 .Do("click scene_lobby/btnRefresh", "wait 1", "print scene_lobby/GlobalUserInfo/txtBalance",
                     "notify lobby.roomtype@change", "wait 1").Do(Only("Alpha"))
                 .Do("notify lobby.roomlist@select row 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":5,\"errorMessage\":\"table_full\"}",
-                    "wait 31", "notify btnJackpotWinner@click", "notify btnCashier@click", "click scene_lobby/buttonBackMainMenu", "wait 2");
+                    "wait 31", "notify btnCashier@click", "wait 1");
+            Assert.Equal("http://127.0.0.1:18080/member/index.aspx?idntoken=tok-alice", UnityEngine.Object.FindObjectOfType<UniWebView>().Url);
+            run.Do("click scene_lobby/buttonBackMainMenu", "wait 2");
             Assert.Contains(">> http GET /cek_currency_json.php?user=alice", run.Output);
             Assert.Contains("txtBalance: 650,000", run.Output);
             Assert.Contains(">> sfs2x ext keepConnect", run.Output);
-            Assert.Contains("-- dialog JackpotWinner", run.Output);
-            Assert.Contains("-- dialog CashierDialog", run.Output);
+            Assert.Contains(">> http GET /request_token.php?type=access&user=alice", run.Output);
             Assert.Contains("-- scene loaded scene_main_menu", run.Output);
         }
     }

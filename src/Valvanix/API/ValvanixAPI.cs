@@ -35,7 +35,7 @@ namespace Valvanix.API
             }
         }
 
-        private static string ReadSetting(string key)
+        public static string ReadSetting(string key)
         {
             string path = Path.Combine(AppContext.BaseDirectory, SETTINGS_FILE);
             foreach (string line in File.ReadAllLines(path))
