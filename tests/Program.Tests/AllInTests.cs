@@ -59,11 +59,11 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_play {}", output);
             Assert.Contains("m_holeCard\n  0\n  1\n  2 (inactive)", output);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"call\",\"amount\":400}", output);
-            Assert.Contains("spButtonTitle: ALL_IN", output);
+            Assert.Contains("spButtonTitle: ALL-IN", output);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"allin\"}", output);
             Assert.Contains("CommunityCards\n  0\n  1\n  2\n  3\n  4\n  5 (inactive)", output);
             Assert.Contains("m_lbChips: 38,000", output);
-            Assert.Contains("m_winnerCardRank: flush", output);
+            Assert.Contains("m_winnerCardRank: Flush", output);
         }
 
         [Fact]
@@ -73,7 +73,7 @@ namespace Program.Tests
                 Reply("g_buyjackpotsuccess", "{\"amount\":1000}"), "print " + Game + "m_jackPotMoney",
                 Reply("g_winjackpot", "{\"user\":\"alice\",\"jackpot\":1000}"), "print " + Game + "m_jackPotWinView").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":1000}", output);
-            Assert.Contains("m_jackPotMoney: P_BUY_JACKPOT: 1,000", output);
+            Assert.Contains("m_jackPotMoney: Jackpot: 1,000", output);
             Assert.Contains("m_userWinInfo: ALICE", output);
         }
 
@@ -110,9 +110,9 @@ namespace Program.Tests
             string output = Sit().Do(Reply("g_startgame", "{\"gameNo\":701,\"userIds\":[\"bob\",\"alice\"]}"), "notify menu_ExitToLobby@click",
                 Reply("g_showdown", "{\"potId\":1,\"potAmount\":800,\"winners\":[{\"seatNo\":1,\"winAmount\":800}],\"losers\":[]}"), "wait 2",
                 "notify menu_ExitToLobby@click", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains(">> sfs2x ext g_standup {}", output);
-            Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("STAND_UP_PLAYING_NOTIFY")));
+            Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("You cannot leave during a game.")));
         }
 
         [Fact]

@@ -91,7 +91,7 @@ namespace Program.Tests
         public void StandEndsTheHand()
         {
             Script run = Deal("notify action.Stand@click", "await cmd_stand", "server stand {'chair_no':5,'player_turn':6}", "print " + Game + "m_gameLogs");
-            Has(run, ">> sfs2x ext cmd_stand {'sessid':'session-alice','chair_no':5}", "alice</color>: P_STANDX");
+            Has(run, ">> sfs2x ext cmd_stand {'sessid':'session-alice','chair_no':5}", "alice</color>: Stand");
         }
 
         [Fact]
@@ -109,14 +109,14 @@ namespace Program.Tests
                 "server split {'chair_no':5,'card':20,'split_card':33,'hand_value':8,'split_value':8,'coin':180000}", "wait 1",
                 "print " + Game + "Players/2/m_cardResult", "print " + Game + "Players/2/m_cardSplitResult", "print " + Game + "m_gameLogs");
             Has(run, ">> sfs2x ext cmd_split {'sessid':'session-alice','chair_no':5}", "m_cardResult\n  lbResult: 8", "m_cardSplitResult\n  lbResult: 8",
-                "alice</color>: P_SPLITX");
+                "alice</color>: Split");
         }
 
         [Fact]
         public void SurrenderGivesUpTheHand()
         {
             Script run = Deal("notify action.Surrender@click", "await cmd_surrender", "server surrender {'chair_no':5,'player_turn':6}", "print " + Game + "m_gameLogs");
-            Has(run, ">> sfs2x ext cmd_surrender {'sessid':'session-alice','chair_no':5}", "alice</color>: P_SURRENDERX");
+            Has(run, ">> sfs2x ext cmd_surrender {'sessid':'session-alice','chair_no':5}", "alice</color>: Surrender");
         }
 
         [Fact]
@@ -127,7 +127,7 @@ namespace Program.Tests
                 "server open_card {'card':48,'hand_value':21}", "wait 1", "server win_insurance {'chair_no':5,'player_turn':5,'total_win':10000,'fee':0,'coin':195000,'coin_dealer':0}",
                 "wait 1", "print " + Game + "Players/2/BLInsuranceStack/blWinner", "print " + Game + "m_gameLogs");
             Has(run, ">> sfs2x ext cmd_insurance {'sessid':'session-alice','chair_no':5}", "m_insuranceStack: 5,000", "blWinChipsValue: 10,000",
-                "bob</color>: P_BLACKJACK", "alice</color>: P_INSURANCEX: LOG_WIN 10,000");
+                "bob</color>: Blackjack", "alice</color>: Insurance: wins 10,000");
         }
 
         [Fact]
@@ -141,8 +141,8 @@ namespace Program.Tests
                 "server win {'chair_no':3,'player_turn':3,'total_win':0,'fee':0,'coin':300000,'coin_dealer':0}",
                 "server win {'chair_no':4,'player_turn':4,'total_win':-5000,'fee':0,'coin':0,'coin_dealer':1995000}", "wait 1",
                 "print " + Game + "Players/2/m_loseObj", "print " + Game + "Players/1/m_lbChipWins", "print " + Game + "m_gameLogs");
-            Has(run, "carol</color>: P_BLACKJACK", "alice</color>: P_BUSTED", "blLoseChipsValue: 10,000", "m_lbChipWins: 15,000<color=#ffec17>(750)</color>",
-                "dave</color>: LOG_PUSH", "bob</color>: LOG_LOSE 5,000");
+            Has(run, "carol</color>: Blackjack", "alice</color>: Busted", "blLoseChipsValue: 10,000", "m_lbChipWins: 15,000<color=#ffec17>(750)</color>",
+                "dave</color>: Push", "bob</color>: loses 5,000");
         }
 
         [Fact]
@@ -166,7 +166,7 @@ namespace Program.Tests
         {
             Script run = Deal(6, "[0,0,18,10,11,16]", "[9,52]", "[4,18]", "[48,31]", "server end_game {}", "wait 1",
                 "click " + Game + "m_gameUI/SideBtn/btnHistory", "print " + Game + "m_historyView/m_content", "print " + Game + "m_gameLogs");
-            Has(run, "m_content\n  m_capturePrefab(Clone)", "alice</color>: P_BET 10,000", "carol</color>: P_BET 10,000");
+            Has(run, "m_content\n  m_capturePrefab(Clone)", "alice</color>: Bet 10,000", "carol</color>: Bet 10,000");
         }
 
         [Fact]
@@ -174,7 +174,7 @@ namespace Program.Tests
         {
             Script run = Sit("click " + Game + "m_buttonStandUp", "await cmd_standup", "server standup {'chair_no':5,'user':'alice'}",
                 "print " + Game + "Seats/2", "print " + Game + "m_gameLogs");
-            Has(run, ">> sfs2x ext cmd_standup {'sessid':'session-alice'}", "\n2\nm_gameLogs", "alice</color>: LOG_STAND");
+            Has(run, ">> sfs2x ext cmd_standup {'sessid':'session-alice'}", "\n2\nm_gameLogs", "alice</color>: stands up");
         }
 
         [Fact]

@@ -101,8 +101,8 @@ namespace Program.Tests
                 "notify seat@click 4", "notify seat@click 3", "await g_sit", "server g_sit {'errorCode':501,'errorMessage':'taken','data':{}}",
                 "notify seat@click 5", "await g_sit", "server g_sit {'errorCode':502,'errorMessage':'same table','data':{}}"
             });
-            Assert.Equal(2, output.Split('\n').Count(l => l == "-- dialog MessageDialog:  | SIT_TAKEN_EXCEPTION"));
-            Has(output, ">> sfs2x ext g_sit {'seatNo':3}", "-- dialog MessageDialog:  | SIT_SAME_TABLE_EXCEPTION");
+            Assert.Equal(2, output.Split('\n').Count(l => l == "-- dialog MessageDialog:  | This seat is taken."));
+            Has(output, ">> sfs2x ext g_sit {'seatNo':3}", "-- dialog MessageDialog:  | You are already seated at this table.");
             Assert.DoesNotContain(">> sfs2x ext g_sit {\"seatNo\":4}", output);
         }
 

@@ -66,16 +66,16 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2}", o);
             Assert.Contains(">> sfs2x ext g_bet {\"betAmount\":20000}", o);
             Assert.Contains(">> sfs2x ext g_asksidebet {\"askUserId\":\"alice\",\"answerUserId\":\"carol\"}", o);
-            Assert.Contains("txtStatus: PENDING", o);
-            Assert.Contains("txtStatus: ACCEPTED", o);
+            Assert.Contains("txtStatus: Pending", o);
+            Assert.Contains("txtStatus: Accepted", o);
             Assert.Contains(">> sfs2x ext g_preapplycards {\"cards\":[200009,300009,400009,100014,100013,100012,100011,100010,100002,200003,400007,200005,300005]}", o);
-            Assert.Contains("txtStatus: P_WRONG", o);
+            Assert.Contains("txtStatus: Wrong", o);
             Assert.Contains(">> sfs2x ext g_applycards {\"cards\":" + Hand + "}", o);
-            Assert.Contains("2: Royal_flush", o);
+            Assert.Contains("2: Royal flush", o);
             Assert.Contains("txtWin: + 19,000", o);
-            Assert.Contains("txtStatus: P_WIN", o);
+            Assert.Contains("txtStatus: WIN", o);
             Assert.Contains("txtResult: +4,750", o);
-            Assert.Contains("txtStatus: CAP_WRONG", o);
+            Assert.Contains("txtStatus: WRONG", o);
             Assert.Contains("txtBalance: 323,750", o);
         }
 
@@ -83,7 +83,7 @@ namespace Program.Tests
         public void BetUnderTheTableMinimumIsRefused()
         {
             string o = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", o);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", o);
             Assert.DoesNotContain("g_bet", o);
         }
 
@@ -112,8 +112,8 @@ namespace Program.Tests
             Script run = Deal(Sit(), Hand);
             string o = Showdown(run).Do("notify log@click", "print " + Game + "panLogView/gameLogContent",
                 "click " + Game + "panMenuView/btnHistory", "print " + Game + "panHistoryView/m_content").Output;
-            Assert.Contains("<color=#0BFA21>alice</color> LOG_SIT", o);
-            Assert.Contains("<color=#0BFA21>alice</color> LOG_WIN 19,000", o);
+            Assert.Contains("<color=#0BFA21>alice</color> sits down", o);
+            Assert.Contains("<color=#0BFA21>alice</color> wins 19,000", o);
             Assert.Contains("m_capturePrefab(Clone)", o);
         }
 
@@ -123,7 +123,7 @@ namespace Program.Tests
             string o = Deal(Sit(), Hand).Do("click " + Game + "panMenuView/btnStandUp", Ok, Reply("g_finishgame", "{}"),
                 "click " + Game + "panMenuView/btnStandUp", "await g_standup", Reply("g_standup", "{\"userId\":\"alice\",\"seatNo\":2}"),
                 "print " + Game + "players/1/panSeatView").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("panSeatView\n", o.Replace("\r", ""));
         }
@@ -133,7 +133,7 @@ namespace Program.Tests
         {
             string o = Deal(Sit(), Hand).Do("click " + Game + "panMenuView/btnLobby", Ok, Reply("g_finishgame", "{}"),
                 "click " + Game + "panMenuView/btnLobby", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains("-- scene loaded scene_lobby", o);
         }
     }

@@ -52,7 +52,7 @@ namespace Program.Tests
                 "print " + Root + "players/2/txtWin", "print " + Root + "players/1/txtBalance", "print " + Root + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":1}", output);
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", output);
-            Assert.Contains("Buy_JP: 500", output);
+            Assert.Contains("Jackpot: 500", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":11000}", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("panPoint: 5\n", output);
@@ -66,7 +66,7 @@ namespace Program.Tests
         public void BetBelowTheTableMinimumIsRefused()
         {
             string output = Sit("server g_startbet {\"errorCode\":0,\"data\":{\"time\":10}}", "click " + Root + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", output);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", output);
             Assert.DoesNotContain(">> sfs2x ext g_bet", output);
         }
 
@@ -96,8 +96,8 @@ namespace Program.Tests
             string output = Sit(Deal, "server g_showdown {\"errorCode\":0,\"data\":{\"winners\":[],\"losers\":[{\"user\":\"alice\",\"seatNo\":1,\"loseAmount\":2000}]}}",
                 "wait 2", "notify log@click", "print " + Root + "panLogView/gameLogContent",
                 "click " + Root + "panMenuView/btnHistory", "print " + Root + "panHistoryView/m_content").Output;
-            Assert.Contains("<color=#0BFA21>alice</color> LOG_SIT", output);
-            Assert.Contains("<color=#0BFA21>alice</color> LOG_LOSE 2,000", output);
+            Assert.Contains("<color=#0BFA21>alice</color> sits down", output);
+            Assert.Contains("<color=#0BFA21>alice</color> loses 2,000", output);
             Assert.Contains("m_content\n  m_capturePrefab(Clone)", output);
         }
 
@@ -116,7 +116,7 @@ namespace Program.Tests
             string output = Sit(Deal, "click " + Root + "panMenuView/btnLobby", "wait 1",
                 "click UIManage/General/MessageDialog/UIContent/Body/Buttons/btnOK_Center",
                 "server g_finishgame {\"errorCode\":0,\"data\":{}}", "click " + Root + "panMenuView/btnLobby", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("-- sfs2x leave room 5")));
         }
 

@@ -71,7 +71,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_getinfo {}", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":11000}", output);
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", output);
-            Assert.Contains("panBoughtJackpot: Buy_JP: 500", output);
+            Assert.Contains("panBoughtJackpot: Jackpot: 500", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("txtWin: + 10,450<color=#FBFD43FF>(550)</color>\n  txtUserId: alice\n  txtBalance: 39,950\n", output);
             Assert.Contains("  panPoint: 3\n", output);
@@ -118,7 +118,7 @@ namespace Program.Tests
         {
             string output = Sit("2000").Do("server g_startbet {\"errorCode\":0,\"data\":{\"time\":15}}", "click " + Root + "panBetView/betButtons/0",
                 "click " + Root + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", output);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", output);
             Assert.DoesNotContain(">> sfs2x ext g_bet", output);
         }
 
@@ -149,8 +149,8 @@ namespace Program.Tests
             string output = Sit().Do(Deal, "server g_showdown {\"errorCode\":0,\"data\":{\"winners\":[],\"losers\":[{\"user\":\"alice\",\"seatNo\":3,\"loseAmount\":2000}]}}",
                 "wait 2", "notify log@click", "print " + Root + "panLogView/gameLogContent",
                 "click " + Root + "panMenuView/btnHistory", "print " + Root + "panHistoryView/m_content").Output;
-            Assert.Contains("<color=#FAF30B>alice</color> LOG_SIT", output);
-            Assert.Contains("<color=#FAF30B>alice</color> LOG_LOSE 2,000", output);
+            Assert.Contains("<color=#FAF30B>alice</color> sits down", output);
+            Assert.Contains("<color=#FAF30B>alice</color> loses 2,000", output);
             Assert.Contains("m_content\n  m_capturePrefab(Clone)", output);
         }
 
@@ -168,7 +168,7 @@ namespace Program.Tests
         {
             string output = Sit().Do(Deal, "click " + Root + "panMenuView/btnLobby", "wait 1", Ok,
                 "server g_finishgame {\"errorCode\":0,\"data\":{}}", "click " + Root + "panMenuView/btnLobby", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("-- sfs2x leave room 31")));
         }
 

@@ -66,14 +66,14 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2}", o);
             Assert.Contains(">> sfs2x ext g_bet {\"betAmount\":5000}", o);
             Assert.Contains(">> sfs2x ext g_preapplycards {\"cards\":" + Hand + "}", o);
-            Assert.Contains("txtStatus: P_WRONG", o);
+            Assert.Contains("txtStatus: Wrong", o);
             Assert.Contains(">> sfs2x ext g_applycards {\"cards\":" + Hand + ",\"natural\":false}", o);
             Assert.Contains("2: ROYAL_FLUSH", o);
             Assert.Contains(">> sfs2x ext g_requestswapcard {\"isSwapCard\":true,\"cards\":[100002,200003]}", o);
-            Assert.Contains("txtStatus: NO_SWAP", o);
+            Assert.Contains("txtStatus: NO SWAP", o);
             Assert.Contains("0: +2", o);
-            Assert.Contains("txtGameState: S_BACK", o);
-            Assert.Contains("txtGainedTotal: P_TOTAL:-9", o);
+            Assert.Contains("txtGameState: Back", o);
+            Assert.Contains("txtGainedTotal: Total:-9", o);
             Assert.Contains("txtWin: + 10,450<color=#FBFD43FF>(550)</color>", o);
             Assert.Contains("txtBalance: 310,450", o);
         }
@@ -84,7 +84,7 @@ namespace Program.Tests
             string o = Deal(Sit(), "SIXPAIRS").Do("print " + Game + "panCardView/txtNaturalTitle", "click " + Game + "panCardView/btnAutoFill", "await g_sortcards",
                 Reply("g_sortcards", "{\"userId\":\"alice\",\"seatNo\":2,\"cards\":" + Hand + "}"), "click " + Game + "panCardView/btnNaturalConfirm",
                 "await g_applycards").Output;
-            Assert.Contains("txtNaturalTitle: SIX_PAIRS", o);
+            Assert.Contains("txtNaturalTitle: Six pairs", o);
             Assert.Contains(">> sfs2x ext g_applycards {\"cards\":" + Hand + ",\"natural\":true}", o);
         }
 
@@ -92,7 +92,7 @@ namespace Program.Tests
         public void BetUnderTheUnitAmountIsRefused()
         {
             string o = Sit().Do("click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", o);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", o);
             Assert.DoesNotContain("g_bet", o);
         }
 
@@ -122,7 +122,7 @@ namespace Program.Tests
                 Reply("g_winjackpot", "{\"user\":\"bob\",\"prizeName\":\"DRAGON\",\"jackpot\":250000,\"prizeType\":1,\"seatNo\":0}"),
                 "print " + Game + "panRoomView/panJackpotReward").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("Buy_JP: 500", o);
+            Assert.Contains("Jackpot: 500", o);
             Assert.Contains("winJPMoney: 250,000", o);
         }
 
@@ -131,8 +131,8 @@ namespace Program.Tests
         {
             string o = Showdown(Deal(Sit(), "NONE")).Do(Reply("g_finishgame", "{}"), "wait 1", "notify log@click", "print " + Game + "panLogView",
                 "click " + Game + "panMenuView/btnHistory", "print " + Game + "panHistoryView/m_content").Output;
-            Assert.Contains("<color=#0BFA21>alice</color> LOG_SIT", o);
-            Assert.Contains("LOG_WIN 10,450 (550)", o);
+            Assert.Contains("<color=#0BFA21>alice</color> sits down", o);
+            Assert.Contains("wins 10,450 (550)", o);
             Assert.Contains("m_capturePrefab(Clone)", o);
         }
 
@@ -142,7 +142,7 @@ namespace Program.Tests
             string o = Deal(Sit(), "NONE").Do("click " + Game + "panMenuView/btnStandUp", Ok, Reply("g_finishgame", "{}"), "wait 1",
                 "click " + Game + "panMenuView/btnStandUp", "await g_standup", Reply("g_standup", "{\"userId\":\"alice\",\"seatNo\":2}"),
                 "print " + Game + "players/1/panSeatView").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("panSeatView\n", o.Replace("\r", ""));
         }
@@ -152,7 +152,7 @@ namespace Program.Tests
         {
             string o = Deal(Sit(), "NONE").Do("click " + Game + "panMenuView/btnLobby", Ok, Reply("g_finishgame", "{}"), "wait 1",
                 "click " + Game + "panMenuView/btnLobby", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains("-- scene loaded scene_lobby", o);
         }
     }

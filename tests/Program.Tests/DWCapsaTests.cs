@@ -65,11 +65,11 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_answersidebet {\"askUserId\":\"bob\",\"answerUserId\":\"alice\",\"accept\":true}", o);
             Assert.Contains("lbBetAmount: 5,000", o);
             Assert.Contains(">> sfs2x ext g_preapplycards {\"cards\":[300005,300009,400007,100011,100010,200003,200005,200009,100002,100009,100014,100013,100012]}", o);
-            Assert.Contains("m_action: <color=red>P_WRONG</color>", o);
+            Assert.Contains("m_action: <color=red>Wrong</color>", o);
             Assert.Contains(">> sfs2x ext g_applycards {\"cards\":" + Hand + "}", o);
             Assert.Contains("m_cardLineStatusThird: ROYAL_FLUSH", o);
             Assert.Contains("m_lbChipWins: 19,000", o);
-            Assert.Contains("m_action: <color=red>P_LOSE</color>", o);
+            Assert.Contains("m_action: <color=red>LOSE</color>", o);
             Assert.Contains("m_balance: 319,000", o);
             Assert.Equal(2, o.Split(">> sfs2x ext g_bet {\"betAmount\":11000}").Length - 1);
             Assert.DoesNotContain("Exception", o);
@@ -107,7 +107,7 @@ namespace Program.Tests
             string o = Sit().Do(Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"), Reply("g_dealcards", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2}]}"),
                 "notify menu_StandUp@click", Reply("g_clear", "{}"), "notify menu_StandUp@click", "await g_standup",
                 Reply("g_standup", "{\"userId\":\"alice\",\"seatNo\":2}"), "print " + Game + "Players/1/m_lbUserId", "notify menu_ExitToLobby@click", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Single(o.Split('\n'), l => l.StartsWith(">> sfs2x ext g_standup"));
             Assert.Contains("m_lbUserId\n", o.Replace("\r", ""));
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf("g_standup")));

@@ -64,7 +64,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"c\",\"callAmount\":500}", o);
             Assert.Contains("m_totalPot: 1,000", o);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"r\",\"callAmount\":2000}", o);
-            Assert.Contains("m_rankValue: Royal_flush", o);
+            Assert.Contains("m_rankValue: Royal flush", o);
             Assert.Contains("m_lbChips: 32,250", o);
             Assert.Contains("m_lbChipWins:  + 4,750<color=#FBFD43FF>(250)</color>", o);
             Assert.Contains("m_handCardValue\n    0: 1\n    1: 8", o);
@@ -100,7 +100,7 @@ namespace Program.Tests
                 Reply("g_buyjackpot", "{\"userId\":\"alice\",\"amount\":1000}"), "print " + Game + "m_jackPotMoney",
                 Reply("g_winjackpot", "{\"prizeName\":\"SIX DEWA\",\"user\":\"alice\",\"jackpot\":150000}"), "print " + Game + "m_jackPotWinView").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":1000}", o);
-            Assert.Contains("m_jackPotMoney: Buy_JP: 1,000", o);
+            Assert.Contains("m_jackPotMoney: Jackpot: 1,000", o);
             Assert.Contains("m_userWinMoney: 150,000", o);
         }
 
@@ -125,8 +125,8 @@ namespace Program.Tests
         public void GameLogShowsTheSeatsAndBets()
         {
             string o = Deal(Sit()).Do("print " + Game + "panLogView/logContent").Output;
-            Assert.Contains("logPrefab(Clone): [2] Alice: LOG_SIT", o);
-            Assert.Contains("logPrefab(Clone): [1] Bob: P_BET 500", o);
+            Assert.Contains("logPrefab(Clone): [2] Alice: sits down", o);
+            Assert.Contains("logPrefab(Clone): [1] Bob: Bet 500", o);
         }
 
         [Fact]
@@ -135,7 +135,7 @@ namespace Program.Tests
             string o = Deal(Sit()).Do("notify menu_ExitToLobby@click", "notify action.Fold@click", "await g_act",
                 Reply("g_act", "{\"seatNo\":2,\"amount\":0,\"actName\":\"FOLD\"}"), "notify menu_StandUp@click", "await g_standup",
                 Reply("g_standup", "{\"seatNo\":2,\"user\":\"alice\"}"), "print " + Game + "Seats/1", "notify menu_ExitToLobby@click", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"f\"}", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("-- sfs2x leave room 21 Room21", o);

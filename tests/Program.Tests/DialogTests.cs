@@ -141,6 +141,8 @@ namespace Program.Tests
             Start();
             Assert.True(DWLocalizationManager.ReloadLanguage("English"));
             Assert.Equal("Change your password", DWLocalizationManager.GetString("changepass"));
+            Assert.Equal("You cannot leave during a game.", DWLocalizationManager.GetString("STAND_UP_PLAYING_NOTIFY"));
+            Assert.False(DWLocalizationManager.ReloadLanguage("Thai"));
             Assert.True(DWLocalizationManager.ReloadLanguage("Indonesian"));
             Assert.Equal("Ganti kata sandi Anda", DWLocalizationManager.GetString("changepass"));
             Assert.Equal("no_such_term", DWLocalizationManager.GetString("no_such_term"));

@@ -71,7 +71,7 @@ namespace Program.Tests
                 "print " + Root + "players/5/txtWin",
                 "print " + Root + "players/3/txtBalance", "print " + Root + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", output);
-            Assert.Contains("Buy_JP: 500", output);
+            Assert.Contains("Jackpot: 500", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":10000}", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("panPoint\n  0: 6\n  1: 9\n", output);
@@ -85,7 +85,7 @@ namespace Program.Tests
         public void BetBelowTheTableMinimumIsRefused()
         {
             string output = Sit().Do("server g_startbet {\"errorCode\":0,\"data\":{\"time\":10}}", "click " + Root + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", output);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", output);
             Assert.DoesNotContain(">> sfs2x ext g_bet", output);
         }
 
@@ -114,8 +114,8 @@ namespace Program.Tests
         {
             string output = Sit(Dealt).Do("notify log@click", "print " + Root + "panLogView/gameLogContent",
                 "click " + Root + "panMenuView/btnHistory", "print " + Root + "panHistoryView/m_dialogView").Output;
-            Assert.Contains("<color=#FAF30B>dkuser</color> LOG_BET 10000", output);
-            Assert.Contains("<color=#FFCE00>LOG_START_GAME</color>", output);
+            Assert.Contains("<color=#FAF30B>dkuser</color> bets 10000", output);
+            Assert.Contains("<color=#FFCE00>The game starts</color>", output);
             Assert.Contains("\nm_dialogView\n", output);
         }
 
@@ -134,7 +134,7 @@ namespace Program.Tests
             string output = Sit(Dealt).Do("click " + Root + "panMenuView/btnLobby", "wait 1",
                 "click UIManage/General/MessageDialog/UIContent/Body/Buttons/btnOK_Center",
                 "server g_finishgame {\"errorCode\":0,\"data\":{}}", "click " + Root + "panMenuView/btnLobby", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("-- sfs2x leave room 7")));
         }
     }

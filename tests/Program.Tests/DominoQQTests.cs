@@ -67,7 +67,7 @@ namespace Program.Tests
                     + "\"loseAmount\":5000}],\"dealer\":{\"user\":\"bob\",\"seatNo\":1,\"winLoseAmount\":-6000}}"), "wait 3",
                 "print " + Game + "panRoomView/txtGameNo", "print " + Game + "players/1", "print " + Game + "players/2").Output;
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":11000}", output);
-            Assert.Contains("txtGameNo: P_PER: 702", output);
+            Assert.Contains("txtGameNo: Game: 702", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("txtWin: - 6,000", output);
             Assert.Contains("txtBalance: 44,000", output);
@@ -79,7 +79,7 @@ namespace Program.Tests
         public void ABetBelowTheMinimumIsRefused()
         {
             string output = Sit().Do("click " + Game + "panBetView/betButtons/0", "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", output);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", output);
             Assert.DoesNotContain("g_bet", output);
         }
 
@@ -122,7 +122,7 @@ namespace Program.Tests
             string output = Sit().Do(Reply("g_newgame", "{\"gameNo\":702,\"userIds\":[\"bob\",\"alice\",\"carol\"]}"),
                 "click " + Game + "panMenuView/btnStandUp", Reply("g_finishgame", "{}"), "click " + Game + "panMenuView/btnStandUp", "await g_standup",
                 Reply("g_standup", "{\"user\":\"alice\",\"seatNo\":2}"), "print " + Game + "players/2/txtUserId").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains(">> sfs2x ext g_standup {}", output);
             Assert.DoesNotContain("txtUserId: alice", output);
         }

@@ -55,7 +55,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"call\",\"amount\":400}", o);
             Assert.Contains("\n4\n", o.Replace("\r", ""));
             Assert.Contains("m_lbChips: 5,635", o);
-            Assert.Contains("m_winnerCardRank: Royal_flush", o);
+            Assert.Contains("m_winnerCardRank: Royal flush", o);
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace Program.Tests
             string o = Deal().Do("notify menu_ExitToLobby@click", Reply("g_showdown", "{\"potId\":1,\"potAmount\":900,\"winners\":[{\"seatNo\":2,\"winAmount\":900}]}"),
                 "wait 3", "notify menu_StandUp@click", "await g_standup", Reply("g_standup", "{\"seatNo\":1,\"userId\":\"alice\"}"),
                 "notify menu_ExitToLobby@click", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf("g_standup")));
         }

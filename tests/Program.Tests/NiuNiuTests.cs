@@ -56,15 +56,15 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_hint {}", o);
             Assert.Contains(">> sfs2x ext g_applycards {\"cards\":[200007,100003,400013,300005,100008", o);
             Assert.Contains("txtWinLose: <color=white>+14,250</color><color=yellow>(750)</color>", o);
-            Assert.Contains("<color=#0B8DFA>alice</color> LOG_WIN 14,250(750), [7h , 3s , Kd , 5c , 8s]", o);
-            Assert.Contains("<color=#FA0B0B>bob</color> LOG_LOSE 15,000, [10h , Jc , Qs , 4d , 3h]", o);
+            Assert.Contains("<color=#0B8DFA>alice</color> wins 14,250(750), [7h , 3s , Kd , 5c , 8s]", o);
+            Assert.Contains("<color=#FA0B0B>bob</color> loses 15,000, [10h , Jc , Qs , 4d , 3h]", o);
         }
 
         [Fact]
         public void BetUnderTheTableMinimumIsRefused()
         {
             string o = Sit().Do(Reply("g_startbet", "{\"time\":10}"), "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", o);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", o);
             Assert.DoesNotContain("g_bet {", o);
         }
 
@@ -91,7 +91,7 @@ namespace Program.Tests
             string o = Sit().Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@click", "await g_buyjackpot",
                 Reply("g_buyjackpot", "{\"userId\":\"alice\",\"seatNo\":3,\"amount\":500}"), "print " + Game + "panRoomView/txtBuyJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("txtBuyJackpot: Buy_JP: 500", o);
+            Assert.Contains("txtBuyJackpot: Jackpot: 500", o);
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace Program.Tests
             string o = Deal(Sit()).Do("click " + Game + "panMenuView/btnStandUp", "click UIManage/General/MessageDialog/UIContent/Body/Buttons/btnOK_Center",
                 Reply("g_clear", "{}"), "click " + Game + "panMenuView/btnStandUp", "await g_standup",
                 Reply("g_standup", "{\"userId\":\"alice\",\"seatNo\":3}"), "print " + Game + "seats/2/btnSit").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("btnSit\n", o.Replace("\r", ""));
         }

@@ -61,7 +61,7 @@ namespace Program.Tests
             string o = Join(true).Do("click " + Game + "panMenuView/btnStandUp", Ok, Reply("g_finishgame", "{}"),
                 "click " + Game + "panMenuView/btnStandUp", "await g_standup", Reply("g_standup", "{\"user\":\"alice\",\"seatNo\":2}"),
                 "print " + Game + "players/2/panSeatView").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("panSeatView\n", o.Replace("\r", ""));
         }
@@ -74,7 +74,7 @@ namespace Program.Tests
                 "notify log@click", "print " + Game + "panLogView").Output;
             Assert.Contains(">> sfs2x ext g_chat {\"message\":\"hello dice\"}", o);
             Assert.Contains("panBubbleChat: hello dice", o);
-            Assert.Contains("logPrefab(Clone): <color=#0B8DFA>alice</color> LOG_SIT", o);
+            Assert.Contains("logPrefab(Clone): <color=#0B8DFA>alice</color> sits down", o);
             Assert.Contains("logPrefab(Clone): <color=#0B8DFA>alice</color>: hello dice", o);
         }
 
@@ -92,7 +92,7 @@ namespace Program.Tests
             string o = Join(false).Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@change", "await g_buyjackpot",
                 Reply("g_buyjackpotsuccess", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":500}"), "print " + Game + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("panBoughtJackpot: Buy_JP: 500", o);
+            Assert.Contains("panBoughtJackpot: Jackpot: 500", o);
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace Program.Tests
         {
             string output = Dealt().Do("notify menu_StandUp@click", "notify menu_ExitToLobby@click",
                 Reply("g_finishgame", "{}"), "notify menu_StandUp@click", "await g_standup").Output;
-            Assert.Contains("STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("You cannot leave during a game.", output);
             Assert.Contains(">> sfs2x ext g_standup {}", output);
         }
     }

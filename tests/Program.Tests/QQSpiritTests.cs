@@ -54,7 +54,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2}", o);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":15000}", o);
             Assert.Contains(">> sfs2x ext g_double {\"isDouble\":true}", o);
-            Assert.Contains("txtActions: P_DOUBLEX\n<color='yellow'>(15000)</color>", o.Replace("\r", ""));
+            Assert.Contains("txtActions: Double\n<color='yellow'>(15000)</color>", o.Replace("\r", ""));
             Assert.Contains(">> sfs2x ext g_draw {\"isDraw\":true,\"showIndex\":0}", o);
             Assert.Contains(">> sfs2x ext g_opencard {}", o);
             Assert.Contains("panPoint: 1", o);
@@ -76,7 +76,7 @@ namespace Program.Tests
         public void BetUnderTheTableMinimumIsRefused()
         {
             string o = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", o);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", o);
             Assert.DoesNotContain("g_bet", o);
         }
 
@@ -88,7 +88,7 @@ namespace Program.Tests
                 "notify log@click", "print " + Game + "panLogView").Output;
             Assert.Contains(">> sfs2x ext g_chat {\"message\":\"hello spirit\"}", o);
             Assert.Contains("panBubbleChat: hello spirit", o);
-            Assert.Contains("logPrefab(Clone): <color=#0B8DFA>alice</color> LOG_SIT", o);
+            Assert.Contains("logPrefab(Clone): <color=#0B8DFA>alice</color> sits down", o);
             Assert.Contains("logPrefab(Clone): <color=#0B8DFA>alice</color>: hello spirit", o);
         }
 
@@ -105,7 +105,7 @@ namespace Program.Tests
             string o = Sit().Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@change", "await g_buyjackpot",
                 Reply("g_buyjackpotsuccess", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":500}"), "print " + Game + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("panBoughtJackpot: Buy_JP: 500", o);
+            Assert.Contains("panBoughtJackpot: Jackpot: 500", o);
         }
 
         [Fact]
@@ -114,7 +114,7 @@ namespace Program.Tests
             string o = Deal(Sit()).Do("click " + Game + "panMenuView/btnStandUp", Ok, Reply("g_finishgame", "{}"),
                 "click " + Game + "panMenuView/btnStandUp", "await g_standup", Reply("g_standup", "{\"user\":\"alice\",\"seatNo\":2}"),
                 "print " + Game + "players/2/panPlayerView").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains(">> sfs2x ext g_standup {}", o);
             Assert.Contains("panPlayerView (inactive)", o);
         }
@@ -124,7 +124,7 @@ namespace Program.Tests
         {
             string o = Deal(Sit()).Do("click " + Game + "panMenuView/btnLobby", Ok, Reply("g_finishgame", "{}"),
                 "click " + Game + "panMenuView/btnLobby", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf("-- sfs2x leave room 31")));
         }
 

@@ -63,7 +63,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"complete\"}", o);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"bet\"}", o);
             Assert.Contains("m_lbChips: 3,190", o);
-            Assert.Contains("LOG_WIN 400", o);
+            Assert.Contains("wins 400", o);
         }
 
         [Fact]
@@ -112,7 +112,7 @@ namespace Program.Tests
             string o = Deal().Do("notify menu_ExitToLobby@click", Reply("g_showdown", "{\"potId\":1,\"potAmount\":40,\"winners\":[{\"seatNo\":2,\"winAmount\":40}]}"),
                 "wait 3", "notify menu_StandUp@click", "await g_standup", Reply("g_standup", "{\"seatNo\":1,\"user\":\"alice\"}"),
                 "notify menu_ExitToLobby@click", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf(">> sfs2x ext g_standup")));
         }
     }

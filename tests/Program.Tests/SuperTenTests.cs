@@ -81,7 +81,7 @@ namespace Program.Tests
             string output = Sit().Do("notify menu_History@click", "wait 1", "print " + Game + "m_historyDialogView",
                 "print " + Game + "panLogView/logContent").Output;
             Assert.DoesNotContain("m_historyDialogView (inactive)", output);
-            Assert.Contains("[1] alice: LOG_SIT", output);
+            Assert.Contains("[1] alice: sits down", output);
         }
 
         [Fact]
@@ -90,7 +90,7 @@ namespace Program.Tests
             string output = Sit().Do("notify menu_StandUp@click", "await g_standup", Reply("g_standup", "{\"seatNo\":1,\"userId\":\"alice\"}"),
                 "print " + Game + "panLogView/logContent").Output;
             Assert.Contains(">> sfs2x ext g_standup {}", output);
-            Assert.Contains("[1] alice: LOG_STAND", output);
+            Assert.Contains("[1] alice: stands up", output);
         }
 
         [Fact]
@@ -99,9 +99,9 @@ namespace Program.Tests
             string output = Sit().Do(Reply("g_startgame", "{\"gameNo\":8,\"userIds\":[\"alice\",\"bob\"]}"), "notify menu_ExitToLobby@click",
                 Reply("g_showdown", "{\"potId\":1,\"potAmount\":200,\"winners\":[{\"seatNo\":2,\"winAmount\":200}],\"losers\":[]}"), "wait 2",
                 "notify menu_ExitToLobby@click", "wait 2").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains(">> sfs2x ext g_standup {}", output);
-            Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("STAND_UP_PLAYING_NOTIFY")));
+            Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf("You cannot leave during a game.")));
         }
 
         [Fact]

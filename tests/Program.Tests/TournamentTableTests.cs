@@ -50,7 +50,7 @@ namespace Program.Tests
                 "print " + Root + "Players/2/m_lbChips", "print " + Root + "Players/2/m_handCardValue").Output;
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"raise\",\"amount\":200}", output);
             Assert.Contains("m_lbChips: 3,250", output);
-            Assert.Contains("m_handCardValue: three_of_kinds", output);
+            Assert.Contains("m_handCardValue: Three of a kind", output);
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace Program.Tests
                 "server g_act {\"errorCode\":1,\"errorMessage\":\"FAILED\"}").Output;
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"fold\"}", output);
             Assert.Contains("-- dialog MessageDialog:", output);
-            Assert.Contains("INVALID_TURN", output);
+            Assert.Contains("It is not your turn.", output);
         }
     }
 }
