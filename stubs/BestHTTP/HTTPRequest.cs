@@ -140,7 +140,8 @@ namespace BestHTTP
         {
             State = finalState;
             if (State != HTTPRequestStates.Finished) Response = null;
-            Callback?.Invoke(this, Response);
+            try { Callback?.Invoke(this, Response); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 
