@@ -35,7 +35,6 @@ namespace Valvanix
         public string UserId { get; set; }
         public string Cookie { get; set; }
         public string WebTokenId { get; set; }
-        public string RoomPassword { get; set; }
         public int LobbyGameId { get; set; }
         public string LobbyType { get; set; }
         public int UserOnline { get; set; }
@@ -57,6 +56,13 @@ namespace Valvanix
             set { Cookie = value; }
         }
 
+        // The password of a locked table is the one the lobby keeps with the table being joined.
+        public string RoomPassword
+        {
+            get { return Table.TablePassword; }
+            set { Table.TablePassword = value; }
+        }
+
         // The user's balance is the one the last currency check gave; games update it as they play.
         public double Balance
         {
@@ -71,7 +77,9 @@ namespace Valvanix
             AutoRefreshUserBalance = true;
             TimerRefreshUserBalance = 30f;
             MaxRequestTime = 10f;
-            ApplicationInfo = new AppInfo { TutorialLink = string.Empty, LoginWebViewURL = string.Empty, RequestTokenURL = string.Empty };
+            // The login (not in this code) gives these links; here the settings do.
+            ApplicationInfo = new AppInfo { TutorialLink = ValvanixAPI.ReadSetting("tutorial_link"), LoginWebViewURL = ValvanixAPI.ReadSetting("login_webview_url"),
+                RequestTokenURL = ValvanixAPI.ReadSetting("request_token_url") };
         }
 
         public string GetLoginWebViewURL()

@@ -72,7 +72,7 @@ namespace Program.Tests
             Assert.Contains("\ncards\n  0\n  1\n  2\n  3\n  4 (inactive)", output);
             Assert.Contains("  points\n    0: 6\n", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":10000}", output);
-            Assert.Contains("txtGameNo: P_PER: 702", output);
+            Assert.Contains("txtGameNo: GAME: 702", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("txtWin: - 6,000", output);
             Assert.Contains("txtBalance: 44,000", output);
@@ -84,7 +84,7 @@ namespace Program.Tests
         public void ABetBelowTheMinimumIsRefused()
         {
             string output = Sit().Do("click " + Game + "panBetView/betButtons/0", "click " + Game + "panBetView/btnConfirmBet", "wait 1").Output;
-            Assert.Contains("-- dialog MessageDialog:  | NOT_BET_LESS_THAN_MIN_BET", output);
+            Assert.Contains("-- dialog MessageDialog:  | The bet is under the minimum bet.", output);
             Assert.DoesNotContain("g_bet", output);
         }
 
@@ -127,7 +127,7 @@ namespace Program.Tests
             string output = Sit().Do(Reply("g_newgame", "{\"gameNo\":702,\"userIds\":[\"bob\",\"alice\",\"carol\"]}"),
                 "click " + Game + "panMenuView/btnStandUp", Reply("g_finishgame", "{}"), "click " + Game + "panMenuView/btnStandUp", "await g_standup",
                 Reply("g_standup", "{\"user\":\"alice\",\"seatNo\":2}"), "print " + Game + "players/2/txtUserId").Output;
-            Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", output);
+            Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", output);
             Assert.Contains(">> sfs2x ext g_standup {}", output);
             Assert.DoesNotContain("txtUserId: alice", output);
         }

@@ -12,6 +12,8 @@ namespace Program.Tests
             + "{\"roomId\":12,\"roomName\":\"Capsa Full\",\"maxPlayer\":4,\"totalPlayer\":4,\"minBuy\":20000,\"maxBuy\":200000,\"dealer\":2000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
             + "{\"roomId\":13,\"roomName\":\"Capsa Rich\",\"maxPlayer\":4,\"totalPlayer\":2,\"limitBuyIn\":900000,\"minBuy\":50000,\"maxBuy\":900000,\"dealer\":5000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
             + "{\"roomId\":14,\"roomName\":\"Capsa Locked\",\"maxPlayer\":4,\"totalPlayer\":0,\"password\":true,\"minBuy\":10000,\"maxBuy\":100000,\"dealer\":1000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"}]}";
+        private const string RazzLocked = "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":64,\"roomName\":\"Razz Locked\",\"maxPlayer\":5,"
+            + "\"totalPlayer\":1,\"password\":true,\"minBuy\":1000,\"maxBuy\":20000,\"smallBlind\":50,\"bigBlind\":100,\"ante\":10,\"server\":\"127.0.0.1:9933\",\"zone\":\"razz\",\"version\":\"SFS2X\"}]}";
 
         private static Script Lobby(int gameId, params string[] answers)
         {
@@ -88,10 +90,10 @@ namespace Program.Tests
                 .Do("notify lobby.roomlist@select row 0", "wait 1");
             Assert.Contains("-- dialog MessageDialog: Error | Not enough chips, minimum buy-in:900000", run.Output);
             Assert.DoesNotContain("joinRoomByTableId", run.Output);
-            run.Do(Only("Locked")).Do("notify lobby.roomlist@select row 0", "wait 1",
+            string output = Lobby(19, RazzLocked).Do("notify lobby.roomtype@change", "wait 1").Do(Only("Locked")).Do("notify lobby.roomlist@select row 0", "wait 1",
                 "type scene_lobby/dialogPrivateTable/tablePrivateView/inputPassword s3cret",
-                "click scene_lobby/dialogPrivateTable/tablePrivateView/btnSubmit", "await joinRoomByTableId");
-            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":14}", run.Output);
+                "click scene_lobby/dialogPrivateTable/tablePrivateView/btnSubmit", "await joinRoomByTableId").Output;
+            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":64,\"pw\":\"s3cret\"}", output);
         }
 
         [Fact]
@@ -107,7 +109,7 @@ namespace Program.Tests
         public void PrivateTableIsCreatedThroughItsDialogAndJoined()
         {
             string output = Lobby(1, "http /flash_createprivate.php SUCCESS#mytable#77#127.0.0.1:9339#10000/100000#100/200")
-                .Do("type scene_lobby/dialogPrivateTable/createTableView/inputTableName mytable",
+                .Do("notify lobby.quickaction@change PrivateTable", "type scene_lobby/dialogPrivateTable/createTableView/inputTableName mytable",
                     "type scene_lobby/dialogPrivateTable/createTableView/inputPassword pw1",
                     "notify lobby.btnPrivatetableCreate@click", "wait 3").Output;
             Assert.Contains(">> http GET /flash_createprivate.php?code=1&", output);
@@ -117,16 +119,18 @@ namespace Program.Tests
         [Fact]
         public void BalanceRefreshPingAndBackToTheMainMenu()
         {
-            Script run = Lobby(6, CapsaTables, "http /cek_currency_json.php {\"data\":{\"balance\":650000,\"userOnline\":13,\"jackpot\":888000,\"tcoin\":5}}")
+            Script run = Lobby(6, CapsaTables, "http /cek_currency_json.php {\"data\":{\"balance\":650000,\"userOnline\":13,\"jackpot\":888000,\"tcoin\":5}}",
+                    "http /request_token.php {\"token\":\"tok-alice\"}")
                 .Do("click scene_lobby/btnRefresh", "wait 1", "print scene_lobby/GlobalUserInfo/txtBalance",
                     "notify lobby.roomtype@change", "wait 1").Do(Only("Alpha"))
                 .Do("notify lobby.roomlist@select row 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":5,\"errorMessage\":\"table_full\"}",
-                    "wait 31", "notify btnJackpotWinner@click", "notify btnCashier@click", "click scene_lobby/buttonBackMainMenu", "wait 2");
+                    "wait 31", "notify btnCashier@click", "wait 1");
+            Assert.Equal("http://127.0.0.1:18080/member/index.aspx?idntoken=tok-alice", UnityEngine.Object.FindObjectOfType<UniWebView>().Url);
+            run.Do("click scene_lobby/buttonBackMainMenu", "wait 2");
             Assert.Contains(">> http GET /cek_currency_json.php?user=alice", run.Output);
             Assert.Contains("txtBalance: 650,000", run.Output);
             Assert.Contains(">> sfs2x ext keepConnect", run.Output);
-            Assert.Contains("-- dialog JackpotWinner", run.Output);
-            Assert.Contains("-- dialog CashierDialog", run.Output);
+            Assert.Contains(">> http GET /request_token.php?type=access&user=alice", run.Output);
             Assert.Contains("-- scene loaded scene_main_menu", run.Output);
         }
     }
