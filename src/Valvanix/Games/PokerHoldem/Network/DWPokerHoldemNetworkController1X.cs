@@ -173,9 +173,9 @@ namespace Valvanix.Games.PokerHoldem.Network
                 DWUtils.Convert2UnitMoney(bb, "{0:0.00}K", "{0:0.00}M", "{0:0.00}B")));
             Controller.UpdateBuyJackpotPrice(new double[] { 100, 500, 1000 });
 
-            JsonData names = json["playerName"];
-            JsonData cash = json["playerCash"];
-            JsonData bets = json["playerBet"];
+            JsonData names = json.ContainsKey("playerName") ? json["playerName"] : null;
+            JsonData cash = json.ContainsKey("playerCash") ? json["playerCash"] : null;
+            JsonData bets = json.ContainsKey("playerBet") ? json["playerBet"] : null;
             for (int i = 0; names != null && i < names.Count && i < maxPlayer; i++)
             {
                 string name = names.GetString(i);
@@ -197,7 +197,7 @@ namespace Valvanix.Games.PokerHoldem.Network
             Controller.ResetActStatus();
             Controller.Model.IsGameRunning = Controller.Model.IsMePlaying;
             Controller.View.PrebetResetAction();
-            JsonData players = json["players"];
+            JsonData players = json.ContainsKey("players") ? json["players"] : null;
             var userIds = new List<string>();
             for (int i = 0; players != null && i < players.Count; i++) userIds.Add(players.GetString(i));
             Controller.DistributeHoleCards(userIds.ToArray());
@@ -250,7 +250,7 @@ namespace Valvanix.Games.PokerHoldem.Network
         {
             Controller.ClearCurrentTurn();
             int potId = json.GetUnstableNumberInt32("potId");
-            JsonData winners = json["winners"];
+            JsonData winners = json.ContainsKey("winners") ? json["winners"] : null;
             var winnerSeats = new List<int>();
             for (int i = 0; winners != null && i < winners.Count; i++)
             {
@@ -268,7 +268,7 @@ namespace Valvanix.Games.PokerHoldem.Network
                 Controller.ShowCardRankWinner(handType, hand);
                 Controller.ShowHandCardValue(seatNo, handType, hand);
             }
-            JsonData losers = json["losers"];
+            JsonData losers = json.ContainsKey("losers") ? json["losers"] : null;
             for (int i = 0; losers != null && i < losers.Count; i++)
             {
                 int seatNo = SeatOf(losers[i]);
