@@ -109,7 +109,7 @@ namespace Program.Tests
         [Fact]
         public void StandUpAndLeavingAreRefusedWhilePlayingThenDone()
         {
-            string o = Deal().Do("notify menu_ExitToLobby@click", Reply("g_showdown", "{\"potId\":1,\"potAmount\":40,\"winners\":[{\"seatNo\":2,\"winAmount\":40}]}"),
+            string o = Deal().Do("notify menu_ExitToLobby@click", Reply("g_showdown", "{\"potId\":1,\"potAmount\":40,\"winners\":[{\"seatNo\":2,\"user\":\"bob\",\"winAmount\":40,\"feeAmount\":0}],\"losers\":[]}"),
                 "wait 3", "notify menu_StandUp@click", "await g_standup", Reply("g_standup", "{\"seatNo\":1,\"user\":\"alice\"}"),
                 "notify menu_ExitToLobby@click", "wait 1").Output;
             Assert.Contains("-- dialog MessageDialog:  | STAND_UP_PLAYING_NOTIFY", o);
