@@ -20,7 +20,8 @@ namespace Program.Tests
                 "http /cek_balance.php {\"data\":{\"balance\":50000,\"userOnline\":1,\"jackpot\":0,\"tcoin\":0}}", "scene scene_lobby 15 alice", "wait 1",
                 "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":21,\"roomName\":\"Niu Gold\",\"maxPlayer\":5,\"minBet\":1000,\"maxBet\":10000,\"server\":\"127.0.0.1:9933\",\"zone\":\"niuniu\",\"version\":\"SFS2X\"}]}",
                 "notify lobby.roomtype@change", "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}",
-                "notify lobby.roomlist@select 0 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
+                "wait 1", "type scene_lobby/inputSearchTable Niu Gold", "notify lobby.findroom@change", "wait 1",
+                "notify lobby.roomlist@select row 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 "scene scene_poker_niuniu", "await g_getinfo",
                 Reply("g_getinfo", "{\"tableName\":\"Niu Gold\",\"minBuy\":1000,\"maxBuy\":10000,\"ante\":100,\"maxPlayer\":5,\"gameNo\":40,\"players\":[{\"seatNo\":1,\"userId\":\"bob\",\"buyIn\":5000,\"balance\":9000}]}"),
                 "notify seat@click 2", "type " + Game + "m_cashDialogView/inputChipAmount 3000", "click " + Game + "m_cashDialogView/submitButton", "await g_sit",
@@ -39,6 +40,7 @@ namespace Program.Tests
                 "click " + Game + "m_sortCardView/spCards/2", "click " + Game + "m_sortCardView/btnSubmit", "await g_arrange",
                 Reply("g_showdown", "{\"results\":[{\"seatNo\":2,\"cards\":[100004,200006,300010,400013,100007],\"handType\":3,\"handName\":\"NIU 10\",\"winAmount\":570,\"feeAmount\":30,\"buyIn\":3270}]}"),
                 "print " + Game + "Players/1").Output;
+            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":21}", output);
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2,\"buyIn\":3000}", output);
             Assert.Contains(">> sfs2x ext g_multiplier {\"multiplier\":3}", output);
             Assert.Contains(">> sfs2x ext g_bet {\"amount\":300}", output);
