@@ -76,11 +76,12 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void HistoryOpensAndTheLogListsTheSeats()
+        public void HistoryKeepsTheRoundsCaptureAndTheLogListsTheSeats()
         {
-            string output = Sit().Do("notify menu_History@click", "wait 1", "print " + Game + "m_historyDialogView",
+            string output = Deal("100004,200003,300003").Do(Reply("g_finishgame", "{}"), "notify menu_History@click", "wait 1", "print " + Game + "m_historyDialogView",
                 "print " + Game + "panLogView/logContent").Output;
             Assert.DoesNotContain("m_historyDialogView (inactive)", output);
+            Assert.Contains("m_content\n    m_capturePrefab(Clone)", output.Replace("\r", ""));
             Assert.Contains("[1] alice: LOG_SIT", output);
         }
 

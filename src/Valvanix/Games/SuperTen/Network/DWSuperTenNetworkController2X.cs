@@ -92,7 +92,7 @@ namespace Valvanix.Games.SuperTen.Network
                 case "g_chat": Controller.ShowChatMessage(data.GetUnstableNumberInt32("seatNo"), data.GetUtfString("message")); break;
                 case "g_emoji": Controller.ShowSticker(data.GetUnstableNumberInt32("seatNo"), null, data.GetUtfString("emo")); break;
                 case "g_runningtext": Controller.ShowRunningText(data.GetUtfString("message")); break;
-                case "g_finishgame": Controller.Model.IsGameRunning = false; break;
+                case "g_finishgame": Controller.Model.IsGameRunning = false; Controller.CaptureScreenShot(0); break;
                 case "g_getroomlist": Controller.View.TableListView.OnLoadResource(data.GetSFSArray("listRoom")); break;
                 case "joinRoomByTableId":
                     if (isChangeRoomFlag) { Controller.ClearHand(); Controller.ClearSeats(); Joined(); Controller.View.TableListView.Hide(); }
