@@ -34,12 +34,12 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void RoundSendsBuyInMultiplierBetAndPickThenShowsTheHandValue()
+        public void RoundSendsBuyInMultiplierBetAndPickThenShowsTheHandValueAndKeepsItsCapture()
         {
             string output = Dealt().Do("click " + Game + "m_sortCardView/spCards/0", "click " + Game + "m_sortCardView/spCards/1",
                 "click " + Game + "m_sortCardView/spCards/2", "click " + Game + "m_sortCardView/btnSubmit", "await g_arrange",
                 Reply("g_showdown", "{\"results\":[{\"seatNo\":2,\"cards\":[100004,200006,300010,400013,100007],\"handType\":3,\"handName\":\"NIU 10\",\"winAmount\":570,\"feeAmount\":30,\"buyIn\":3270}]}"),
-                "print " + Game + "Players/1").Output;
+                "print " + Game + "Players/1", Reply("g_finishgame", "{}"), "notify menu_History@click", "wait 1", "print " + Game + "m_historyDialogView").Output;
             Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":21}", output);
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":2,\"buyIn\":3000}", output);
             Assert.Contains(">> sfs2x ext g_multiplier {\"multiplier\":3}", output);
@@ -47,6 +47,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_arrange {\"cards\":[100004,200006,300010,400013,100007]}", output);
             Assert.Contains("m_handCardValue: NIU 10", output);
             Assert.Contains("m_multiplier: x3", output);
+            Assert.Contains("m_content\n    m_capturePrefab(Clone)", output.Replace("\r", ""));
         }
 
         [Fact]

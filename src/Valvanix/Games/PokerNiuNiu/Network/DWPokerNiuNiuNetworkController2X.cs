@@ -65,7 +65,7 @@ namespace Valvanix.Games.PokerNiuNiu.Network
                 case "g_dealhole": Controller.DealCards(data.GetUnstableNumberInt32("seatNo"), ConvertCardFromCodes(data.GetIntArray("cards")), data.GetUnstableNumberInt32("time")); break;
                 case "g_arrange": Controller.PlayerArranged(data.GetUnstableNumberInt32("seatNo")); break;
                 case "g_showdown": OnShowDown(data); break;
-                case "g_finishgame": Controller.IsGameRunning = false; break;
+                case "g_finishgame": Controller.IsGameRunning = false; if (Controller.Model.IsMePlaying) Controller.View.CaptureScreenShot(); break;
                 case "g_buyjackpotsuccess": Controller.OnBuyJackpot(data.GetBool("isBuy"), data.GetUnstableNumber("amount")); break;
                 case "g_updateglobaljackpot": Controller.View.UpdateGlobalJackpot(data.GetUnstableNumber("amount")); break;
                 case "g_winjackpot": Controller.View.ShowJackPotWinner(data.GetUtfString("userId"), data.GetUnstableNumber("amount")); break;
