@@ -87,11 +87,13 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void HistoryOpens()
+        public void HistoryOpensWithTheRoundsCapture()
         {
-            string output = Sit().Do("notify menu_History@click", "wait 1", "print " + Game + "m_historyDialogView").Output;
+            string output = Sit().Do(Reply("g_startgame", "{\"gameNo\":701,\"userIds\":[\"bob\",\"alice\"]}"), Reply("g_finishgame", "{}"),
+                "notify menu_History@click", "wait 1", "print " + Game + "m_historyDialogView").Output;
             Assert.Contains("m_historyDialogView", output);
             Assert.DoesNotContain("m_historyDialogView (inactive)", output);
+            Assert.Contains("m_content\n    m_capturePrefab(Clone)", output.Replace("\r", ""));
         }
 
         [Fact]
