@@ -71,6 +71,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CallAnyTickedBeforeTheTurnIsSentWhenTheBetOptionArrives()
+        {
+            string o = Sit().Do(Reply("g_startgame", "{\"gameNo\":41,\"userIds\":[\"alice\",\"bob\"]}"), Reply("g_act", "{\"act\":7,\"seatNo\":2,\"amount\":700}"),
+                "toggle " + Game + "m_prebetCallAny on", Reply("g_betoption", "{\"seatNo\":1,\"userId\":\"alice\",\"callAmount\":700,\"minRaise\":1400,\"maxRaise\":5000}")).Output;
+            Assert.Contains(">> sfs2x ext g_act {\"act\":\"call\",\"amount\":700}", o);
+        }
+
+        [Fact]
         public void JackpotIsBoughtAndWon()
         {
             string o = Sit().Do("toggle " + Game + "m_buyJackpot/1 on", "notify buyjackpot@change", "await g_buyjackpot",

@@ -14,6 +14,9 @@ namespace Frameworks.MVC
 
         public T[] GetItemsComponent<T>(string key)
         {
+            string[] names = MVCView.SceneData(name + "/" + key) ?? MVCView.SceneData(key); // a list whose items the scene data names
+            if (names != null)
+                return Array.ConvertAll(names, GetItemComponent<T>);
             Transform list = transform.Find(key);
             T[] items = new T[list ? list.childCount : 0];
             for (int i = 0; i < items.Length; i++)
