@@ -25,7 +25,7 @@ namespace Program.Tests
                 "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 Reply("g_getinfo", "{\"tableName\":\"Razz A\",\"minBuy\":1000,\"maxBuy\":20000,\"anteBlind\":10,\"bringIn\":20,\"smallBlind\":50,\"bigBlind\":100,"
                     + "\"maxPlayer\":5,\"betTime\":15,\"gameNo\":9,\"dealerBtn\":2,\"jackpotPrizeList\":{},\"jackpotPayout\":{},\"pots\":[0],"
-                    + "\"players\":[{\"seatNo\":2,\"userId\":\"bob\",\"nickName\":\"bob\",\"buyIn\":6000}]}"), Reply("g_balance", "{\"balance\":100000}"));
+                    + "\"players\":[{\"seatNo\":2,\"userId\":\"bob\",\"nickName\":\"bob\",\"buyIn\":6000}]}"));
         }
 
         private static Script Sit(int seat)

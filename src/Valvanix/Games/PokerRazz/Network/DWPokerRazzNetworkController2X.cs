@@ -513,7 +513,7 @@ namespace Valvanix.Games.PokerRazz.Network
             double dollar = data.GetUnstableNumber("balance");
             Controller.UpdateUserBalance(dollar);
 
-            if (Controller.IsRequestingSeat)
+            if (Controller.View.m_cashDialogView.gameObject.activeSelf && Controller.GetUserSeatNo() < 0)
             {
                 Controller.ShowBuyInDialog();
             }
