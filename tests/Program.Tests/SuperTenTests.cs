@@ -39,13 +39,14 @@ namespace Program.Tests
             string output = Deal("100002,200003,300005").Do("print " + Game + "Players/0/m_holeCard",
                 Reply("g_betoption", "{\"seatNo\":1,\"userId\":\"alice\",\"callAmount\":0,\"minRaise\":100,\"maxRaise\":1900}"),
                 "notify action.RaiseOption@confirmed 300.0", "await g_act", Reply("g_act", "{\"act\":7,\"seatNo\":1,\"amount\":300}"),
-                Reply("g_act", "{\"act\":5,\"seatNo\":2,\"amount\":300}"), Reply("g_makepot", "{\"pots\":[800]}"),
+                Reply("g_act", "{\"act\":5,\"seatNo\":2,\"amount\":300}"), Reply("g_makepot", "{\"pots\":[800]}"), "wait 2", "print " + Game + "Players/0/m_chipStack",
                 Reply("g_showdown", "{\"potId\":1,\"potAmount\":800,\"winners\":[{\"seatNo\":1,\"winAmount\":760,\"feeAmount\":40,\"cards\":[100002,200003,300005]}],"
                     + "\"losers\":[{\"seatNo\":2,\"cards\":[100004,200002,300001]}]}"), "wait 3",
                 "print " + Game + "Players/0/m_lbChips", "print " + Game + "Players/1/m_handCardValue", "print " + Game + "m_winnerCardRank").Output;
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":1,\"buyIn\":2000}", output);
             Assert.Contains("m_holeCard\n  0\n  1\n  2\n  3 (inactive)", output.Replace("\r", ""));
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"raise\",\"amount\":300}", output);
+            Assert.Contains("m_chipStack (inactive): 0", output);
             Assert.Contains("m_lbChips: 2,360", output);
             Assert.Contains("m_handCardValue: SUPERTEN_VALUE 7", output);
             Assert.Contains("m_winnerCardRank: SUPERTEN_SUPER_TEN", output);

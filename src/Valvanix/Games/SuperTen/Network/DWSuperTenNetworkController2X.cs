@@ -228,7 +228,14 @@ namespace Valvanix.Games.SuperTen.Network
         void MakePots(int[] pots)
         {
             if (pots == null) return;
-            for (int i = 0; i < pots.Length; i++) Controller.MakePot(i + 1, pots[i]);
+            Controller.ResetActStatus(true);
+            Controller.Model.totalPot = 0;
+            for (int i = pots.Length; i >= 1; i--)
+            {
+                Controller.CollectPostChips(i);
+                Controller.MakePot(i, pots[i - 1]);
+            }
+            Controller.ClearPlayersCall();
         }
 
         private void OnUserLeaveRoom(int roomId, string user, bool isMe)
