@@ -23,13 +23,14 @@ namespace Program.Tests
         public void TheTableOpensOnTheTournamentsServerWithItsLevel()
         {
             string output = Table().Do("server g_rank {\"errorCode\":0,\"data\":{\"rank\":7,\"remain\":18,\"total\":18}}",
-                "print " + Root + "m_levelInfo", "print " + Root + "m_nextLevel", "print " + Root + "m_rank").Output;
+                "print " + Root + "m_levelInfo", "print " + Root + "m_nextLevel", "print " + Root + "m_rank", "print " + Root + "Players/0/m_lbChips").Output;
             Assert.Contains("-- sfs2x connect 127.0.0.1:9933", output);
             Assert.Contains(">> sfs2x ext g_getinfo {\"tid\":41}", output);
             Assert.Contains("m_levelInfo: Level 1/10: 25/50", output);
             Assert.Contains("m_nextLevel: in less than 6 minute(s)", output);
             Assert.Contains("<color=green>18</color>/18", output);
             Assert.Contains("Your rank: <color=yellow>7th</color>", output);
+            Assert.Contains("m_lbChips: 3,000", output);
         }
 
         [Fact]

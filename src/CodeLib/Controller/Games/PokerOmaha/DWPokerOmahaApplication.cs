@@ -1341,14 +1341,12 @@ namespace CodeLib.Controller.Games.PokerOmaha
 				model.PlayerView.PlayerChipStack.ChangeAmount(callChips, true);
 				model.PlayerView.PlayerName = userId;
 				model.PlayerView.HideWinner();
+				model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, string.Empty);
 				model.PlayerView.SetBuyIn(chips, false);
 
 				// avatar
 				var avaUrl = DWGlobal.GetAvatarUrl(userId);
 				MonoBehaviour.LoadImageWWW(avaUrl, model.PlayerView.Avatar, model.PlayerView.DefaultAvatar);
-
-				// update
-				model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, balance.ToString());
 
 			}
 			model.PlayerView.ActivemBorderMe = model.IsMe;
@@ -1624,9 +1622,9 @@ namespace CodeLib.Controller.Games.PokerOmaha
 					model.PlayerViewActive = false;
 					model.PlayerView.PlayerName = model.userId;
 					model.PlayerView.HideWinner();
+					model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, string.Empty);
 					model.PlayerView.SetBuyIn(model.chips, false);
 					model.PlayerView.m_avatar.sprite = model.PlayerView.DefaultAvatar;
-					model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, model.balance.ToString());
 					model.PlayerView.ActivemBorderMe = false;
 				}
 			}

@@ -1284,14 +1284,12 @@ namespace CodeLib.Controller.Lobby.Model
 				model.PlayerView.PlayerChipStack.ChangeAmount(callChips, true);
 				model.PlayerView.PlayerName = userId;
 				model.PlayerView.HideWinner();
+				model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, string.Empty);
 				model.PlayerView.SetBuyIn(chips, false);
 
 				// avatar
 				var avaUrl = DWGlobal.GetAvatarUrl(userId);
 				MonoBehaviour.LoadImageWWW(avaUrl, model.PlayerView.Avatar, model.PlayerView.DefaultAvatar);
-
-				// update
-				model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, balance.ToString());
 
 			}
 			model.PlayerView.ActivemBorderMe = model.IsMe;
