@@ -447,7 +447,7 @@ namespace CodeLib.Controller.Games.PokerNiuNiu
         public void ShowSticker(int seatNo, string sticker)
         {
             var seat = GetSeatById(seatNo);
-            var anim = View.m_emoticonDialogView.getAnimByName(sticker);
+            var anim = View.m_emoticonDialogView.getAnimByName((sticker + "_").Split('_')[1]);
             if (seat != null && !seat.IsEmpty && anim) seat.PlayerView.playSticker(anim);
         }
 
