@@ -459,7 +459,7 @@ namespace CodeLib.Controller.Lobby.Model
 			var balance = Model.balance + Model.MeChips;
 			DWGlobal.Instance.Balance = balance;
 
-			if (com.kleberswf.lib.core.Singleton<DWSceneManager>.Instance != null) DWSceneManager.LoadLevel("scene_lobby");
+			if (com.kleberswf.lib.core.Singleton<DWSceneManager>.Instance != null) DWSceneManager.LoadLevel("scene_lobby_tournament");
 			UIManage.IsLoadingModelVisible = false;
 		}
 
