@@ -183,13 +183,6 @@ namespace CodeLib.Controller.Games.SuperTen
 			return Model.seats[seatNo - 1];
 		}
 
-		public double GetCurrentPlayerCall(int seatNo)
-		{
-			var seat = GetSeatById(seatNo);
-			if (seat != null) return seat.callChips;
-			return 0;
-		}
-
 		private void OnSceneLoaded()
 		{
 			TableInfo = DWGlobal.Instance.Table as DWListTableResponse.DWSuperTenTableInfo;
@@ -492,15 +485,6 @@ namespace CodeLib.Controller.Games.SuperTen
 			{
 				View.UpdateDealerButtonPosition(player.DealerButtonPosition);
 				_seatNoDealer = seatNo;
-			}
-		}
-
-		public void ReUpdateDealerButtonPosition()
-		{
-			var player = View.GetPlayerView(_seatNoDealer);
-			if (player != null)
-			{
-				View.UpdateDealerButtonPosition(player.DealerButtonPosition);
 			}
 		}
 
@@ -1143,11 +1127,6 @@ namespace CodeLib.Controller.Games.SuperTen
 			View.RaiseOptionActive = View.RaiseOptionActive && isMyTurn && isPlayingHand && !isFolded;
 		}
 
-		public void HideBuyInTopUpDialog()
-		{
-			View.HideCashDialog();
-		}
-
 		public void ShowSticker(int seatNo, string pack = null, string sticker = null)
 		{
 			var model = GetSeatById(seatNo);
@@ -1475,46 +1454,6 @@ namespace CodeLib.Controller.Games.SuperTen
 			if (String.IsNullOrEmpty(_message))
 				return;
 			View.RunningText = _message;
-		}
-
-		public void ShowWinnerPrize(int prize)
-		{
-			var message = string.Empty;
-			switch (prize)
-			{
-				case 0:
-					message = DWLocalizationManager.GetString("High_card").ToUpper();
-					break;
-				case 1:
-					message = DWLocalizationManager.GetString("one_pair").ToUpper();
-					break;
-				case 2:
-					message = DWLocalizationManager.GetString("two_pairs").ToUpper();
-					break;
-				case 3:
-					message = DWLocalizationManager.GetString("three_of_kinds").ToUpper();
-					break;
-				case 4:
-					message = DWLocalizationManager.GetString("Straight").ToUpper();
-					break;
-				case 5:
-					message = DWLocalizationManager.GetString("flush").ToUpper();
-					break;
-				case 6:
-					message = DWLocalizationManager.GetString("full_house").ToUpper();
-					break;
-				case 7:
-					message = DWLocalizationManager.GetString("four_of_kinds").ToUpper();
-					break;
-				case 8:
-					message = DWLocalizationManager.GetString("Straight_flush").ToUpper();
-					break;
-				case 9:
-					message = DWLocalizationManager.GetString("Royal_flush").ToUpper();
-					break;
-			}
-
-			View.CardRankWinValue = message;
 		}
 		#endregion
 
