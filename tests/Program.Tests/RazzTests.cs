@@ -25,7 +25,7 @@ namespace Program.Tests
                 "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 Reply("g_getinfo", "{\"tableName\":\"Razz A\",\"minBuy\":1000,\"maxBuy\":20000,\"anteBlind\":10,\"bringIn\":20,\"smallBlind\":50,\"bigBlind\":100,"
                     + "\"maxPlayer\":5,\"betTime\":15,\"gameNo\":9,\"dealerBtn\":2,\"jackpotPrizeList\":{},\"jackpotPayout\":{},\"pots\":[0],"
-                    + "\"players\":[{\"seatNo\":2,\"userId\":\"bob\",\"nickName\":\"bob\",\"buyIn\":6000}]}"), Reply("g_balance", "{\"balance\":100000}"));
+                    + "\"players\":[{\"seatNo\":2,\"userId\":\"bob\",\"nickName\":\"bob\",\"buyIn\":6000}]}"));
         }
 
         private static Script Sit(int seat)
@@ -109,7 +109,7 @@ namespace Program.Tests
         [Fact]
         public void StandUpAndLeavingAreRefusedWhilePlayingThenDone()
         {
-            string o = Deal().Do("notify menu_ExitToLobby@click", Reply("g_showdown", "{\"potId\":1,\"potAmount\":40,\"winners\":[{\"seatNo\":2,\"winAmount\":40}]}"),
+            string o = Deal().Do("notify menu_ExitToLobby@click", Reply("g_showdown", "{\"potId\":1,\"potAmount\":40,\"winners\":[{\"seatNo\":2,\"user\":\"bob\",\"winAmount\":40,\"feeAmount\":0}],\"losers\":[]}"),
                 "wait 3", "notify menu_StandUp@click", "await g_standup", Reply("g_standup", "{\"seatNo\":1,\"user\":\"alice\"}"),
                 "notify menu_ExitToLobby@click", "wait 1").Output;
             Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);

@@ -459,7 +459,7 @@ namespace CodeLib.Controller.Lobby.Model
 			var balance = Model.balance + Model.MeChips;
 			DWGlobal.Instance.Balance = balance;
 
-			if (com.kleberswf.lib.core.Singleton<DWSceneManager>.Instance != null) DWSceneManager.LoadLevel("scene_lobby");
+			if (com.kleberswf.lib.core.Singleton<DWSceneManager>.Instance != null) DWSceneManager.LoadLevel("scene_lobby_tournament");
 			UIManage.IsLoadingModelVisible = false;
 		}
 
@@ -1284,14 +1284,12 @@ namespace CodeLib.Controller.Lobby.Model
 				model.PlayerView.PlayerChipStack.ChangeAmount(callChips, true);
 				model.PlayerView.PlayerName = userId;
 				model.PlayerView.HideWinner();
+				model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, string.Empty);
 				model.PlayerView.SetBuyIn(chips, false);
 
 				// avatar
 				var avaUrl = DWGlobal.GetAvatarUrl(userId);
 				MonoBehaviour.LoadImageWWW(avaUrl, model.PlayerView.Avatar, model.PlayerView.DefaultAvatar);
-
-				// update
-				model.PlayerView.AddPlayerInfo(model.PlayerView.PlayerName, balance.ToString());
 
 			}
 			model.PlayerView.ActivemBorderMe = model.IsMe;

@@ -92,7 +92,7 @@ namespace Valvanix.Games.SuperTen.Network
                 case "g_chat": Controller.ShowChatMessage(data.GetUnstableNumberInt32("seatNo"), data.GetUtfString("message")); break;
                 case "g_emoji": Controller.ShowSticker(data.GetUnstableNumberInt32("seatNo"), null, data.GetUtfString("emo")); break;
                 case "g_runningtext": Controller.ShowRunningText(data.GetUtfString("message")); break;
-                case "g_finishgame": Controller.Model.IsGameRunning = false; break;
+                case "g_finishgame": Controller.Model.IsGameRunning = false; Controller.CaptureScreenShot(0); break;
                 case "g_getroomlist": Controller.View.TableListView.OnLoadResource(data.GetSFSArray("listRoom")); break;
                 case "joinRoomByTableId":
                     if (isChangeRoomFlag) { Controller.ClearHand(); Controller.ClearSeats(); Joined(); Controller.View.TableListView.Hide(); }
@@ -228,7 +228,14 @@ namespace Valvanix.Games.SuperTen.Network
         void MakePots(int[] pots)
         {
             if (pots == null) return;
-            for (int i = 0; i < pots.Length; i++) Controller.MakePot(i + 1, pots[i]);
+            Controller.ResetActStatus(true);
+            Controller.Model.totalPot = 0;
+            for (int i = pots.Length; i >= 1; i--)
+            {
+                Controller.CollectPostChips(i);
+                Controller.MakePot(i, pots[i - 1]);
+            }
+            Controller.ClearPlayersCall();
         }
 
         private void OnUserLeaveRoom(int roomId, string user, bool isMe)
