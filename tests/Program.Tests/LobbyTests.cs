@@ -109,7 +109,7 @@ namespace Program.Tests
         public void PrivateTableIsCreatedThroughItsDialogAndJoined()
         {
             string output = Lobby(1, "http /flash_createprivate.php SUCCESS#mytable#77#127.0.0.1:9339#10000/100000#100/200")
-                .Do("notify lobby.quickaction@change PrivateTable", "type scene_lobby/dialogPrivateTable/createTableView/inputTableName mytable",
+                .Do("toggle scene_lobby/selectionQuickAction/PrivateTable on", "type scene_lobby/dialogPrivateTable/createTableView/inputTableName mytable",
                     "type scene_lobby/dialogPrivateTable/createTableView/inputPassword pw1",
                     "notify lobby.btnPrivatetableCreate@click", "wait 3").Output;
             Assert.Contains(">> http GET /flash_createprivate.php?code=1&", output);

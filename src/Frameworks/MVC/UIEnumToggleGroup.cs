@@ -12,7 +12,8 @@ namespace Frameworks.MVC
         private void Awake()
         {
             toogleGroup = GetComponent<ToggleGroup>();
-            toggles = GetComponentsInChildren<Toggle>(true);
+            string[] names = SceneData(name + "/toggles"); // the toggles, where the scene data names them
+            toggles = names != null ? System.Array.ConvertAll(names, n => transform.Find(n).GetComponent<Toggle>()) : GetComponentsInChildren<Toggle>(true);
             foreach (Toggle toggle in toggles)
             {
                 Toggle choice = toggle;
