@@ -1,4 +1,5 @@
-// Stand-in for Unity's animation components (Animator, RuntimeAnimatorController): blank placeholders with no clips.
+// Stand-in for Unity's animation components (Animator, RuntimeAnimatorController): blank placeholders whose clip
+// plays for a fixed time and shows nothing.
 namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object { }
@@ -12,7 +13,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;
+        public const float ClipSeconds = 1f;
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { length = ClipSeconds };
         public void SetTrigger(string name) { }
         public void ForceStateNormalizedTime(float normalizedTime) { }
         public void StartPlayback() { }

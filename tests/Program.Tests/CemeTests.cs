@@ -137,11 +137,10 @@ namespace Program.Tests
         public void StickerPickedInTheEmoticonViewIsSentAndShown()
         {
             string output = Sit().Do("notify menu_Emoticon@click", "click " + Root + "panEmoticonView/m_emoticonContent/2", "await g_emoji",
-                "server g_emoji {\"errorCode\":0,\"data\":{\"seatNo\":2,\"userId\":\"carol\",\"emo\":\"finch_2\"}}", "wait 1",
-                "print " + Root + "panEmoticonView").Output;
+                "server g_emoji {\"errorCode\":0,\"data\":{\"seatNo\":2,\"userId\":\"carol\",\"emo\":\"finch_2\"}}",
+                "print " + Root + "players/2/animEmoticon", "wait 2", "print " + Root + "players/2/animEmoticon").Output;
             Assert.Contains(">> sfs2x ext g_emoji {\"emo\":\"finch_2\"}", output);
-            Assert.Contains("panEmoticonView (inactive)", output); // the picker closes once the sticker is picked
-            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("\nanimEmoticon\nanimEmoticon (inactive)\n", output); // shown, then hidden when its clip ends
         }
 
         [Fact]

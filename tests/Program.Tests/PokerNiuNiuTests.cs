@@ -64,11 +64,11 @@ namespace Program.Tests
         {
             string output = Dealt().Do("notify menu_Chat@confirmed gg", "await g_chat", Reply("g_chat", "{\"seatNo\":2,\"message\":\"gg\"}"),
                 "notify sticker@click finch_1", "await g_emoji", Reply("g_emoji", "{\"seatNo\":2,\"emo\":\"finch_1\"}"),
-                "print " + Game + "Players/1/m_bubbleLabel", "wait 1", "print " + Game + "Players/1/m_sticker").Output;
+                "print " + Game + "Players/1/m_bubbleLabel", "print " + Game + "Players/1/m_sticker", "wait 2", "print " + Game + "Players/1/m_sticker").Output;
             Assert.Contains(">> sfs2x ext g_chat {\"message\":\"gg\"}", output);
             Assert.Contains("m_bubbleLabel: gg", output);
             Assert.Contains(">> sfs2x ext g_emoji {\"emo\":\"finch_1\"}", output);
-            Assert.Contains("m_sticker (inactive)", output); // played to its end
+            Assert.Contains("\nm_sticker\nm_sticker (inactive)\n", output); // shown, then hidden when its clip ends
         }
 
         [Fact]
