@@ -18,6 +18,7 @@ namespace Program.Tests
         {
             return new Script().Do("http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":31,\"roomName\":\"QQ Bandar\","
                     + "\"maxPlayer\":8,\"minBuy\":10000,\"maxBuy\":100000,\"server\":\"127.0.0.1:9933\",\"zone\":\"DominoQQ\",\"version\":\"SFS2X\"}]}",
+                "http /cek_balance.php {\"data\":{\"balance\":200000,\"userOnline\":9,\"jackpot\":0,\"tcoin\":0}}",
                 "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}", "scene scene_lobby 2 alice", "wait 1",
                 "notify lobby.roomtype@change", "wait 1", "notify lobby.roomlist@select row 1", "await joinRoomByTableId",
                 "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",

@@ -114,6 +114,7 @@ namespace Program.Tests
             Assert.Matches(">> sfs1x ext setCash .*\"cash\":4000", o);
             Assert.Matches(">> sfs1x ext action .*\"act\":\"call\"", o);
             Assert.Contains("m_lbChips: 4,180", o);
+            Assert.DoesNotContain("Exception", o); // no playerBet nor losers: both are optional
         }
 
         [Fact]
