@@ -19,7 +19,7 @@ namespace Valvanix.Controller.Games.Capsa.Model
         public int betTime; // time for user to bet
         public int openTime; // time for cards opening
         public int maxPlayer; // max player on this table
-        public int dealerSeatNo; // current dealer seat
+        public int dealerSeatNo = -1; // current dealer seat
         public double minBet; // min bet
         public double maxBet;
         public double sideBet;
