@@ -44,7 +44,7 @@ namespace Program.Tests
                 Reply("g_startgame", "{\"gameNo\":701,\"userIds\":[\"bob\",\"alice\",\"carol\"]}"),
                 Reply("g_act", "{\"act\":1,\"seatNo\":1,\"amount\":200}"), Reply("g_act", "{\"act\":2,\"seatNo\":2,\"amount\":400}"),
                 Reply("g_dealhole", "{\"seatNo\":2,\"cards\":[300014,300012]}"), "wait 2", "print " + Game + "Players/1/m_holeCard",
-                Reply("g_betturn", "{\"seatNo\":2}"), Option(400), "notify action.CheckOrCall@click", "await g_act",
+                "toggle " + Game + "m_prebetCallAny on", Reply("g_betturn", "{\"seatNo\":2}"), Option(400), "wait 1",
                 Reply("g_act", "{\"act\":5,\"seatNo\":2,\"amount\":400}"), Reply("g_act", "{\"act\":8,\"seatNo\":1,\"amount\":29800}"),
                 Reply("g_betturn", "{\"seatNo\":2}"), Option(19200), "print " + Game + "m_buttonCheckOrCall", "notify action.CheckOrCall@click", "await g_act",
                 Reply("g_act", "{\"act\":8,\"seatNo\":2,\"amount\":19200}"), Reply("g_act", "{\"act\":9,\"seatNo\":4}"),

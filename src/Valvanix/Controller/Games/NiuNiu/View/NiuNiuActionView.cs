@@ -256,7 +256,6 @@ namespace Valvanix.Controller.Games.NiuNiu.View
 			for (int i = 0; i < this.touches.Count; i++) {
 				var touch = this.touches [i];
 				var card = touch.card;
-				if (card.Rank == STCard.STCardRank.Nil) continue;
 				var cardData = new STCard.STCardData {
 					rank = card.Rank,
 					suit = card.Suit
