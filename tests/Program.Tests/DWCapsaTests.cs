@@ -43,6 +43,9 @@ namespace Program.Tests
                 Reply("g_asksidebet", "{\"askUserId\":\"bob\",\"answerUserId\":\"alice\"}"),
                 "click " + Game + "Players/1/m_sideBetReceiveView/m_playerBetViews/1/btnAccept", "await g_answersidebet",
                 Reply("g_answersidebet", "{\"askUserId\":\"bob\",\"answerUserId\":\"alice\",\"accept\":true}"),
+                Reply("g_sit", "{\"userId\":\"nina\",\"seatNo\":4,\"balance\":200000}"), Reply("g_requestsidebet", "{\"otherId\":\"nina\",\"sideBetAmount\":5000}"),
+                "click " + Game + "Players/1/m_sideBetChallengeView/m_playerBetViews/0/btnAccept", "await g_asksidebet",
+                Reply("g_answersidebet", "{\"askUserId\":\"alice\",\"answerUserId\":\"nina\",\"accept\":false}"),
                 "print " + Game + "Players/1/m_sideBetReceiveView/m_playerBetViews/1",
                 Reply("g_startgame", "{\"gameNo\":202,\"time\":60}"), Reply("g_dealcards", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2},{\"userId\":\"carol\",\"seatNo\":3}]}"),
                 Reply("g_dealhole", "{\"userId\":\"alice\",\"seatNo\":2,\"cards\":[100010,100011,100012,100013,100014,100009,200009,300009,200005,300005,100002,200003,400007]}"),
@@ -57,6 +60,8 @@ namespace Program.Tests
                     + ",\"ranks\":[{\"name\":\"HIGH_CARD\"},{\"name\":\"FULL_HOUSE\"},{\"name\":\"ROYAL_FLUSH\"}]}],\"losers\":[{\"userId\":\"carol\",\"seatNo\":3,\"loseAmount\":10000,\"isMisSet\":true}]}"),
                 "print " + Game + "Players/1/m_playerCardView/m_cardLineStatusThird", "print " + Game + "Players/1/m_lbChipWins",
                 "print " + Game + "Players/2/m_action", "print " + Game + "m_balance",
+                Reply("g_resultsidebet", "{\"players\":[{\"userId\":\"alice\",\"seatNo\":2,\"results\":[{\"userId\":\"carol\",\"amount\":5000},{\"userId\":\"bob\",\"amount\":5000}]}]}"),
+                "print " + Game + "m_balance",
                 Reply("g_clear", "{}"), Reply("g_startbet", "{\"time\":15}"), "click " + Game + "m_cashDialogView/m_lastBetBtn");
             string o = run.Output;
             Assert.Contains("-- scene loaded scene_capsa", o);
@@ -64,7 +69,8 @@ namespace Program.Tests
             Assert.Contains("lbCurrentBuyAmount: 300K", o);
             Assert.Contains(">> sfs2x ext g_asksidebet {\"askUserId\":\"alice\",\"answerUserId\":\"carol\"}", o);
             Assert.Contains(">> sfs2x ext g_answersidebet {\"askUserId\":\"bob\",\"answerUserId\":\"alice\",\"accept\":true}", o);
-            Assert.Contains("lbBetAmount: 5,000", o);
+            Assert.Contains(">> sfs2x ext g_asksidebet {\"askUserId\":\"alice\",\"answerUserId\":\"nina\"}", o);
+            Assert.Contains("lbUserId: bob\n  lbBetAmount: 5,000\n  btnAccept (inactive)\n  btnIgnore (inactive)\n  contentView\n", o.Replace("\r", ""));
             Assert.Contains(">> sfs2x ext g_preapplycards {\"cards\":[300005,300009,400007,100011,100010,200003,200005,200009,100002,100009,100014,100013,100012]}", o);
             Assert.Contains("m_action: <color=red>Wrong</color>", o);
             Assert.Contains(">> sfs2x ext g_applycards {\"cards\":" + Hand + "}", o);
@@ -72,6 +78,7 @@ namespace Program.Tests
             Assert.Contains("m_lbChipWins: 19,000", o);
             Assert.Contains("m_action: <color=red>LOSE</color>", o);
             Assert.Contains("m_balance: 319,000", o);
+            Assert.Contains("m_balance: 329,000", o);
             Assert.Equal(2, o.Split(">> sfs2x ext g_bet {\"betAmount\":11000}").Length - 1);
             Assert.DoesNotContain("Exception", o);
         }

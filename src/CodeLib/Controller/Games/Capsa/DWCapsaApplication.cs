@@ -369,7 +369,7 @@ namespace CodeLib.Controller.Games.Capsa
             if (asker == null || answerer == null) return;
             if (!accept)
             {
-                if (asker.IsMe) asker.PlayerView.HideSideBet();
+                if (asker.IsMe) asker.PlayerView.m_sideBetChallengeView.Hide(answerer.seatNo, answerer.userId);
                 return;
             }
             asker.AddSideBetChallenge(answerer.seatNo, Model.sideBet);
