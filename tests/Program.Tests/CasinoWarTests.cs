@@ -78,6 +78,45 @@ namespace Program.Tests
             Has(o, ">> sfs2x ext g_bet {'betAmount':10000,'tieBetAmount':2000}", "PlayerAction\n", ">> sfs2x ext g_act {'act':'hit'}",
                 "  Card2\n  winner\n    ChipsWin\n      lbWin: 20,000", "  winTieBet\n    ChipsWin\n      lbWin: 20,000", "lbBalance: 228,000", "Card1 (inactive)",
                 "m_content\n  m_capturePrefab(Clone)");
+
+            // a round alice deals (seat 1; a maximum of 20,000 lets her 200,000 cover six seats): she cannot leave it, and it goes to the history
+            o = Run(Lobby("Casino War 2", "SFS2X"), new[]
+            {
+                "await joinRoomByTableId", "server joinRoomByTableId {'errorCode':0}", "wait 3", "await g_getinfo",
+                "server g_getinfo {'errorCode':0,'data':{'table':{'tableName':'Casino War 2','gameNo':5,'minBet':1000,'maxBet':20000,'tieBet':2000,'maxPlayer':6},"
+                    + "'betting':{'currentTurn':{},'seconds':0},'user':{'userId':'alice','balance':200000},'players':[{'userId':'dave','seatNo':5,'buyIn':60000,"
+                    + "'betAmount':0,'hands':[]}]}}",
+                "notify seat@click 0", "await g_sit", "server g_sit {'errorCode':0,'data':{'userId':'alice','seatNo':1,'buyIn':200000}}",
+                "server g_startgame {'errorCode':0,'data':{'gameNo':6,'seconds':10}}",
+                "server g_playerbet {'errorCode':0,'data':{'userId':'dave','seatNo':5,'betAmount':6000,'tieBetAmount':0}}",
+                "server g_dealtcards {'errorCode':0,'data':{'players':[{'seatNo':1,'userId':'alice','cards':[200012]},{'seatNo':5,'userId':'dave','cards':[100004]}]}}",
+                "wait 1", "notify menu_StandUp@click", "notify menu_ExitToLobby@click",
+                "server g_showdown {'errorCode':0,'data':[{'seatNo':5,'userId':'dave','balance':54000,'winLose':-6000,'outCome':2},"
+                    + "{'seatNo':1,'userId':'alice','balance':206000,'winLose':6000,'outCome':1}]}",
+                "server g_finished {'errorCode':0,'data':{}}", "wait 1", "notify menu_History@click", "print " + Game + "HistoryDialog/m_content"
+            });
+            Assert.Equal(2, o.Split("-- dialog MessageDialog:  | You cannot leave during a game.").Length - 1);
+            Assert.DoesNotContain(">> sfs2x ext g_standup", o);
+            Assert.DoesNotContain("-- sfs2x leave room", o);
+            Has(o, "m_content\n  m_capturePrefab(Clone)");
+
+            // the same at a 1X table (alice deals from server seat 3, id 4; dave plays server seat 5, id 6)
+            o = Run(Lobby("vip table", "SFS1X"), new[]
+            {
+                "await userJoin",
+                "server getCondition {'minBuyIn':1000,'maxBuyIn':20000,'playerName':['','','','','','dave','',''],'playerCash':[0,0,0,0,0,60000,0,0],"
+                    + "'playerBet':[0,0,0,0,0,0,0,0],'playerTieBet':[0,0,0,0,0,0,0,0],'playerKiu1':[52,52,52,52,52,52,52,52],'playerKiu2':[52,52,52,52,52,52,52,52]}",
+                "notify seat@click 0", "await setCash", "server setPlayerInGame {'id':4,'name':'alice','cash':200000}", "server roomCounDount {'roomTimer':10}",
+                "server raise {'idPlayer':6,'playerBet':[0,0,0,0,0,6000,0,0]}",
+                "server setFirst3Card {'playerKiu1':[52,52,52,24,3,52,52,52],'userInBattle':['-','-','-','alice','-','dave','-','-']}", "wait 1",
+                "notify menu_StandUp@click", "notify menu_ExitToLobby@click", "server winningPlayer {'idPlayer':4,'winnerAward':6000}",
+                "server chipBandar {'cashBandar4':206000,'cashBandar1':0,'cashBandar8':0,'cashBandar7':0,'cashBandar6':54000,'cashBandar5':0}",
+                "wait 1", "server newCondition {}", "wait 1", "notify menu_History@click", "print " + Game + "HistoryDialog/m_content"
+            });
+            Assert.Equal(2, o.Split("-- dialog MessageDialog:  | You cannot leave during a game.").Length - 1);
+            Assert.DoesNotContain(">> sfs1x ext standUpPlayer", o);
+            Assert.DoesNotContain(">> sfs1x ext leaver", o);
+            Has(o, ">> sfs1x ext setCash {'seat':4,'player':'alice'}", "m_content\n  m_capturePrefab(Clone)");
         }
 
         [Fact]

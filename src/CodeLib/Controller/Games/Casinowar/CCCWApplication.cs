@@ -387,7 +387,7 @@ namespace CodeLib.Controller.Games.Casinowar
             Model.GameIsPlaying = true;
             turnSeatNo = -1;
             isMeTieTurn = false;
-            isMeInRound = false;
+            isMeInRound = Model.IsMeDealer;
             ClearMeBetting();
             for (int i = 0; i < Model.seatsModel.Count; i++) ClearPlayer(i);
             DWCWSeatModel me = MeSeat;
