@@ -56,21 +56,22 @@ namespace Program.Tests
         {
             string output = Run(Join2X, Sit2X, new[]
             {
-                "print scene_ceme/GameUI/roomTitle", "server g_startbet {'errorCode':0,'data':{'time':15}}",
+                "print scene_ceme/GameUI/roomTitle", "server g_sit {'errorCode':0,'data':{'userId':'dave','seatNo':6,'buyIn':90000}}", "server g_startbet {'errorCode':0,'data':{'time':15}}",
                 "notify chip@click 10000", "notify chip@click 5000", "toggle scene_ceme/GameAction/BuyJackpotOption/BG/jp2 on", "notify bet@click", "await g_bet",
                 "server g_bet {'errorCode':0,'data':{'user':'alice','amount':15000}}", "server g_buyjackpotsuccess {'errorCode':0,'data':{'amount':5000}}",
                 "print scene_ceme/GameUI/lbBuyJackpot", "server g_startgame {'errorCode':0,'data':{'time':10}}",
                 "server g_dealhole {'errorCode':0,'data':{'players':[{'seatNo':2,'cards':[300004,200001]}]}}",
                 "notify opencard@click", "await g_opencard", "server g_opencard {'errorCode':0,'data':{'userId':'alice','seatNo':2,'cards':[300004,200001]}}",
-                "server g_showdown {'errorCode':0,'data':{'dealer':{'cards':[100001,200002],'winLoseAmount':-10000},"
-                    + "'winners':[{'user':'alice','seatNo':2,'winAmount':15000,'cards':[300004,200001]}],'losers':[{'user':'carol','seatNo':4,'loseAmount':-5000,'cards':[0,100000]}]}}",
+                "server g_showdown {'errorCode':0,'data':{'dealer':{'cards':[100001,200002],'winLoseAmount':-2000},"
+                    + "'winners':[{'user':'alice','seatNo':2,'winAmount':15000,'cards':[300004,200001]}],'losers':[{'user':'carol','seatNo':4,'loseAmount':-5000,'cards':[0,100000]},"
+                    + "{'user':'dave','seatNo':6,'loseAmount':-8000,'cards':[200003,100004]}]}}",
                 "wait 1", Seats + "0/winner", Seats + "0/totalPoint", Seats + "2/winner", Seats + "4/totalPoint", "print scene_ceme/GameAction/UserInfo/lbBalance",
                 "server g_chat {'errorCode':0,'data':{'userId':'carol','seatNo':4,'message':'gl'}}", Seats + "4/bubbleChat"
             });
             Has(output, "-- sfs2x login alice zone ceme", "-- scene loaded scene_ceme", ">> sfs2x ext g_getinfo {}", "roomTitle: BANDAR VIP 1",
                 ">> sfs2x ext g_sit {'seatNo':2}", ">> sfs2x ext g_bet {'bet_amount':15000}", ">> sfs2x ext g_buyjackpot {'isBuy':true,'amount':5000}",
                 "lbBuyJackpot: Buy Jackpot: 5,000", ">> sfs2x ext g_opencard {}", "lbResult: 6",
-                "lbCemeWin: -10,000", "lbCemeWin: 15,000", "lbResult: 1", "lbBalance: 515,000", "bubbleChat\n  lbMessage: gl");
+                "winner\n  ChipsWin\n    lbCemeWin: -2,000", "lbCemeWin: 15,000", "lbResult: 1", "lbBalance: 515,000", "bubbleChat\n  lbMessage: gl");
         }
 
         [Fact]

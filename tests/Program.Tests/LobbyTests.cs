@@ -11,7 +11,8 @@ namespace Program.Tests
             + "{\"roomId\":11,\"roomName\":\"Capsa Alpha\",\"maxPlayer\":4,\"totalPlayer\":1,\"minBuy\":10000,\"maxBuy\":100000,\"dealer\":1000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
             + "{\"roomId\":12,\"roomName\":\"Capsa Full\",\"maxPlayer\":4,\"totalPlayer\":4,\"minBuy\":20000,\"maxBuy\":200000,\"dealer\":2000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
             + "{\"roomId\":13,\"roomName\":\"Capsa Rich\",\"maxPlayer\":4,\"totalPlayer\":2,\"limitBuyIn\":900000,\"minBuy\":50000,\"maxBuy\":900000,\"dealer\":5000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
-            + "{\"roomId\":14,\"roomName\":\"Capsa Locked\",\"maxPlayer\":4,\"totalPlayer\":0,\"password\":true,\"minBuy\":10000,\"maxBuy\":100000,\"dealer\":1000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"}]}";
+            + "{\"roomId\":14,\"roomName\":\"Capsa Locked\",\"maxPlayer\":4,\"totalPlayer\":0,\"password\":true,\"minBuy\":10000,\"maxBuy\":100000,\"dealer\":1000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"},"
+            + "{\"roomId\":15,\"roomName\":\"Capsa Beta\",\"maxPlayer\":4,\"totalPlayer\":3,\"minBuy\":10000,\"maxBuy\":100000,\"dealer\":1000,\"server\":\"127.0.0.1:9933\",\"zone\":\"Capsa\",\"version\":\"SFS2X\"}]}";
         private const string RazzLocked = "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":64,\"roomName\":\"Razz Locked\",\"maxPlayer\":5,"
             + "\"totalPlayer\":1,\"password\":true,\"minBuy\":1000,\"maxBuy\":20000,\"smallBlind\":50,\"bigBlind\":100,\"ante\":10,\"server\":\"127.0.0.1:9933\",\"zone\":\"razz\",\"version\":\"SFS2X\"}]}";
 
@@ -64,7 +65,12 @@ namespace Program.Tests
         {
             Script run = Lobby(6, CapsaTables).Do("notify lobby.roomtype@change", "wait 1",
                 "toggle scene_lobby/toggleHideFullTable on", "notify lobby.tableheaderaction.hidefull@change", "wait 1", "print scene_lobby/listViewRoom");
-            Assert.DoesNotContain("Capsa Full", run.Output.Substring(run.Output.LastIndexOf("listViewRoom")));
+            string list = run.Output.Substring(run.Output.LastIndexOf("listViewRoom"));
+            Assert.DoesNotContain("Capsa Full", list);
+            Assert.Matches("RoomName: Capsa Rich(.|\n)*RoomName: Capsa Alpha", list);
+            run.Do("notify lobby.tableheaderaction@change", "wait 1", "print scene_lobby/listViewRoom");
+            list = run.Output.Substring(run.Output.LastIndexOf("listViewRoom"));
+            Assert.Matches("RoomName: Capsa Alpha(.|\n)*RoomName: Capsa Rich", list);
             int before = run.Do(Only("Rich")).Output.Length;
             string shown = run.Do("print scene_lobby/listViewRoom/Cell0/Content/RoomName", "print scene_lobby/listViewRoom/Cell1").Output.Substring(before);
             Assert.StartsWith("RoomName: Capsa Rich", shown);
@@ -99,10 +105,13 @@ namespace Program.Tests
         [Fact]
         public void QuickSeatJoinsTheTableTheApiGives()
         {
-            string output = Lobby(6, CapsaTables, "http /flash_quickseat.php 11#Capsa Alpha#127.0.0.1:9933")
-                .Do("notify lobby.roomtype@change", "wait 1", "notify lobby.btnQuicktablePlay@click", "await joinRoomByTableId").Output;
+            // table 15, not the first free one (11) that the list would give without the API's answer
+            string output = Lobby(6, CapsaTables, "http /flash_quickseat.php 15#Capsa Beta#127.0.0.1:9933")
+                .Do("notify lobby.roomtype@change", "wait 1", "notify lobby.btnQuicktablePlay@click", "await joinRoomByTableId",
+                    "server joinRoomByTableId {\"errorCode\":0}", "wait 3").Output;
             Assert.Contains(">> http GET /flash_quickseat.php?code=6&", output);
-            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":11}", output);
+            Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":15}", output);
+            Assert.Contains("-- scene loaded scene_capsa_new", output);
         }
 
         [Fact]
@@ -112,7 +121,7 @@ namespace Program.Tests
                 .Do("toggle scene_lobby/selectionQuickAction/PrivateTable on", "type scene_lobby/dialogPrivateTable/createTableView/inputTableName mytable",
                     "type scene_lobby/dialogPrivateTable/createTableView/inputPassword pw1",
                     "notify lobby.btnPrivatetableCreate@click", "wait 3").Output;
-            Assert.Contains(">> http GET /flash_createprivate.php?code=1&", output);
+            Assert.Contains(">> http GET /flash_createprivate.php?code=1&name=mytable&password=pw1&", output);
             Assert.Contains("-- sfs1x join room", output);
         }
 
