@@ -65,7 +65,9 @@ namespace I2.Loc
         {
             Load();
             int col = current == null ? -1 : languages.IndexOf(current) + 1;
-            if (term == null || !terms.TryGetValue(term, out string[] cells) || col >= cells.Length || cells[col].Length == 0) return null;
+            if (term == null || !terms.TryGetValue(term, out string[] cells)) return null;
+            if (col >= cells.Length || cells[col].Length == 0) col = 1; // a missing translation falls back to the first language, as I2 does
+            if (col >= cells.Length || cells[col].Length == 0) return null;
             return cells[col].Replace("\\n", "\n").Replace("\\t", "\t");
         }
 

@@ -73,7 +73,7 @@ namespace Program.Tests
                 Reply("g_buyjackpotsuccess", "{\"amount\":1000}"), "print " + Game + "m_jackPotMoney",
                 Reply("g_winjackpot", "{\"user\":\"alice\",\"jackpot\":1000}"), "print " + Game + "m_jackPotWinView").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":1000}", output);
-            Assert.Contains("m_jackPotMoney: Jackpot: 1,000", output);
+            Assert.Contains("m_jackPotMoney: Buy jackpot: 1,000", output);
             Assert.Contains("m_userWinInfo: ALICE", output);
         }
 

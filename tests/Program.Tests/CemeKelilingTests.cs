@@ -52,7 +52,7 @@ namespace Program.Tests
                 "print " + Root + "players/2/txtWin", "print " + Root + "players/1/txtBalance", "print " + Root + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":1}", output);
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", output);
-            Assert.Contains("Jackpot: 500", output);
+            Assert.Contains("Buy jackpot: 500", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":11000}", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("panPoint: 5\n", output);

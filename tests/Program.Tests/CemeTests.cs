@@ -71,7 +71,7 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_getinfo {}", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":11000}", output);
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", output);
-            Assert.Contains("panBoughtJackpot: Jackpot: 500", output);
+            Assert.Contains("panBoughtJackpot: Buy jackpot: 500", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("txtWin: + 10,450<color=#FBFD43FF>(550)</color>\n  txtUserId: alice\n  txtBalance: 39,950\n", output);
             Assert.Contains("  panPoint: 3\n", output);

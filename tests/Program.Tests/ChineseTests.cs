@@ -122,7 +122,7 @@ namespace Program.Tests
                 Reply("g_winjackpot", "{\"user\":\"bob\",\"prizeName\":\"DRAGON\",\"jackpot\":250000,\"prizeType\":1,\"seatNo\":0}"),
                 "print " + Game + "panRoomView/panJackpotReward").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("Jackpot: 500", o);
+            Assert.Contains("Buy jackpot: 500", o);
             Assert.Contains("winJPMoney: 250,000", o);
         }
 

@@ -102,7 +102,7 @@ namespace Program.Tests
                 Reply("g_buyjackpot", "{\"userId\":\"alice\",\"amount\":1000}"), "print " + Game + "m_jackPotMoney",
                 Reply("g_winjackpot", "{\"prizeName\":\"SIX DEWA\",\"user\":\"alice\",\"jackpot\":150000}"), "print " + Game + "m_jackPotWinView").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":1000}", o);
-            Assert.Contains("m_jackPotMoney: Jackpot: 1,000", o);
+            Assert.Contains("m_jackPotMoney: Buy jackpot: 1,000", o);
             Assert.Contains("m_userWinMoney: 150,000", o);
         }
 

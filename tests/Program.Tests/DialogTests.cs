@@ -145,6 +145,7 @@ namespace Program.Tests
             Assert.False(DWLocalizationManager.ReloadLanguage("Thai"));
             Assert.True(DWLocalizationManager.ReloadLanguage("Indonesian"));
             Assert.Equal("Ganti kata sandi Anda", DWLocalizationManager.GetString("changepass"));
+            Assert.Equal("Joining the table", DWLocalizationManager.GetString("JOINING")); // no Indonesian cell: the English text
             Assert.Equal("no_such_term", DWLocalizationManager.GetString("no_such_term"));
             DWLocalizationManager.ReloadLanguage("English");
         }

@@ -71,7 +71,7 @@ namespace Program.Tests
                 "print " + Root + "players/5/txtWin",
                 "print " + Root + "players/3/txtBalance", "print " + Root + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", output);
-            Assert.Contains("Jackpot: 500", output);
+            Assert.Contains("Buy jackpot: 500", output);
             Assert.Contains(">> sfs2x ext g_bet {\"bet_amount\":10000}", output);
             Assert.Contains(">> sfs2x ext g_opencard {}", output);
             Assert.Contains("panPoint\n  0: 6\n  1: 9\n", output);

@@ -131,7 +131,7 @@ namespace Program.Tests
         public void GameLogShowsTheActions()
         {
             string o = Deal().Do("print " + Game + "panLogView/logContent").Output;
-            Assert.Contains("BB 200", o);
+            Assert.Contains("Big blind 200", o);
             Assert.Contains("Raise 600", o);
         }
 

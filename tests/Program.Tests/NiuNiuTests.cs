@@ -92,7 +92,7 @@ namespace Program.Tests
             string o = Sit().Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@click", "await g_buyjackpot",
                 Reply("g_buyjackpot", "{\"userId\":\"alice\",\"seatNo\":3,\"amount\":500}"), "print " + Game + "panRoomView/txtBuyJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("txtBuyJackpot: Jackpot: 500", o);
+            Assert.Contains("txtBuyJackpot: Buy jackpot: 500", o);
         }
 
         [Fact]

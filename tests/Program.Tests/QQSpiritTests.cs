@@ -105,7 +105,7 @@ namespace Program.Tests
             string o = Sit().Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@change", "await g_buyjackpot",
                 Reply("g_buyjackpotsuccess", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":500}"), "print " + Game + "panRoomView/panBoughtJackpot").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
-            Assert.Contains("panBoughtJackpot: Jackpot: 500", o);
+            Assert.Contains("panBoughtJackpot: Buy jackpot: 500", o);
         }
 
         [Fact]

@@ -48,15 +48,15 @@ namespace Program.Tests
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"raise\",\"amount\":300}", output);
             Assert.Contains("m_chipStack (inactive): 0", output);
             Assert.Contains("m_lbChips: 2,360", output);
-            Assert.Contains("m_handCardValue: SUPERTEN_VALUE 7", output);
-            Assert.Contains("m_winnerCardRank: SUPERTEN_SUPER_TEN", output);
+            Assert.Contains("m_handCardValue: Value 7", output);
+            Assert.Contains("m_winnerCardRank: Super Ten", output);
         }
 
         [Fact]
         public void ThreeKingsDealtShowThreePictures()
         {
             string output = Deal("100013,200013,300013").Output;
-            Assert.Contains("m_rankValue: SUPERTEN_THREE_PICTURES", output);
+            Assert.Contains("m_rankValue: Three matching pictures", output);
         }
 
         [Fact]

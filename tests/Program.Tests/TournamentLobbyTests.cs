@@ -63,7 +63,7 @@ namespace Program.Tests
                     "click UIManage/General/TournamentUnregisterDialog/SubmitButton", "wait 1", "print " + Root + "registerBtn").Output;
             Assert.Contains("-- dialog TournamentRegisterDialog", output);
             Assert.Contains(">> http GET /lobby/tour-register-success.php?tid=41&session=session-alice", output);
-            Assert.Contains("-- dialog MessageDialog: Message | Succesfully_Registered", output);
+            Assert.Contains("-- dialog MessageDialog: Message | You are registered for the tournament.", output);
             Assert.Contains("-- dialog TournamentUnregisterDialog", output);
             Assert.Contains(">> http GET /lobby/tour-unregister.php?tid=41&session=session-alice", output);
             int unregister = output.IndexOf("registerBtn: Unregister");
@@ -76,7 +76,7 @@ namespace Program.Tests
             string output = Lobby().Do(Select(0, ""))
                 .Do("http /lobby/tour-register-success.php {\"error\":10}", "notify lobby.btnRegister@click", "wait 1",
                     "click UIManage/General/TournamentRegisterDialog/SubmitButton", "wait 1", "print " + Root + "registerBtn").Output;
-            Assert.Contains("-- dialog MessageDialog: Message | balance_not_enough", output);
+            Assert.Contains("-- dialog MessageDialog: Message | Not enough balance.", output);
             Assert.Contains("registerBtn: Register", output);
         }
 
