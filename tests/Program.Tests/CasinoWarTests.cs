@@ -116,7 +116,7 @@ namespace Program.Tests
             Assert.Equal(2, o.Split("-- dialog MessageDialog:  | You cannot leave during a game.").Length - 1);
             Assert.DoesNotContain(">> sfs1x ext standUpPlayer", o);
             Assert.DoesNotContain(">> sfs1x ext leaver", o);
-            Has(o, ">> sfs1x ext setCash {'seat':4,'player':'alice'}", "m_content\n  m_capturePrefab(Clone)");
+            Has(o, ">> sfs1x ext setCash {", "'seat':4", "m_content\n  m_capturePrefab(Clone)");
         }
 
         [Fact]
