@@ -750,7 +750,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View {
 							DWSoundLoader.PlaySound("alert");
 						}
 					}
-					yield return new WaitForSeconds(Time.deltaTime);
+					yield return null;
 				}
 				m_newTimer.gameObject.SetActive(false);
 			}
