@@ -32,6 +32,7 @@ namespace Valvanix.API.Response
 
 					if (active == 1 && errCode == 0) {
 						ErrorCode = DWErrorCode.SUCCESS;
+						IsSuccess = true;
 					} else {
 						message = "Session_expired";
 					}
