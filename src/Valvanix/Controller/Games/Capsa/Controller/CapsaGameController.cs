@@ -180,13 +180,14 @@ namespace Valvanix.Controller.Games.Capsa.Controller
 				var mySeatView = View.GetSeatBySeatNo(mySeat.seatNo);
 
 				var allSeats = Model.Seats;
+				mySeatView.HideSideBet();
 				for (int i = 0; i < allSeats.Count; i++) {
 					CapsaSeatModel other = allSeats[i];
 
 					if (mySeatView.seatNo == other.seatNo) {
 						continue;
 					} else if (other.IsEmpty) {
-						mySeatView.HideSideBet();
+						continue;
 					} else {
 						mySeatView.ShowSideBet(other.userId, sideBetAmount);
 					}
