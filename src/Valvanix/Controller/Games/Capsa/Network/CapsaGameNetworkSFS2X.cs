@@ -1131,6 +1131,10 @@ namespace Valvanix.Controller.Games.Capsa.Network {
 			int errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
 			string errorMessage = sfsObject.GetUtfString("errorMessage");
 			ISFSObject data = sfsObject.GetSFSObject("data");
+			if (errorCode != 0) {
+				UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage));
+				return;
+			}
 
 			ISFSArray listRoom = data.GetSFSArray("listRoom");
 
@@ -1145,6 +1149,11 @@ namespace Valvanix.Controller.Games.Capsa.Network {
 			if (errorCode == 0) {
 				SendGetInfo();
 				Controller.View.TableListView.Hide();
+			} else {
+				UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage),
+					UIMessageDialogActionStyle.Ok, dialogAction => {
+						Controller.BackToScene("scene_lobby");
+					});
 			}
 			isChangeRoomFlag = false;
 			UIManage.HideLoading();
