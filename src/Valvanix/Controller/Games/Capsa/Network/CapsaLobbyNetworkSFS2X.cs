@@ -107,6 +107,7 @@ namespace Valvanix.Controller.Games.Capsa.Network
 
                 if (Time.fixedTime > timeToBreak)
                 {
+                    _failedConnection();
                     yield break;
                 }
 
