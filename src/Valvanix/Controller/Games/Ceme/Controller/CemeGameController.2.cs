@@ -626,7 +626,7 @@ namespace Valvanix.Controller.Games.Ceme.Controller {
                 var lastBalance = DWGlobal.Instance.Balance;
                 DWGlobal.Instance.Balance = newBalance;
                 View.RoomView.UpdateBalance(lastBalance, newBalance, false);
-                Model.Me.buyIn = newBalance;
+                if (Model.Me != null) Model.Me.buyIn = newBalance;
             }
         }
 
