@@ -485,6 +485,8 @@ namespace Valvanix.Controller.Games.Ceme.Network
 			JsonData successBuyJackpot = jsonData ["successBuyJackpot"];
 
 			int seat = Controller.Model.MeSeatNo;
+			if (seat < 0)
+				return;
 			int serverId = SeatNoMapping [seat];
 			string user = SmartFoxDataExtension1X.GetString (userArray, serverId);
 			int jackpotAmount = SmartFoxDataExtension1X.GetUnstableNumberInt32 (successBuyJackpot, serverId);
