@@ -899,6 +899,11 @@ namespace Valvanix.Controller.Games.Ceme.Network
             int errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
             var errorMessage = sfsObject.GetUtfString("errorMessage");
             var data = sfsObject.GetSFSObject("data");
+            if (errorCode != 0)
+            {
+                UIManage.ShowMessageDialog(string.Empty, errorMessage);
+                return;
+            }
 
             var listRoom = data.GetSFSArray("listRoom");
             this.Controller.View.TableListView.OnLoadResource(listRoom);
@@ -915,6 +920,13 @@ namespace Valvanix.Controller.Games.Ceme.Network
             {
                 this.SendGetInfo();
                 this.Controller.View.TableListView.Hide();
+            }
+            else
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage), UIMessageDialogActionStyle.Ok, action =>
+                {
+                    Controller.BackToScene("scene_lobby");
+                });
             }
             this.isChangeRoomFlag = false;
             UIManage.HideLoading();
