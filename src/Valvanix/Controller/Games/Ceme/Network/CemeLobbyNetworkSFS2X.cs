@@ -98,6 +98,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
 
                 if (Time.fixedTime > timeToBreak)
                 {
+                    _failedConnection();
                     yield break;
                 }
 
