@@ -891,6 +891,11 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
             var errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
             var errorMessage = sfsObject.GetUtfString("errorMessage");
             ISFSObject sfsData = sfsObject.GetSFSObject("data");
+            if (errorCode != 0)
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage));
+                return;
+            }
             ISFSArray sfsArrayPlayerInRoom = sfsData.GetSFSArray("listRoom");
 
 
@@ -906,6 +911,13 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
             {
                 SendGetInfo();
                 this.Controller.View.TableListView.Hide();
+            }
+            else
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage), UIMessageDialogActionStyle.Ok, (UIMessageDialogAction dialogAction) =>
+                {
+                    Controller.BackToScene("scene_lobby");
+                });
             }
             isChangeRoomFlag = false;
             UIManage.HideLoading();
