@@ -90,6 +90,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
                 }
                 if (Time.fixedTime > timeToBreak)
                 {
+                    _failedConnection();
                     yield break;
                 }
 
