@@ -12,6 +12,7 @@ namespace UnityEngine
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Log("Error: " + message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
+        public static bool isDebugBuild => false; // the host runs the client as a release player
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

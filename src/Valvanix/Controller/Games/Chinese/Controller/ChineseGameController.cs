@@ -985,6 +985,9 @@ namespace Valvanix.Controller.Games.Chinese.Controller
 		{
 			base.OnGUI ();
 
+			if (!Debug.isDebugBuild)
+				return;
+
 			if (GUILayout.Button ("Shoot 1")) {
 				Scoop ("SU10", "SU01",1,1);
 			}
