@@ -84,7 +84,8 @@ namespace Valvanix.Controller.Games.Chinese.Model
 
         public bool HasDealer()
         {
-            return !GetSeatBySeatNo(dealerSeatNo).IsEmpty;
+            ChineseSeatModel dealer = GetSeatBySeatNo(dealerSeatNo);
+            return dealer != null && !dealer.IsEmpty;
         }
 
         public bool IsBetting()
