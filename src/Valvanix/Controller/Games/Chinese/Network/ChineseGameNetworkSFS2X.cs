@@ -1105,6 +1105,12 @@ public class ChineseGameNetworkSFS2X : SmartFoxController, ChineseGameNetworkInt
 			SendGetInfo ();
 
 			this.Controller.View.TableListView.Hide ();
+		} else {
+			UIManage.ShowMessageDialog(string.Empty, 
+				DWLocalizationManager.GetString(errorMessage),
+				UIMessageDialogActionStyle.Ok, (UIMessageDialogAction dialogAction) => {
+				Controller.BackToScene ("scene_lobby");
+			}, null , "General");
 		}
 
 		isChangeRoomFlag = false;
@@ -1320,7 +1326,7 @@ public class ChineseGameNetworkSFS2X : SmartFoxController, ChineseGameNetworkInt
 			string hand = data.GetUtfString("prizeName");
 			double prize = data.GetUnstableNumber("jackpot");
 			int type = data.GetUnstableNumberInt32("prizeType");
-			int seatNo = data.GetUnstableNumberInt32("seatNo");
+			int seatNo = ConvertServerToClientSeatNo(data.GetUnstableNumberInt32("seatNo"));
 
 			if(userId != DWGlobal.Instance.UserId){
 				Controller.AddBalance(userId,seatNo,prize);
@@ -1345,7 +1351,7 @@ public class ChineseGameNetworkSFS2X : SmartFoxController, ChineseGameNetworkInt
 				UIMessageDialogActionStyle.Ok,null,null,"General");
 		} else {
 			string userId = data.GetUtfString("userId");
-			int seatNo = data.GetUnstableNumberInt32("seatNo");
+			int seatNo = ConvertServerToClientSeatNo(data.GetUnstableNumberInt32("seatNo"));
 			int amount = data.GetUnstableNumberInt32("amount");
 
 			Controller.AddBalance(userId,seatNo,-amount);
