@@ -69,6 +69,7 @@ namespace Valvanix.Controller.Games.Chinese.Network {
 					yield break;
 				}
 				if (Time.fixedTime > timeToBreak) {
+					_failedConnection();
 					yield break;
 				}
 				yield return null;
