@@ -1007,6 +1007,11 @@ namespace Valvanix.Controller.Games.DominoKeliling.Network
             int errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
             string errorMessage = sfsObject.GetUtfString("errorMessage");
             ISFSObject data = sfsObject.GetSFSObject("data");
+            if (errorCode != 0)
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage));
+                return;
+            }
             ISFSArray listRoom = data.GetSFSArray("listRoom");
 
             Controller.View.TableListView.OnLoadResource(listRoom);
@@ -1022,6 +1027,14 @@ namespace Valvanix.Controller.Games.DominoKeliling.Network
                 SendGetInfo();
                 
                 Controller.View.TableListView.Hide();
+            }
+            else
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage), UIMessageDialogActionStyle.Ok,
+                    delegate (UIMessageDialogAction dialogAction)
+                    {
+                        Controller.BackToScene("scene_lobby");
+                    });
             }
             
             isChangeRoomFlag = false;
