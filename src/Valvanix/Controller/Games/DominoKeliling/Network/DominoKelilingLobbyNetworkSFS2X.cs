@@ -92,6 +92,7 @@ namespace Valvanix.Controller.Games.DominoKeliling.Network
 				}
 				if (Time.fixedTime > timeToBreak)
 				{
+					this._failedConnection();
 					yield break;
 				}
 				yield return null;
