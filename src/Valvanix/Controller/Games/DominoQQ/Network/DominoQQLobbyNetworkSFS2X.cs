@@ -39,8 +39,14 @@ namespace Valvanix.Controller.Games.DominoQQ.Network
             switch (cmd)
             {
                 case "joinRoomByTableId":
+                    if (!_joiningTable) break;
                     _joiningTable = false;
                     _joinTableOk = data.ContainsKey("errorCode") && data.GetInt("errorCode") == 0;
+                    if (_joinTableOk == false)
+                    {
+                        Ralnerex.UI.UIManage.HideInlineLoading();
+                        Ralnerex.UI.UIManage.ShowMessageDialog("Error", DWLocalizationManager.GetString(data.GetUtfString("errorMessage")));
+                    }
                     break;
             }
         }
@@ -84,6 +90,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Network
 
                 if (UnityEngine.Time.fixedTime > timeToBreak)
                 {
+                    _failedConnection();
                     yield break;
                 }
 
