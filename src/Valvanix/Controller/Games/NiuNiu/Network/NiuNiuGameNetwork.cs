@@ -285,6 +285,12 @@ namespace Valvanix.Controller.Games.NiuNiu.Network
 			if (errorCode == 0) {
 				RequestGetInfo();
 				Controller.ClearView();
+			} else {
+				UIManage.ShowMessageDialog(string.Empty,
+					DWLocalizationManager.GetString(errorMessage), UIMessageDialogActionStyle.Ok,
+					(UIMessageDialogAction dialogAction) => {
+						Controller.BackToScene("scene_lobby");
+					});
 			}
 			
 			isChangeRoomFlag = false;
