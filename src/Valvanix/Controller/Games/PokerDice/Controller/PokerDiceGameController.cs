@@ -744,7 +744,8 @@ namespace Valvanix.Controller.Games.PokerDice.Controller {
                 prevBalance = DWGlobal.Instance.Balance;
                 DWGlobal.Instance.Balance = newBalance;
                 this.View.RoomView.UpdateBalance(prevBalance, newBalance);
-                this.Model.Me.buyIn = newBalance;
+                if (this.Model.Me != null)
+                    this.Model.Me.buyIn = newBalance;
             }
         }
 
