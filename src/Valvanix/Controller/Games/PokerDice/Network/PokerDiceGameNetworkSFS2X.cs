@@ -1040,6 +1040,11 @@ namespace Valvanix.Controller.Games.PokerDice.Network
             int errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
             string errorMessage = sfsObject.GetUtfString("errorMessage");
             ISFSObject data = sfsObject.GetSFSObject("data");
+            if (errorCode != 0)
+            {
+                Ralnerex.UI.UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage));
+                return;
+            }
             ISFSArray listRoom = data.GetSFSArray("listRoom");
             Controller.View.TableListView.OnLoadResource(listRoom);
         }
@@ -1054,6 +1059,13 @@ namespace Valvanix.Controller.Games.PokerDice.Network
             {
                 SendGetInfo();
                 Controller.View.TableListView.Hide();
+            }
+            else
+            {
+                Ralnerex.UI.UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage), Ralnerex.UI.UIMessageDialogActionStyle.Ok, (dialogAction) =>
+                {
+                    Controller.BackToScene("scene_lobby");
+                }, null, "General");
             }
 
             isChangeRoomFlag = false;
