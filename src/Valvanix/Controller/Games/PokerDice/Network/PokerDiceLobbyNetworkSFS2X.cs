@@ -76,6 +76,7 @@ namespace Valvanix.Controller.Games.PokerDice.Network {
                 }
 
                 if (Time.fixedTime > timeToBreak) {
+                    _failedConnection();
                     yield break;
                 }
 
