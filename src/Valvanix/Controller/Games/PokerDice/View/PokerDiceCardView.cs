@@ -139,6 +139,7 @@ namespace Valvanix.Controller.Games.PokerDice.View
                     diceCards[indexs[i]].ChangeCard(PokerDiceGameNetworkSFS2X.ConvertCardRank(Random.Range(1, 6)));
                 }
                 yield return new WaitForSeconds(0.5f);
+                time -= 0.5f;
             }
             UpdateCards(cardDatas);
         }
