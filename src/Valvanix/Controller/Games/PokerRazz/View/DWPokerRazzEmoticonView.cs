@@ -42,6 +42,7 @@ namespace Valvanix.Controller.Games.PokerRazz.View
             m_emoticonContent = container.GetItemComponent<Transform>("m_emoticonContent");
             m_emoticonPrefab = container.GetItemComponent<Transform>("m_emoticonPrefab");
             m_uiView = container.GetItemComponent<Transform>("m_uiView");
+            _originScase = m_uiView.localScale;
             m_closeButton = container.GetItemComponent<Button>("m_closeButton");
             m_closeButton.onClick.AddListener(Close);
             emo_preview = container.GetItems<Texture>("emo_preview");
@@ -61,8 +62,6 @@ namespace Valvanix.Controller.Games.PokerRazz.View
         Vector3 _originScase;
         public void Show()
         {
-
-            _originScase = m_uiView.localScale;
 
             if (defaultDescr == null)
             {
@@ -86,7 +85,6 @@ namespace Valvanix.Controller.Games.PokerRazz.View
 
         public void Close()
         {
-            _originScase = m_uiView.localScale;
             DOTween.Kill(m_uiView);
             m_uiView.DOScale(Vector3.zero,0.3f).OnComplete(() =>
             {
