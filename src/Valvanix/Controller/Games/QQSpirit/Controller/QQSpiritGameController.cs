@@ -742,7 +742,7 @@ namespace Valvanix.Controller.Games.QQSpirit.Controller
                 oldBalance = DWGlobal.Instance.Balance;
                 DWGlobal.Instance.Balance = newBalance;
                 View.RoomView.UpdateBalance(oldBalance, newBalance);
-                Model.Me.buyIn = newBalance;
+                if (Model.Me != null) Model.Me.buyIn = newBalance;
             }
         }
 
