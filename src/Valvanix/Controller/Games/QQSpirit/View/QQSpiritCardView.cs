@@ -277,7 +277,7 @@ namespace Valvanix.Controller.Games.QQSpirit.View
         {
             backCard.IsDummy = false;
             animFlipCard.SetTrigger("FlipTrig");
-            if (flipCardIndex > flipCards.Count)
+            if (flipCards.Count == 0 || flipCardIndex > flipCards.Count)
                 return;
             flipCardIndex = (flipCardIndex + 1) % flipCards.Count;
             backCard.ChangeCard(flipCards[flipCardIndex].suit, flipCards[flipCardIndex].rank);
