@@ -104,6 +104,7 @@ namespace Valvanix.Controller.Games.QQSpirit.View
         public void DealCardEmtySlots(List<QQSpiritSeatView> players, System.Action<QQSpiritSeatView, DominoCard> onStepComplete = null, System.Action onDealComplete = null, float totalDuration = 1f, int cardCount = 0)
         {
             int cardAmount = cardCount;
+            int pending = 0;
             float animTime = 0.3f;
             float stepTime = totalDuration / (players.Count * players[0].cards.Count);
 
@@ -126,7 +127,7 @@ namespace Valvanix.Controller.Games.QQSpirit.View
 
                     RectTransform cardTransform = card.GetComponent<RectTransform>();
                     RectTransform backCard = SpawnCard(startTransform).GetComponent<RectTransform>();
-                    bool isCompleted = i == players.Count - 1 && j == cardAmount - 1;
+                    pending++;
 
                     Vector3 lookDirection = cardTransform.position - backCard.position;
                     Vector3 lookAngle = new Vector3(0, 0, Mathf.Atan2(lookDirection.y, lookDirection.x) * Mathf.Rad2Deg);
@@ -144,7 +145,7 @@ namespace Valvanix.Controller.Games.QQSpirit.View
 
                             onStepComplete?.Invoke(player, card);
 
-                            if (isCompleted)
+                            if (--pending == 0)
                             {
                                 onDealComplete?.Invoke();
                             }
@@ -153,6 +154,11 @@ namespace Valvanix.Controller.Games.QQSpirit.View
 
                     time += players.Count * stepTime;
                 }
+            }
+
+            if (pending == 0)
+            {
+                onDealComplete?.Invoke();
             }
         }
 
