@@ -452,7 +452,7 @@ namespace Valvanix.Games.PokerRazz.Network
                 if (cards != null && cards.Length > 0)
                     playerIn.Add(seatNo);
 
-                if (cards != null) betFound = cards.Length;
+                if (cards != null && cards.Length > 0) betFound = cards.Length;
             }
 
             Controller.ClearCards();
@@ -766,6 +766,7 @@ namespace Valvanix.Games.PokerRazz.Network
                     string.Empty,
                     errorMessage,
                     UIMessageDialogActionStyle.Ok);
+                return;
             }
 
             ISFSArray players = data.GetSFSArray("players");
@@ -818,6 +819,7 @@ namespace Valvanix.Games.PokerRazz.Network
                     string.Empty,
                     errorMessage,
                     UIMessageDialogActionStyle.Ok);
+                return;
             }
 
             int seatNo = data.GetUnstableNumberInt32("seatNo");
@@ -1178,6 +1180,7 @@ namespace Valvanix.Games.PokerRazz.Network
                 UIManage.ShowMessageDialog(string.Empty,
                     errorMessage,
                     UIMessageDialogActionStyle.Ok);
+                return;
             }
 
             int prizeType = data.GetUnstableNumberInt32("prizeType");
@@ -1199,6 +1202,7 @@ namespace Valvanix.Games.PokerRazz.Network
                 UIManage.ShowMessageDialog(string.Empty,
                     errorMessage,
                     UIMessageDialogActionStyle.Ok);
+                return;
             }
 
             double globalJackpot = data.GetUnstableNumber("globalJackpot");
@@ -1512,6 +1516,11 @@ namespace Valvanix.Games.PokerRazz.Network
             int errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
             string errorMessage = sfsObject.GetUtfString("errorMessage");
             ISFSObject data = sfsObject.GetSFSObject("data");
+            if (errorCode != 0)
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage));
+                return;
+            }
 
             ISFSArray lstRoom = data.GetSFSArray("listRoom");
 
@@ -1530,6 +1539,13 @@ namespace Valvanix.Games.PokerRazz.Network
                 SendGetInfo();
 
                 Controller.View.TableListView.Hide();
+            }
+            else
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage), UIMessageDialogActionStyle.Ok, delegate (UIMessageDialogAction dialogAction)
+                {
+                    Controller.GoToLobby();
+                });
             }
             isChangeRoomFlag = false;
             UIManage.HideLoading();
