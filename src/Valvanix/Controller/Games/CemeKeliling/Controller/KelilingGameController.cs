@@ -658,7 +658,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Controller
                 DWGlobal.Instance.Balance = newBalance;
                 View.RoomView.UpdateBalance(old, newBalance);
 
-                Model.Me.buyIn = newBalance;
+                if (Model.Me != null) Model.Me.buyIn = newBalance;
             }
         }
 
