@@ -39,11 +39,15 @@ namespace Program.Tests
         // 1X, older protocol: "Bandar room", then the table's room; bob on server seat 3 (view seat 0, the dealer), carol on 5; alice takes view seat 1.
         private static Script Sit1X()
         {
+            return Watch1X().Do("click " + Root + "players/1/btnSeat", "await setCash", "server setPlayerInGame {\"name\":\"alice\",\"id\":1,\"cash\":30000}");
+        }
+
+        private static Script Watch1X()
+        {
             return new Script().Do(Join("SFS1X", "1000")).Do("await userJoin",
                 "server getCondition {\"minBuyIn\":1000,\"maxBuyIn\":50000,\"maxUser\":8,\"playerName\":[\"\",\"\",\"\",\"bob\",\"\",\"carol\",\"\",\"\"],"
                     + "\"playerCash\":[0,0,0,200000,0,80000,0,0],\"playerBet\":[0,0,0,0,0,0,0,0],\"playerKiu1\":[28,28,28,28,28,28,28,28],"
-                    + "\"playerKiu2\":[28,28,28,28,28,28,28,28],\"playerCak1\":[0,0,0,0,0,0,0,0]}",
-                "click " + Root + "players/1/btnSeat", "await setCash", "server setPlayerInGame {\"name\":\"alice\",\"id\":1,\"cash\":30000}");
+                    + "\"playerKiu2\":[28,28,28,28,28,28,28,28],\"playerCak1\":[0,0,0,0,0,0,0,0]}");
         }
 
         // A 1X request's fields come in no fixed order: one line of the run has the command and each field.
@@ -106,6 +110,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HoleCardsDealtOn1XWhileWatchingAreSkipped()
+        {
+            string output = Watch1X().Do("server setFirst3Card {\"userInBattle\":[\"\",\"\",\"\",\"bob\",\"\",\"carol\",\"\",\"\"],\"playerKiu1\":[28,28,28,3,28,5,28,28],"
+                + "\"playerKiu2\":[28,28,28,20,28,7,28,28],\"playerCak1\":[0,0,0,4,0,2,0,0],\"successBuyJackpot\":[0,0,0,0,0,0,0,0]}", "wait 2",
+                "print " + Root + "panCardView").Output;
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("panCardView (inactive)", output);
+        }
+
+        [Fact]
         public void ChatOn1XGoesAsAPublicMessageAndIsShown()
         {
             string output = Sit1X().Do("type " + Root + "panChatView/inputChat halo semua", "wait 1", "print " + Root + "players/1/panBubbleChat").Output;
@@ -161,6 +175,16 @@ namespace Program.Tests
                 "server g_standup {\"errorCode\":0,\"data\":{\"user\":\"alice\",\"seatNo\":3}}", "print " + Root + "players/3/txtUserId").Output;
             Assert.Contains(">> sfs2x ext g_standup {}", output);
             Assert.Contains("\ntxtUserId\n", output);
+        }
+
+        [Fact]
+        public void BalanceAfterStandingUpIsShown()
+        {
+            string output = Sit().Do("click " + Root + "panMenuView/btnStandUp", "await g_standup",
+                "server g_standup {\"errorCode\":0,\"data\":{\"user\":\"alice\",\"seatNo\":3}}",
+                "server g_balance {\"errorCode\":0,\"data\":{\"balance\":39950}}", "wait 1", "print " + Root + "panRoomView/txtBalance").Output;
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("txtBalance: 39,950", output);
         }
 
         [Fact]
