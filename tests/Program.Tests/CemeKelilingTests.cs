@@ -113,6 +113,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BalanceAfterStandingUpIsShown()
+        {
+            string output = Sit("click " + Root + "panMenuView/btnStandUp", "await g_standup",
+                "server g_standup {\"errorCode\":0,\"data\":{\"user\":\"alice\",\"seatNo\":1}}",
+                "server g_balance {\"errorCode\":0,\"data\":{\"balance\":299950}}", "wait 1", "print " + Root + "panRoomView/txtBalance").Output;
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("txtBalance: 299,950", output);
+        }
+
+        [Fact]
         public void LeavingIsRefusedWhilePlayingThenGoesBackToTheLobby()
         {
             string output = Sit(Deal, "click " + Root + "panMenuView/btnLobby", "wait 1",
