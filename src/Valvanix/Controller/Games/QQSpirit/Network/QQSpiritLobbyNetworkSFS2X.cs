@@ -89,6 +89,7 @@ namespace Valvanix.Controller.Games.QQSpirit.Network
 
 				if (Time.fixedTime > timeToBreak)
 				{
+					_failedConnection();
 					yield break;
 				}
 				yield return null;
