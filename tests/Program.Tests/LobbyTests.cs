@@ -90,6 +90,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AJoinTheServerDoesNotAnswerEndsWithAnErrorAfterTheTimeout()
+        {
+            string output = Lobby(6, CapsaTables).Do("notify lobby.roomtype@change", "wait 1").Do(Only("Alpha"))
+                .Do("notify lobby.roomlist@select row 0", "await joinRoomByTableId", "wait 16").Output;
+            Assert.Contains("-- dialog MessageDialog: Error | Cannot connect to the server.", output);
+            Assert.False(Ralnerex.UI.UIManage.IsInlineLoading);
+            Assert.False(Ralnerex.UI.UIManage.IsLoadingModelVisible);
+        }
+
+        [Fact]
         public void ALockedTableAsksItsPasswordAndATableOverTheBalanceIsRefused()
         {
             Script run = Lobby(6, CapsaTables).Do("notify lobby.roomtype@change", "wait 1").Do(Only("Rich"))
