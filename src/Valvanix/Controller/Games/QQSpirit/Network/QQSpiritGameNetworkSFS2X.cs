@@ -388,6 +388,11 @@ namespace Valvanix.Controller.Games.QQSpirit.Network
             int errorCode = sfsObject.GetUnstableNumberInt32("errorCode");
             string errorMessage = sfsObject.GetUtfString("errorMessage");
             ISFSObject data = sfsObject.GetSFSObject("data");
+            if (errorCode != 0)
+            {
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(errorMessage));
+                return;
+            }
             ISFSArray lstRoom = data.GetSFSArray("listRoom");
 
             View.TableListView.OnLoadResource(lstRoom);
@@ -403,6 +408,16 @@ namespace Valvanix.Controller.Games.QQSpirit.Network
             {
                 SendGetInfo();
                 View.TableListView.Hide();
+            }
+            else
+            {
+                UIManage.ShowMessageDialog(string.Empty,
+                                           DWLocalizationManager.GetString(errorMessage),
+                                           UIMessageDialogActionStyle.Ok,
+                                           delegate (UIMessageDialogAction dialogAction)
+                                           {
+                                               Controller.BackToScene("scene_lobby");
+                                           });
             }
 
             isChangeRoomFlag = false;
