@@ -138,7 +138,8 @@ namespace Valvanix.Games.PokerOmaha.Network
                     break;
             }
             string text = DWLocalizationManager.GetString(errorMessage);
-            UIManage.ShowMessageDialog(string.Empty, string.IsNullOrEmpty(text) ? errorMessage : text, UIMessageDialogActionStyle.Ok);
+            UIManage.ShowMessageDialog(string.Empty, string.IsNullOrEmpty(text) ? errorMessage : text, UIMessageDialogActionStyle.Ok,
+                cmd == "joinRoomByTableId" ? dialogAction => Controller.GoToLobby() : (Action<UIMessageDialogAction>)null);
         }
 
         void OnGetInfo(ISFSObject data)
