@@ -135,7 +135,8 @@ namespace Valvanix.Games.PokerTournament.Network
                     break;
             }
             string text = DWLocalizationManager.GetString(errorMessage);
-            UIManage.ShowMessageDialog(string.Empty, string.IsNullOrEmpty(text) ? errorMessage : text, UIMessageDialogActionStyle.Ok);
+            UIManage.ShowMessageDialog(string.Empty, string.IsNullOrEmpty(text) ? errorMessage : text, UIMessageDialogActionStyle.Ok,
+                cmd == "joinRoomByTableId" ? dialogAction => Controller.GoToLobby() : (Action<UIMessageDialogAction>)null);
         }
 
         void OnGetInfo(ISFSObject data)
