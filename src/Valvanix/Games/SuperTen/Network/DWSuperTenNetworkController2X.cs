@@ -60,7 +60,8 @@ namespace Valvanix.Games.SuperTen.Network
                 UIManage.IsLoadingModelVisible = false;
                 if (cmd == "g_sit") Controller.CancelSeatRequest();
                 string message = sfsObject.GetUtfString("errorMessage");
-                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(message == "FAILED" ? "INVALID_TURN" : message), UIMessageDialogActionStyle.Ok);
+                UIManage.ShowMessageDialog(string.Empty, DWLocalizationManager.GetString(message == "FAILED" ? "INVALID_TURN" : message), UIMessageDialogActionStyle.Ok,
+                cmd == "joinRoomByTableId" ? dialogAction => Controller.GoToLobby() : (Action<UIMessageDialogAction>)null);
                 return;
             }
             switch (cmd)
