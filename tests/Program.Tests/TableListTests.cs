@@ -52,6 +52,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CapsaTableRefusedOnChangeShowsWhyAndGoesBackToTheLobby()
+        {
+            const string Game = "scene_capsa_new/panTableListView/";
+            string o = Join("6", "Capsa Ruby", "\"roomId\":7,\"zone\":\"Capsa\"").Do("await joinRoomByTableId",
+                "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo", "click " + Game + "btnShow", "await g_getroomlist",
+                Reply("g_getroomlist", "{\"listRoom\":[{\"id\":9,\"room_name\":\"Capsa Perak\",\"min_bet\":500,\"players\":1,\"max_players\":4}]}"),
+                "click " + Game + "scrollView/Cell0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":1,\"errorMessage\":\"INVALID_TABLE\"}",
+                "click UIManage/General/MessageDialog/UIContent/Body/Buttons/btnOK_Center", "wait 1").Output;
+            Assert.Contains("-- dialog MessageDialog:  | This table is not available.", o);
+            Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.LastIndexOf("INVALID_TABLE")));
+        }
+
+        [Fact]
         public void HoldemChangesToTheChosenTableAndShowsItsInfo()
         {
             const string Game = "scene_poker_holdem/";
