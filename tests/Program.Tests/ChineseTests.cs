@@ -118,12 +118,14 @@ namespace Program.Tests
         public void JackpotIsBoughtAndAWinIsShown()
         {
             string o = Sit().Do("toggle " + Game + "panRoomView/jackpotToggles/1 on", "notify buyjackpot@change", "await g_buyjackpot",
-                Reply("g_buyjackpot", "{\"userId\":\"alice\",\"seatNo\":1,\"amount\":500}"), "print " + Game + "panRoomView/panBoughtJackpot",
-                Reply("g_winjackpot", "{\"user\":\"bob\",\"prizeName\":\"DRAGON\",\"jackpot\":250000,\"prizeType\":1,\"seatNo\":0}"),
-                "print " + Game + "panRoomView/panJackpotReward").Output;
+                Reply("g_buyjackpot", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":500}"), "print " + Game + "panRoomView/panBoughtJackpot",
+                Reply("g_winjackpot", "{\"user\":\"bob\",\"prizeName\":\"DRAGON\",\"jackpot\":250000,\"prizeType\":1,\"seatNo\":1}"),
+                "print " + Game + "panRoomView/panJackpotReward", "wait 3", "print " + Game + "players/1/txtBalance", "print " + Game + "players/0/txtBalance").Output;
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":500}", o);
             Assert.Contains("Buy jackpot: 500", o);
             Assert.Contains("winJPMoney: 250,000", o);
+            Assert.Contains("txtBalance: 299,500", o);
+            Assert.Contains("txtBalance: 1,050,000", o);
         }
 
         [Fact]
