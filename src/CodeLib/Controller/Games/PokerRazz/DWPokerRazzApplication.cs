@@ -1619,7 +1619,7 @@ namespace CodeLib.Controller.Games.PokerRazz
             while (time > 0)
             {
                 time -= Time.deltaTime;
-                yield return new WaitForSeconds(Time.deltaTime);
+                yield return null;
             }
             View.ActiveActionGroup = false;
         }
