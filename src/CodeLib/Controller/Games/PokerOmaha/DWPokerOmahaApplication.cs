@@ -1563,7 +1563,7 @@ namespace CodeLib.Controller.Games.PokerOmaha
 			while (time > 0)
 			{
 				time -= Time.deltaTime;
-				yield return new WaitForSeconds(Time.deltaTime);
+				yield return null;
 			}
 			View.ActiveActionGroup = false;
 		}
