@@ -1510,7 +1510,7 @@ namespace CodeLib.Controller.Games.SuperTen
 			while (time > 0)
 			{
 				time -= Time.deltaTime;
-				yield return new WaitForSeconds(Time.deltaTime);
+				yield return null;
 			}
 			View.ActiveActionGroup = false;
 		}
