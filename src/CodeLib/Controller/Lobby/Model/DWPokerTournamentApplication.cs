@@ -1558,7 +1558,7 @@ namespace CodeLib.Controller.Lobby.Model
 			while (time > 0)
 			{
 				time -= Time.deltaTime;
-				yield return new WaitForSeconds(Time.deltaTime);
+				yield return null;
 			}
 			View.ActiveActionGroup = false;
 		}
