@@ -105,5 +105,14 @@ namespace Program.Tests
             Assert.Contains("-- sfs2x leave room 31 Room31", o);
             Assert.Contains("-- scene loaded scene_lobby", o);
         }
+
+        [Fact]
+        public void BalanceAfterStandingUpIsShown()
+        {
+            string o = Join(false).Do("click " + Game + "panMenuView/btnStandUp", "await g_standup", Reply("g_standup", "{\"user\":\"alice\",\"seatNo\":2}"),
+                Reply("g_balance", "{\"balance\":777000}"), "wait 1", "print " + Game + "panRoomView/txtBalance").Output;
+            Assert.DoesNotContain("Exception", o);
+            Assert.Contains("txtBalance: 777,000", o);
+        }
     }
 }
