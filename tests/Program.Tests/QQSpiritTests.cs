@@ -139,5 +139,22 @@ namespace Program.Tests
             Assert.DoesNotContain("roomName: Spirit Jade", o);
             Assert.Contains(">> sfs2x ext joinRoomByTableId {\"tableId\":32}", o);
         }
+
+        [Fact]
+        public void BalanceAfterStandingUpIsShown()
+        {
+            string o = Sit().Do("click " + Game + "panMenuView/btnStandUp", "await g_standup", Reply("g_standup", "{\"user\":\"alice\",\"seatNo\":2}"),
+                Reply("g_balance", "{\"balance\":777000}"), "wait 1", "print " + Game + "panRoomView/txtBalance").Output;
+            Assert.DoesNotContain("Exception", o);
+            Assert.Contains("txtBalance: 777,000", o);
+        }
+
+        [Fact]
+        public void PeekFlipBeforeTheCardsArriveDoesNotFail()
+        {
+            string o = Sit().Do(Reply("g_startgame", "{\"gameNo\":502,\"time\":10}"), "toggle " + Game + "panRoomView/togActivePeek on",
+                "click " + Game + "panCardView/btnFlipCard").Output;
+            Assert.DoesNotContain("Exception", o);
+        }
     }
 }
