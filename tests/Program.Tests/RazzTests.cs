@@ -115,5 +115,14 @@ namespace Program.Tests
             Assert.Contains("-- dialog MessageDialog:  | You cannot leave during a game.", o);
             Assert.Contains("-- scene loaded scene_lobby", o.Substring(o.IndexOf(">> sfs2x ext g_standup")));
         }
+
+        [Fact]
+        public void ErrorRepliesShowTheDialogAndStop()
+        {
+            string o = Join().Do("server g_dealtcard {\"errorCode\":1,\"errorMessage\":\"E1\"}", "server g_dealhole {\"errorCode\":1,\"errorMessage\":\"E2\"}",
+                "server g_winjackpot {\"errorCode\":1,\"errorMessage\":\"E3\"}", "server g_updateglobaljackpot {\"errorCode\":1,\"errorMessage\":\"E4\"}").Output;
+            Assert.Contains("-- dialog MessageDialog:  | E4", o);
+            Assert.DoesNotContain("Exception", o);
+        }
     }
 }
