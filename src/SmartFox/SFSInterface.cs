@@ -1,4 +1,4 @@
-// Own enum SFSInterface: the SmartFox protocol of a connection; every spelling the code uses, 1X spellings share 0 (DWCWNetworkController1X passes a literal 0), 2X spellings share 1.
+// Own enum SFSInterface: the SmartFox protocol of a connection; the spellings the code uses, 1X spellings share 0, 2X spellings share 1.
 namespace SmartFox
 {
     public enum SFSInterface
@@ -9,8 +9,6 @@ namespace SmartFox
         X1 = SFS1X,
         SmartFox1X = SFS1X,
         Version140 = SFS1X,
-        NONE = SFS1X,
-        None = SFS1X,
 
         SFS2X = 1,
         Sfs2X = SFS2X,
@@ -20,13 +18,6 @@ namespace SmartFox
         TWO_X = SFS2X,
         SFSINTERFACE_2X = SFS2X,
         SmartFox2X = SFS2X,
-        Http2X = SFS2X,
-        Controller2X = SFS2X,
-        SETER = SFS2X,
-        E = SFS2X,
-        AndyFox = SFS2X,
-        Cocos2dX = SFS2X,
-        SmartFox = SFS2X,
-        LegacySocket = SFS2X
+        SmartFox = SFS2X
     }
 }

@@ -86,7 +86,7 @@ namespace CodeLib.Controller.Common
             ListTableIngameResource = new List<TableIngameModel>();
             ListTableIngameModel = new List<TableIngameModel>();
 
-            if (Singleton<SmartfoxConnector>.Instance.ConnectionType != SFSInterface.Cocos2dX)
+            if (Singleton<SmartfoxConnector>.Instance.ConnectionType != SFSInterface.SFS2X)
             {
                 btnShow.gameObject.SetActive(false);
             }
@@ -102,7 +102,7 @@ namespace CodeLib.Controller.Common
         /// </summary>
         public void Show()
         {
-            if (Singleton<SmartfoxConnector>.Instance.ConnectionType != SFSInterface.Cocos2dX)
+            if (Singleton<SmartfoxConnector>.Instance.ConnectionType != SFSInterface.SFS2X)
             {
                 btnShow.gameObject.SetActive(false);
                 return;

@@ -81,7 +81,7 @@ namespace CodeLib.Controller.Games.Capsa
 
         void OnSceneLoaded()
         {
-            if (SmartfoxConnector.Instance.ConnectionType == SFSInterface.Http2X)
+            if (SmartfoxConnector.Instance.ConnectionType == SFSInterface.SFS2X)
             {
                 NetworkController = new DWCapsaNetworkController2X(this);
             }

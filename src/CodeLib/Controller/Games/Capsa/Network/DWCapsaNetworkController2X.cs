@@ -16,7 +16,7 @@ namespace CodeLib.Controller.Games.Capsa.Network
         public DWCapsaApplication Controller { get; private set; }
         private string disconnectionReason = "messdc";
 
-        public DWCapsaNetworkController2X(DWCapsaApplication controller) : base(SFSInterface.Http2X)
+        public DWCapsaNetworkController2X(DWCapsaApplication controller) : base(SFSInterface.SFS2X)
         {
             Controller = controller;
             SubscribeEvents(Connector);

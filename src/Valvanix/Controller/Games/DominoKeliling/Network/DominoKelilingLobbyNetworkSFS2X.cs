@@ -14,7 +14,7 @@ namespace Valvanix.Controller.Games.DominoKeliling.Network
 {
 	public class DominoKelilingLobbyNetworkSFS2X : DWLobbyNetworkControllerBase
 	{
-		public DominoKelilingLobbyNetworkSFS2X() : base(null, SFSInterface.E)
+		public DominoKelilingLobbyNetworkSFS2X() : base(null, SFSInterface.SFS2X)
 		{
 		}
 

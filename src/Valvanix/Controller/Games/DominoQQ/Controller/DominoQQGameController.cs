@@ -106,7 +106,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Controller
 
         public void OnSceneLoaded()
         {
-            if (SmartFox.SmartfoxConnector.Instance.ConnectionType == SmartFox.SFSInterface.None)
+            if (SmartFox.SmartfoxConnector.Instance.ConnectionType == SmartFox.SFSInterface.SFS1X)
             {
             }
             else if (SmartFox.SmartfoxConnector.Instance.ConnectionType == SmartFox.SFSInterface.SFS2X)

@@ -53,7 +53,7 @@ namespace Valvanix.Controller.Games.NiuNiu.Controller
             UIManage.Instance.StartExtendSession();
             DWGlobal.Instance.LobbyGameId = (int)DWGlobal.Scene.Dewasaraya;
 
-            if (SmartfoxConnector.Instance.ConnectionType == SFSInterface.LegacySocket)
+            if (SmartfoxConnector.Instance.ConnectionType == SFSInterface.SFS2X)
             {
                 Network = new NiuNiuGameNetwork(this);
             }

@@ -7,7 +7,7 @@ namespace Valvanix.Controller.Games.NiuNiu.Network
 {
     public class NiuNiuLobbyNetwork : DWLobbyTableController2X
     {
-        public NiuNiuLobbyNetwork() : base(null, SFSInterface.LegacySocket, "scene_niuniu", false)
+        public NiuNiuLobbyNetwork() : base(null, SFSInterface.SFS2X, "scene_niuniu", false)
         {
         }
 

@@ -28,7 +28,7 @@ namespace Valvanix.Controller.Games.PokerDice.Network
 
         public bool isChangeRoomFlag = false;
 
-        public PokerDiceGameNetworkSFS2X(PokerDiceGameController controller) : base(SFSInterface.Controller2X)
+        public PokerDiceGameNetworkSFS2X(PokerDiceGameController controller) : base(SFSInterface.SFS2X)
         {
             Controller = controller;
             SubscribeEvents(Connector);

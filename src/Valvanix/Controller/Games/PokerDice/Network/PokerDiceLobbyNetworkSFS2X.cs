@@ -15,7 +15,7 @@ using UnityEngine;
 
 namespace Valvanix.Controller.Games.PokerDice.Network {
     public class PokerDiceLobbyNetworkSFS2X : DWLobbyNetworkControllerBase {
-        public PokerDiceLobbyNetworkSFS2X() : base(null,SFSInterface.SETER) {
+        public PokerDiceLobbyNetworkSFS2X() : base(null,SFSInterface.SFS2X) {
         }
 
         #region Event Handler
