@@ -53,7 +53,7 @@ namespace UnityEngine
 
         internal static GameObject Blank(string name, Transform parent, bool blank = true)
         {
-            var go = new GameObject(name, (SceneData)null) { blank = blank };
+            var go = new GameObject(name, null) { blank = blank };
             go.transform.Attach(parent, false, SceneData.Active);
             return go;
         }

@@ -57,7 +57,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var dst = new GameObject(src.name, (SceneData)null) { activeSelfFlag = src.activeSelfFlag, blank = src.blank };
+            var dst = new GameObject(src.name, null) { activeSelfFlag = src.activeSelfFlag, blank = src.blank };
             dst.transform.populated = src.transform.populated;
             map[src] = dst;
             foreach (var c in src.components)

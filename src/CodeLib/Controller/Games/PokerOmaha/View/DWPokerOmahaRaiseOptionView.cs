@@ -281,10 +281,10 @@ namespace CodeLib.Controller.Games.PokerOmaha.View
             switch (value)
             {
                 case "Min":
-                    slider.value = (float)slider.minValue;
+                    slider.value = slider.minValue;
                     break;
                 case "Max":
-                    slider.value = (float)slider.maxValue;
+                    slider.value = slider.maxValue;
                     break;
                 case "1/2":
                     slider.value = (float)pot / 2;
