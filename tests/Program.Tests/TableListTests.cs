@@ -65,6 +65,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CapsaRoomListRefusedByTheServerShowsWhy()
+        {
+            string o = Join("6", "Capsa Ruby", "\"roomId\":7,\"zone\":\"Capsa\"").Do("await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}",
+                "await g_getinfo", "click scene_capsa_new/panTableListView/btnShow", "await g_getroomlist",
+                "server g_getroomlist {\"errorCode\":2,\"errorMessage\":\"INVALID_TABLE\"}", "wait 1").Output;
+            Assert.Contains("-- dialog MessageDialog:  | This table is not available.", o);
+            Assert.DoesNotContain("Exception", o);
+        }
+
+        [Fact]
         public void HoldemChangesToTheChosenTableAndShowsItsInfo()
         {
             const string Game = "scene_poker_holdem/";
