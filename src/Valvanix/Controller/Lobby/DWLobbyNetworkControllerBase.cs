@@ -96,7 +96,7 @@ namespace Valvanix.Controller.Lobby
             Log("Joined table " + TableModel.TableId);
         }
 
-        private void JoinFailed(string message)
+        protected void JoinFailed(string message)
         {
             _joiningTable = false;
             _joinTableOk = false;

@@ -42,11 +42,7 @@ namespace Valvanix.Controller.Games.DominoQQ.Network
                     if (!_joiningTable) break;
                     _joiningTable = false;
                     _joinTableOk = data.ContainsKey("errorCode") && data.GetInt("errorCode") == 0;
-                    if (_joinTableOk == false)
-                    {
-                        Ralnerex.UI.UIManage.HideInlineLoading();
-                        Ralnerex.UI.UIManage.ShowMessageDialog("Error", DWLocalizationManager.GetString(data.GetUtfString("errorMessage")));
-                    }
+                    if (_joinTableOk == false) JoinFailed(data.GetUtfString("errorMessage"));
                     break;
             }
         }
