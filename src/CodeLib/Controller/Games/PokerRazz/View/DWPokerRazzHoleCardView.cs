@@ -5,6 +5,7 @@ using PathologicalGames;
 using System;
 using UnityEngine;
 using Frameworks.Casino;
+using System.Linq;
 
 
 namespace CodeLib.Controller.Games.PokerRazz.View
@@ -130,7 +131,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
 
             if (childCount > 0)
             {
-                foreach (Transform child in _holeCardPos)
+                foreach (Transform child in _holeCardPos.Cast<Transform>().ToList())
                 {
                     if (!pool.isDespawned(child))
                         pool.Despawn(child);
