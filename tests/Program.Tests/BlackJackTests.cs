@@ -80,6 +80,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheLastBetOfferedAgainIsHeldToTheBalance()
+        {
+            Script run = Sit("server restart_game {'periode':101,'gjackpot':2600000}", "server timer {'timer':10}",
+                "click " + Game + "m_cashDialogView/m_coinButtons/3", "click " + Game + "m_cashDialogView/m_coinButtons/3", "click " + Game + "m_cashDialogView/m_confirmBet",
+                "await cmd_raise", "server raise {'chair_no':5,'player_bet':80000,'coin':120000}",
+                "server win {'chair_no':5,'player_turn':5,'total_win':-80000,'fee':0,'coin':18000,'coin_dealer':0}", "server end_game {}", "wait 1",
+                "server restart_game {'periode':102,'gjackpot':2700000}", "server timer {'timer':10}", "print " + Game + "m_cashDialogView/lbCurrentBuyAmount",
+                "click " + Game + "m_cashDialogView/m_confirmBet");
+            Has(run, "lbCurrentBuyAmount: 18K", ">> sfs2x ext cmd_raise {'sessid':'session-alice','chair_no':5,'player_bet':18000}");
+        }
+
+        [Fact]
         public void HitDealsACardAndShowsTheNewValue()
         {
             Script run = Deal("notify action.Hit@click", "await cmd_hit", "server hit {'chair_no':5,'player_turn':5,'hand_value':21,'split_value':0,'split_turn':0,'card':35}",
