@@ -67,14 +67,16 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void JackpotIsBoughtAndItsWinnerShown()
+        public void JackpotIsBoughtAndItsWinnerShownThenHidden()
         {
             string output = Sit().Do("toggle " + Game + "m_buyJackpot/1 on", "notify buyjackpot@change", "await g_buyjackpot",
                 Reply("g_buyjackpotsuccess", "{\"amount\":1000}"), "print " + Game + "m_jackPotMoney",
-                Reply("g_winjackpot", "{\"user\":\"alice\",\"jackpot\":1000}"), "print " + Game + "m_jackPotWinView").Output;
+                Reply("g_winjackpot", "{\"user\":\"alice\",\"jackpot\":1000}"), "print " + Game + "m_jackPotWinView",
+                "wait 3", "print " + Game + "m_jackPotWinView").Output.Replace("\r", "");
             Assert.Contains(">> sfs2x ext g_buyjackpot {\"isBuy\":true,\"amount\":1000}", output);
             Assert.Contains("m_jackPotMoney: Buy jackpot: 1,000", output);
-            Assert.Contains("m_userWinInfo: ALICE", output);
+            Assert.Contains("m_jackPotWinView\n  m_jackPotWinView\n  m_userWinInfo: ALICE", output);
+            Assert.Contains("m_jackPotWinView (inactive)", output); // hidden 2.5 s after its shake
         }
 
         [Fact]
