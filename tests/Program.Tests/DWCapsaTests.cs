@@ -84,6 +84,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ConfirmWithNoCoinChosenBetsTheMinimumAndTheDialogShowsNoOldAmount()
+        {
+            string o = Sit().Do(Reply("g_startbet", "{\"time\":15}"), "click " + Game + "m_cashDialogView/m_coinButtons/2", "click " + Game + "m_cashDialogView/m_confirmBet",
+                "await g_bet", Reply("g_bet", "{\"userId\":\"alice\",\"seatNo\":2,\"amount\":10000}"), Reply("g_clear", "{}"), Reply("g_startbet", "{\"time\":15}"),
+                "print " + Game + "m_cashDialogView/lbCurrentBuyAmount", "click " + Game + "m_cashDialogView/m_confirmBet").Output;
+            Assert.Contains("lbCurrentBuyAmount: 0", o);
+            Assert.Contains(">> sfs2x ext g_bet {\"betAmount\":1000}", o);
+        }
+
+        [Fact]
         public void A2XTableWithNoZoneGoesToTheNewCapsa()
         {
             string o = new Script().Do("scene scene_lobby 6 alice", "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":15,"
