@@ -107,6 +107,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ATopUpSubmittedInItsCountdownDoesNotCloseTheNextBuyInDialog()
+        {
+            string output = Sit("0").Do(Reply("g_asktopup", "{\"time\":5}"), "type " + Game + "m_cashDialogView/inputChipAmount 3000",
+                "click " + Game + "m_cashDialogView/submitButton", "await g_topup", Reply("g_topup", "{\"seatNo\":1,\"buyIn\":3000}"), "notify menu_StandUp@click",
+                "await g_standup", Reply("g_standup", "{\"seatNo\":1,\"userId\":\"alice\"}"), "notify seat@click 3", "await g_balance",
+                Reply("g_balance", "{\"balance\":57000}"), "wait 5", "print " + Game + "m_cashDialogView/forGround").Output;
+            Assert.Contains(">> sfs2x ext g_topup {\"buyIn\":3000}", output);
+            Assert.Contains("forGround\n", output.Replace("\r", ""));
+        }
+
+        [Fact]
         public void BuyInBelowTheMinimumIsRaisedToTheMinimum()
         {
             string output = Sit("500").Output;

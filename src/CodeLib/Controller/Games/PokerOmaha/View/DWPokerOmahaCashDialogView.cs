@@ -298,6 +298,7 @@ namespace CodeLib.Controller.Games.PokerOmaha.View
         #region Other
         public void PlayTimer(int timeAction)
         {
+            _timerTween.Kill();
             if (timeAction <= 0)
             {
                 timer.gameObject.SetActive(false);

@@ -281,6 +281,7 @@ namespace CodeLib.Controller.Games.PokerRazz.View
         #region Timer
         public void PlayTimer(int timeAction)
         {
+            _timerTween.Kill();
             if (timeAction <= 0)
                 timer.gameObject.SetActive(false);
             else
