@@ -4,8 +4,8 @@ using Xunit;
 namespace Program.Tests
 {
     // Ceme, DW stack (lobby game 3, tables of zone "ceme"; the new stack keeps zone "Ceme"): joined from the lobby's list
-    // (row 1; row 0 is the lobby's own fake table) into scene_ceme, CCCemeApplication. Bob deals (seat 0), carol sits,
-    // alice takes a seat. Lines are written with ' for ".
+    // (row 0) into scene_ceme, CCCemeApplication. Bob deals (seat 0), carol sits, alice takes a seat. Lines are written
+    // with ' for ".
     public class CCCemeTests
     {
         private const string Seats = "print scene_ceme/GameAction/listSeats/___PlayerLayouts/";
@@ -18,7 +18,7 @@ namespace Program.Tests
                 "http /lobby/table.php {'errCode':0,'message':'','tables':[{'roomId':41,'roomName':'bandar vip 1','maxPlayer':8,'totalPlayer':2,"
                     + "'minBuy':10000,'maxBuy':200000,'minBet':1000,'server':'127.0.0.1:" + port + "','zone':'ceme','version':'" + version + "'}]}",
                 "http /check_activeplayer.php {'active':1,'errCode':0,'message':''}",
-                "scene scene_lobby 3 alice", "notify lobby.roomtype@change", "notify lobby.roomlist@select row 1"
+                "scene scene_lobby 3 alice", "notify lobby.roomtype@change", "notify lobby.roomlist@select row 0"
             };
         }
 

@@ -4,7 +4,7 @@ using Xunit;
 namespace Program.Tests
 {
     // Ceme (lobby game 3, new stack, 1X and 2X): a table joined from the lobby, a round against the rotating dealer on each
-    // protocol, then the table's std jobs. Row 1 of the lobby's list is the script's table (row 0 is the lobby's own fake one).
+    // protocol, then the table's std jobs. Row 0 of the lobby's list is the script's table.
     public class CemeTests
     {
         private const string Root = "scene_ceme_new/";
@@ -19,7 +19,7 @@ namespace Program.Tests
                     + minBuy + ",\"maxBuy\":50000,\"server\":\"ceme.example:9933\",\"zone\":\"Ceme\",\"version\":\"" + version + "\"}]}",
                 "notify lobby.roomtype@change",
                 "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}",
-                "notify lobby.roomlist@select row 1",
+                "notify lobby.roomlist@select row 0",
             };
         }
 

@@ -18,7 +18,7 @@ namespace Program.Tests
                 "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":21,\"roomName\":\"Domino Gold\",\"maxPlayer\":6,"
                     + "\"totalPlayer\":2,\"minBuy\":10000,\"maxBuy\":100000,\"blind\":500,\"server\":\"127.0.0.1:9933\",\"zone\":\"dominoqq\",\"version\":\"SFS2X\"}]}",
                 "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}", "scene scene_lobby 2 alice", "wait 1",
-                "notify lobby.roomtype@change", "wait 1", "notify lobby.roomlist@select row 1", "await joinRoomByTableId",
+                "notify lobby.roomtype@change", "wait 1", "notify lobby.roomlist@select row 0", "await joinRoomByTableId",
                 "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 Reply("g_getinfo", "{\"tableName\":\"Domino Gold\",\"betTime\":20,\"maxPlayer\":6,\"gameNo\":501,\"minBuy\":10000,\"maxBuy\":100000,"
                     + "\"blind\":500,\"dealerBtn\":1,\"pots\":[],\"jackpotPrizeList\":{\"prize1\":500,\"prize2\":1000,\"prize3\":2000},"

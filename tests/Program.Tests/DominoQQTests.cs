@@ -13,14 +13,14 @@ namespace Program.Tests
             return "server " + cmd + " {\"errorCode\":0,\"errorMessage\":\"\",\"data\":" + data + "}";
         }
 
-        // Joins table 31 (row 1: the lobby's own sample table is row 0).
+        // Joins table 31 (row 0 of the lobby's list).
         private static Script Join()
         {
             return new Script().Do("http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomId\":31,\"roomName\":\"QQ Bandar\","
                     + "\"maxPlayer\":8,\"minBuy\":10000,\"maxBuy\":100000,\"server\":\"127.0.0.1:9933\",\"zone\":\"DominoQQ\",\"version\":\"SFS2X\"}]}",
                 "http /cek_balance.php {\"data\":{\"balance\":200000,\"userOnline\":9,\"jackpot\":0,\"tcoin\":0}}",
                 "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}", "scene scene_lobby 2 alice", "wait 1",
-                "notify lobby.roomtype@change", "wait 1", "notify lobby.roomlist@select row 1", "await joinRoomByTableId",
+                "notify lobby.roomtype@change", "wait 1", "notify lobby.roomlist@select row 0", "await joinRoomByTableId",
                 "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 Reply("g_getinfo", "{\"tableName\":\"QQ Bandar\",\"maxPlayer\":8,\"gameNo\":701,\"minBuy\":10000,\"maxBuy\":100000,\"dealerBtn\":1,"
                     + "\"jackpotPrizeList\":{},\"jackpotPayout\":{},\"players\":[{\"userId\":\"bob\",\"seatNo\":1,\"buyIn\":50000},"

@@ -51,6 +51,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheListHoldsOnlyTheTablesTheApiGives()
+        {
+            string output = Lobby(6, CapsaTables).Do("notify lobby.roomtype@change", "wait 1", "print scene_lobby/listViewRoom").Output;
+            Assert.DoesNotContain("___TEST_158_TABLEID_88", output);
+            Assert.Equal(5, output.Split("RoomName: ").Length - 1);
+        }
+
+        [Fact]
         public void AnEmptyListAndAnErrorAnswerAreShown()
         {
             string output = Lobby(20, "http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[]}")

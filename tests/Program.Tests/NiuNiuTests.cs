@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // NiuNiu (lobby game 15, scene_niuniu): table 21 joined from the lobby (row 1: the lobby's own sample table is row 0); bob deals (seat 1), carol at seat 2, alice sits at seat 3.
+    // NiuNiu (lobby game 15, scene_niuniu): table 21 joined from the lobby (row 0); bob deals (seat 1), carol at seat 2, alice sits at seat 3.
     public class NiuNiuTests
     {
         private const string Game = "scene_niuniu/";
@@ -20,7 +20,7 @@ namespace Program.Tests
                     + "\"roomName\":\"NiuNiu Jade\",\"maxPlayer\":6,\"totalPlayer\":2,\"minBet\":1000,\"maxBet\":50000,\"dealer\":200000,"
                     + "\"server\":\"niuniu.example:9933\",\"zone\":\"niuniu\",\"version\":\"SFS2X\"}]}",
                 "notify lobby.roomtype@change", "http /check_activeplayer.php {\"active\":1,\"errCode\":0,\"message\":\"\"}",
-                "notify lobby.roomlist@select row 1", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
+                "notify lobby.roomlist@select row 0", "await joinRoomByTableId", "server joinRoomByTableId {\"errorCode\":0}", "await g_getinfo",
                 Reply("g_getinfo", "{\"roomName\":\"NiuNiu Jade\",\"minBet\":1000,\"maxBet\":50000,\"gameNo\":300,\"maxPlayer\":6,\"dealerSeatNo\":1,"
                     + "\"players\":[{\"userId\":\"bob\",\"seatNo\":1,\"balance\":900000,\"cards\":[]},{\"userId\":\"carol\",\"seatNo\":2,\"balance\":400000,"
                     + "\"cards\":[]}],\"jackpotPrizeList\":{\"prize1\":100,\"prize2\":500,\"prize3\":1000},\"jackpotPayout\":{}}"),

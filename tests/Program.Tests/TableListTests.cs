@@ -11,7 +11,7 @@ namespace Program.Tests
             return "server " + cmd + " {\"errorCode\":0,\"errorMessage\":\"\",\"data\":" + data + "}";
         }
 
-        // the table named is found with the lobby's search (the lobby's own fake tables come first)
+        // the table named is found with the lobby's search
         private static Script Join(string game, string name, string table, string version = "SFS2X")
         {
             return new Script().Do("http /lobby/table.php {\"errCode\":0,\"message\":\"\",\"tables\":[{\"roomName\":\"" + name + "\"," + table + ",\"maxPlayer\":8,\"totalPlayer\":2,"
