@@ -25,6 +25,20 @@ namespace Program.Tests
             "server setPlayerInGame {'name':'alice','id':1,'cash':200000}"
         };
 
+        // 2X table "Keliling Emas" of zone "keliling" (g_getinfo network): dealer bob seat 0, carol seat 2
+        private static readonly string[] Join2X =
+        {
+            "http /cek_balance.php {'data':{'balance':500000,'userOnline':12,'jackpot':2500000,'tcoin':0}}",
+            "http /lobby/table.php {'errCode':0,'message':'','tables':[{'roomId':5,'roomName':'Keliling Emas','maxPlayer':8,'totalPlayer':2,"
+                + "'minBuy':1000,'maxBuy':50000,'minBet':500,'server':'ck.example:9933','zone':'keliling','version':'SFS2X'}]}",
+            "http /check_activeplayer.php {'active':1,'errCode':0,'message':''}",
+            "scene scene_lobby 4 alice", "notify lobby.roomtype@change", "notify lobby.roomlist@select 0 0", "await joinRoomByTableId",
+            "server joinRoomByTableId {'errorCode':0}", "await g_getinfo",
+            "server g_getinfo {'errorCode':0,'data':{'tableName':'Keliling Emas','minBuy':1000,'maxBuy':50000,'minBet':500,'gameNo':301,'maxPlayer':8,"
+                + "'dealer':0,'players':[{'userId':'bob','seatNo':0,'buyIn':800000},{'userId':'carol','seatNo':2,'buyIn':200000}],"
+                + "'jackpotPrizeList':{'prize1':100,'prize2':500,'prize3':1000},'jackpotPayout':{'jpPureSmall':50,'jpPureLarge':100,'jpDouble':200,'jpSixValvanix':500}}}"
+        };
+
         private const string Seat = "print scene_ceme_keliling/GameAction/listSeats/___PlayerLayouts/";
 
         private static string Run(params string[][] parts)
@@ -80,17 +94,8 @@ namespace Program.Tests
         [Fact]
         public void A2XRoundThroughTheGetInfoNetwork()
         {
-            string output = Run(new[]
+            string output = Run(Join2X, new[]
             {
-                "http /cek_balance.php {'data':{'balance':500000,'userOnline':12,'jackpot':2500000,'tcoin':0}}",
-                "http /lobby/table.php {'errCode':0,'message':'','tables':[{'roomId':5,'roomName':'Keliling Emas','maxPlayer':8,'totalPlayer':2,"
-                    + "'minBuy':1000,'maxBuy':50000,'minBet':500,'server':'ck.example:9933','zone':'keliling','version':'SFS2X'}]}",
-                "http /check_activeplayer.php {'active':1,'errCode':0,'message':''}",
-                "scene scene_lobby 4 alice", "notify lobby.roomtype@change", "notify lobby.roomlist@select 0 0", "await joinRoomByTableId",
-                "server joinRoomByTableId {'errorCode':0}", "await g_getinfo",
-                "server g_getinfo {'errorCode':0,'data':{'tableName':'Keliling Emas','minBuy':1000,'maxBuy':50000,'minBet':500,'gameNo':301,'maxPlayer':8,"
-                    + "'dealer':0,'players':[{'userId':'bob','seatNo':0,'buyIn':800000},{'userId':'carol','seatNo':2,'buyIn':200000}],"
-                    + "'jackpotPrizeList':{'prize1':100,'prize2':500,'prize3':1000},'jackpotPayout':{'jpPureSmall':50,'jpPureLarge':100,'jpDouble':200,'jpSixValvanix':500}}}",
                 "server g_chat {'errorCode':0,'data':{'userId':'carol','seatNo':2,'message':'hi all'}}", Seat + "2/bubbleChat",
                 "notify seat@click 1", "click scene_ceme_keliling/GameUI/BuyInDialog/btnOk", "await g_sit",
                 "server g_sit {'errorCode':0,'data':{'userId':'alice','seatNo':1,'buyIn':50000}}",
@@ -112,6 +117,18 @@ namespace Program.Tests
             Sent(output, "sfs2x ext g_bet", "'bet_amount':5000");
             Assert.Contains("ObjMyCard\n  PlayerMeCard", output);
             Assert.Contains("lbBalance: 55,000\nlbBalance: 795,000\ntotalPoint\n  lbResult: 8", output);
+        }
+
+        // the deal's countdown starts while the betting one still runs: only the new one counts and hides the timer
+        [Fact]
+        public void ANewCountdownReplacesTheOneStillRunning()
+        {
+            string output = Run(Join2X, new[]
+            {
+                "server g_startbet {'errorCode':0,'data':{'time':10}}", "wait 5",
+                "server g_startgame {'errorCode':0,'data':{'gameNo':302,'time':10}}", "wait 6", "print scene_ceme_keliling/GameUI/TimeCountdown"
+            });
+            Assert.Contains("TimeCountdown: 4", output);
         }
 
         [Fact]
