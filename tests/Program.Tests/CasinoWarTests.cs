@@ -126,6 +126,17 @@ namespace Program.Tests
             Has(o, "-- dialog MessageDialog:  | Maximum bet 50,000", "lbBetValue: 40,000");
         }
 
+        // the tie's countdown starts while the betting one (15 s) still runs: only the new one counts and hides the timer
+        [Fact]
+        public void ANewCountdownReplacesTheOneStillRunning()
+        {
+            string o = Run(Join2X, new[]
+            {
+                "wait 8", "server g_betoption {'errorCode':0,'data':{'seatNo':3,'timeTieMode':10}}", "wait 8", "print " + Game + "TimeCountdown"
+            });
+            Has(o, "TimeCountdown: 2");
+        }
+
         [Fact]
         public void LeavingIsRefusedWhilePlayingThenStandUpAndLeave()
         {
