@@ -46,7 +46,7 @@ namespace Program.Tests
             Assert.Contains(">> http GET /lobby/tour-details.php?tid=41&session=session-alice", output);
             Assert.Contains("lateReg: 1h : 30 Minutes Left", output);
             Assert.Contains("remainingTime: 1 day(s) 2 hour(s) 3 minute(s) left", output);
-            Assert.Contains("playerAmount: 90/90", output);
+            Assert.Contains("playerAmount: 18/90", output);
             Assert.Contains("timeLeft: 0 Hours 5 Minutes Left", output);
             Assert.Contains("timeBreak: 5:00", output);
             Assert.Contains("endTime: 13:12", output);
