@@ -112,7 +112,7 @@ namespace Program.Tests
             });
             Assert.Contains("-- scene loaded scene_ceme_keliling\n", output);
             Assert.Contains("bubbleChat\n  lbMessage: hi all", output);
-            Sent(output, "sfs2x ext g_sit", "'seatNo':1");
+            Sent(output, "sfs2x ext g_sit", "'seatNo':1", "'buyIn':50000");
             Sent(output, "sfs2x ext g_buyjackpot", "'isBuy':true", "'amount':500");
             Sent(output, "sfs2x ext g_bet", "'bet_amount':5000");
             Assert.Contains("ObjMyCard\n  PlayerMeCard", output);

@@ -841,6 +841,7 @@ namespace Valvanix.Controller.Games.CemeKeliling.Network
             if (!this.IsValid) return;
             SFSObject sfsObject = new SFSObject();
             sfsObject.Append("seatNo", seatNo);
+            sfsObject.Append("buyIn", buyIn);
             // take sit
             this.Send(SmartFox2XRequest.Create("g_sit", sfsObject));
         }
