@@ -455,6 +455,7 @@ namespace CodeLib.Controller.Common
                         break;
                     case 3:
                     case 4:
+                    case 5:
                         {
                             roomID = sfsObject.GetUnstableNumberInt32("table_id");
                             roomName = sfsObject.GetUtfString("room_name");
