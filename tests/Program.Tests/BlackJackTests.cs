@@ -202,6 +202,32 @@ namespace Program.Tests
             Assert.True(o.LastIndexOf("-- scene loaded scene_lobby") > end);
         }
 
+        private const string Rows = "m_tableList/__contenView/__content/__contenScrollView/ViewPort/Content";
+
+        private static string[] RoomList(int rooms)
+        {
+            string list = string.Join(",", Enumerable.Range(7, rooms).Select(id => "{'table_id':" + id + ",'room_name':'Blackjack " + (id - 6)
+                + "','players':1,'max_players':6,'min_buy':5000,'min_dealer':2000000}"));
+            return new[] { "click " + Game + "m_showTableBtn", "await cmd_displayRoomList", "server displayRoomList {'table_list':[" + list + "]}" };
+        }
+
+        [Fact]
+        public void AShorterRoomListHidesTheRowsItNoLongerFills()
+        {
+            string o = Sit(RoomList(3)).Do(Q(RoomList(2))).Do("print " + Game + Rows).Output;
+            o = o.Substring(o.LastIndexOf("\nContent\n"));
+            Assert.Contains("  0\n    RoomName: Blackjack 2\n", o);
+            Assert.Contains("  1 (inactive)\n", o);
+        }
+
+        [Fact]
+        public void AStandUpRefusedOnAChangeOfRoomStillLetsTheTableBeLeft()
+        {
+            string o = Sit(RoomList(2)).Do(Q("click " + Game + Rows + "/0", "await cmd_standup", "server error_message {'error_code':309}", "wait 1",
+                "click " + Game + "m_buttonExitToLobby", "wait 2")).Output;
+            Assert.True(o.LastIndexOf("-- scene loaded scene_lobby") > o.IndexOf("ErrorCode: 309"));
+        }
+
         [Fact]
         public void AnActionOutOfTurnIsRefused()
         {
