@@ -42,7 +42,7 @@ namespace CodeLib.Controller.Common
 
         public void OnClearTexture()
         {
-            if (Source != null) UnityEngine.Object.Destroy(Source);
+            if (Source != null) { UnityEngine.Object.Destroy(Source.texture); UnityEngine.Object.Destroy(Source); }
             OnChangeSourced(null);
         }
     }

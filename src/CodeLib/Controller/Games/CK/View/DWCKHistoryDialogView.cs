@@ -151,6 +151,8 @@ namespace CodeLib.Controller.Games.CK.View
 
 		private void _MoveNewPictureToLast(Sprite _desSource)
 		{
+			Object.Destroy(captureImages[0].Source.texture);
+			Object.Destroy(captureImages[0].Source);
 			for (int i = 0; i < captureImages.Length; i++)
 			{
 				DWPictureView _child = captureImages[i];
