@@ -151,8 +151,7 @@ namespace CodeLib.Controller.Games.CK.View
 
 		private void _MoveNewPictureToLast(Sprite _desSource)
 		{
-			Object.Destroy(captureImages[0].Source.texture);
-			Object.Destroy(captureImages[0].Source);
+			captureImages[0].OnClearTexture();
 			for (int i = 0; i < captureImages.Length; i++)
 			{
 				DWPictureView _child = captureImages[i];
