@@ -82,6 +82,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARaiseThatNeedsEveryChipIsShownAsAllIn()
+        {
+            string o = Deal(Sit()).Do(Reply("g_betoption", "{\"optionName\":\"RAISE\",\"callAmount\":500,\"minBet\":30000,\"maxBet\":30000}"),
+                "print " + Game + "m_buttonRaise/spButtonTitle", "click " + Game + "m_buttonRaise", "await g_act").Output;
+            Assert.Contains("spButtonTitle: ALL-IN", o);
+            Assert.Contains(">> sfs2x ext g_act {\"act\":\"r\",\"callAmount\":30000}", o);
+        }
+
+        [Fact]
         public void QuickBuyInAndTopUpAddChips()
         {
             string o = Sit().Do(Reply("g_askquickbuyin", "{}"), "click " + Game + "m_quickbuy/m_minBuy", "await g_quickbuyin",
