@@ -155,7 +155,8 @@ namespace CodeLib.Controller.Games.PokerRazz.Model
 			{
 				if(i >= pots.Count)
 					pots.Add(0);
-				pots[i] += Math.Max(0, potAmount);
+				if(i == potId - 1)
+					pots[i] += Math.Max(0, potAmount);
 				pots[i] = Math.Max(0, pots[i]);
 			}
 		}
