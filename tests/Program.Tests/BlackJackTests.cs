@@ -69,6 +69,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void JackpotPrizesOfTheSameSizeAreEachListed()
+        {
+            Script run = new Script().Do(Q(Join.Select(l => l.Replace("'jp_price'", "'jp_prize':{'threeEights':100,'straight':10,'threeKind':10},'jp_price'")).ToArray()))
+                .Do("print " + Game + "m_gameUI/jackpotContent/text");
+            Has(run, "0: Three eights\n  1: Straight\n  2: Three of a kind");
+        }
+
+        [Fact]
         public void BetIsHeldToTheTableMaximumAndSent()
         {
             Script run = Sit("server restart_game {'periode':101,'gjackpot':2600000}", "server timer {'timer':10}",
