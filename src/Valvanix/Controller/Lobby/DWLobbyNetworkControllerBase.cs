@@ -105,6 +105,12 @@ namespace Valvanix.Controller.Lobby
             UIManage.ShowMessageDialog("Error", DWLocalizationManager.GetString(message), UIMessageDialogActionStyle.Ok);
         }
 
+        // A table join that the server refused: its error, or the connection error when it gives none.
+        protected void JoinRefused(string error)
+        {
+            JoinFailed(string.IsNullOrEmpty(error) ? "Error_Connected_to_server" : error);
+        }
+
         protected void OnConnectionLost(string reason)
         {
             if (!IsValid || !_joiningTable) return;

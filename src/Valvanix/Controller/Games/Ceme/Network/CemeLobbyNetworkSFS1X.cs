@@ -83,7 +83,7 @@ namespace Valvanix.Controller.Games.Ceme.Network
             {
                 _joiningTable = false;
                 _joinTableOk = success && errorCode == 0;
-                if (!_joinTableOk) JoinFailed(string.IsNullOrEmpty(error) ? "Error_Connected_to_server" : error);
+                if (!_joinTableOk) JoinRefused(error);
             }
             else
             {
