@@ -34,7 +34,7 @@ namespace Program.Tests
         public void ARoundDealsFourHoleCardsAndTheStraightWins()
         {
             string output = Sit().Do("print " + Game + "Players/2/m_lbChips", Reply("g_startgame", "{\"gameNo\":502,\"userIds\":[\"bob\",\"alice\",\"carol\"]}"),
-                Reply("g_act", "{\"act\":1,\"seatNo\":1,\"amount\":500}"), Reply("g_act", "{\"act\":2,\"seatNo\":3,\"amount\":1000}"),
+                Reply("g_act", "{\"act\":1,\"seatNo\":1,\"amount\":500}"), Reply("g_act", "{\"act\":2,\"seatNo\":3,\"amount\":1000}"), "print " + Game + "Players/0/m_action",
                 Reply("g_dealhole", "{\"seatNo\":3,\"cards\":[100014,300013,200009,400004]}"), "wait 2", "print " + Game + "Players/2/m_holeCard",
                 Turn, "notify action.CheckOrCall@click", "await g_act",
                 Reply("g_makepot", "{\"pots\":[3000]}"), Reply("g_dealtcard", "{\"state\":\"FLOP\",\"cards\":[100012,100011,300010]}"),
@@ -47,6 +47,7 @@ namespace Program.Tests
                 "wait 3", "print " + Game + "Players/2", "print " + Game + "m_winnerCardRank").Output;
             Assert.Contains(">> sfs2x ext g_sit {\"seatNo\":3,\"buyIn\":50000}", output);
             Assert.Contains("m_lbChips: 50,000", output);
+            Assert.Contains("m_action: <color=yellow>SB</color>", output);
             Assert.Contains("m_holeCard\n  0\n  1\n  2\n  3\n  4 (inactive)", output.Replace("\r", ""));
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"check\"}", output);
             Assert.Contains(">> sfs2x ext g_act {\"act\":\"raise\",\"amount\":2000}", output);
