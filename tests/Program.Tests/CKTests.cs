@@ -145,6 +145,14 @@ namespace Program.Tests
             Assert.Contains("-- scene loaded scene_lobby", output.Substring(output.IndexOf(">> sfs1x ext leaver")));
         }
 
+        // the slider runs on floats and rounds: the buy-in still stays within a fractional balance
+        [Fact]
+        public void TheBuyInStaysWithinTheBalance()
+        {
+            string output = Run(Join.Select(l => l.Replace("'balance':500000", "'balance':150000.6")).ToArray(), Sit);
+            Sent(output, "sfs1x ext setCash", "'cash':150000");
+        }
+
         [Fact]
         public void ATakenSeatIsRefused()
         {

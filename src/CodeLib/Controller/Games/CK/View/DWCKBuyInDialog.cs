@@ -62,7 +62,8 @@ namespace CodeLib.Controller.Games.CK.View
         private void OnSliderChanged(float value)
         {
             if (_params == null) return;
-            _params.BuyAmount = Math.Round(value);
+            double max = _params.MaxBuy > 0 ? Math.Min(_params.MaxBuy, _params.Balance) : _params.Balance;
+            _params.BuyAmount = Math.Min(Math.Round(value), Math.Floor(max));
             LbBuyAmount.text = DWUtils.ConvertToCurrencyWithoutFloating(_params.BuyAmount);
         }
 
