@@ -17,7 +17,7 @@ namespace Valvanix.Controller.Games.Ceme.Controller
 		public MonoBehaviour MonoBehaviour { get; private set;}
 		public CemeGameController()
 		{
-			Model = new CemeGameModel ();
+			Model = new CemeGameModel (this);
 
 			SmartfoxConnectionInfo info = SmartfoxServerList.GetActiveConnectionInfo();
 
