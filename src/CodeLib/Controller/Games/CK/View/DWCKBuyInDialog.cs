@@ -24,6 +24,12 @@ namespace CodeLib.Controller.Games.CK.View
         public Text LbBuyAmount { get; private set; }
         private Params _params;
 
+        // what I may bring: the table's maximum (if any), within my balance
+        private double MaxBuyIn
+        {
+            get { return _params.MaxBuy > 0 ? Math.Min(_params.MaxBuy, _params.Balance) : _params.Balance; }
+        }
+
         public DWCKBuyInDialog(Transform transform) : base(transform)
         {
         }
@@ -44,7 +50,7 @@ namespace CodeLib.Controller.Games.CK.View
         public void OnShow(Params p)
         {
             _params = p;
-            double max = p.MaxBuy > 0 ? Math.Min(p.MaxBuy, p.Balance) : p.Balance;
+            double max = MaxBuyIn;
             SliderBuyIn.minValue = (float)p.MinBuy;
             SliderBuyIn.maxValue = (float)max;
             LbMinBuy.text = DWUtils.ConvertToCurrencyWithoutFloating(p.MinBuy);
@@ -62,8 +68,7 @@ namespace CodeLib.Controller.Games.CK.View
         private void OnSliderChanged(float value)
         {
             if (_params == null) return;
-            double max = _params.MaxBuy > 0 ? Math.Min(_params.MaxBuy, _params.Balance) : _params.Balance;
-            _params.BuyAmount = Math.Min(Math.Round(value), Math.Floor(max));
+            _params.BuyAmount = Math.Min(Math.Round(value), Math.Floor(MaxBuyIn));
             LbBuyAmount.text = DWUtils.ConvertToCurrencyWithoutFloating(_params.BuyAmount);
         }
 
